@@ -1,0 +1,8 @@
+using UnityEngine;
+			
+public class ExploreWaterTest:MonoBehaviour
+{
+	void Start ()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+using Miroza.UI;
+
+public class ExploreMaskNode : Node
+{
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Play1Start : MonoBehaviour
+{
+    private void Start()
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+using LitJson;
+using UnityEngine;
+
+public class RollercoasterPlay3CheckpointEditor : MonoBehaviour
+{
+}
