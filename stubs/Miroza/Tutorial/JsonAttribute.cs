@@ -1,0 +1,24 @@
+// Working replacement of the maker's [Json] attribute (Miroza.Tutorial): marks a tutorial step's field that is read from
+// the tutorial file under a key; part of the replacement of the Miroza framework, written from the game's callers.
+using System;
+
+namespace Miroza.Tutorial
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
+    public class JsonAttribute : Attribute
+    {
+        /// <summary>The key in the step's JSON object.</summary>
+        public string Key { get; private set; }
+        /// <summary>The key of the switch this field belongs to (an editor hint; "" for none).</summary>
+        public string Parent { get; private set; }
+        /// <summary>What the field means (an editor hint).</summary>
+        public string Description { get; private set; }
+
+        public JsonAttribute(string key, string parent = "", string description = "")
+        {
+            Key = key;
+            Parent = parent;
+            Description = description;
+        }
+    }
+}
