@@ -1,0 +1,56 @@
+using System;
+using Miroza.SaveData;
+using Miroza.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class LoginTests
+{
+    [Fact]
+    public void StartOpensLoginPageWithItsMusic()
+    {
+        GameRun.Start();
+        Assert.Equal("Login", SceneManager.GetActiveScene().name);
+        Assert.IsType<LoginPage>(PageManager.Instance.CurrentPage);
+        Assert.Equal("Login", AudioManager.Instance.CurrentMusic);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void NewerVersionOnTheServerShowsTheUpdatePrompt()
+    {
+        Environment.SetEnvironmentVariable("GAME_LATEST_VERSION", "9.0.0");
+        try
+        {
+            var player = GameRun.Start();
+            Assert.Contains("9.0.0", player.Show("PromptManager/MessageBox"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_LATEST_VERSION", null);
+        }
+        var same = GameRun.Start();
+        Assert.StartsWith("missing", same.Show("PromptManager/MessageBox"));
+    }
+
+    [Fact]
+    public void ContinueSignsInFirstThenLoadsTheModuleHub()
+    {
+        var player = GameRun.Start();
+        player.Do("click LoginPage/Continue");
+        player.Do("type LoginPanel/Phone ");
+        player.Do("click LoginPanel/Confirm");
+        Assert.Equal("", PlayerInfo.Instance.LoginPhone);
+        player.Do("click LoginPage/Continue");
+        Assert.Contains("LoginPanel/Confirm", player.Show());
+        player.Do("type LoginPanel/Phone 13800000000");
+        player.Do("click LoginPanel/Confirm");
+        Assert.Equal("13800000000", PlayerInfo.Instance.LoginPhone);
+        player.Do("click LoginPage/Continue");
+        player.Wait(1f);
+        Assert.Equal("Module", SceneManager.GetActiveScene().name);
+        Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
+        GameRun.NoExceptions();
+    }
+}
