@@ -31,6 +31,7 @@ namespace UnityPlayer
         public void Start(string saveDir = null)
         {
             Engine.Reset();
+            DG.Tweening.DOTween.KillAll();
             SaveDataUtils.Clear();
             Application.persistentDataPath = Path.GetFullPath(saveDir ?? Setting("UNITY_SAVE_DIR", "save"));
             Directory.CreateDirectory(Application.persistentDataPath);
