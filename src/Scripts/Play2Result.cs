@@ -83,7 +83,7 @@ public class Play2ResultNode : Miroza.UI.Node
 			});
 			if (orginRecord == "0" || curTime.CompareTo(orginRecord) < 0)
             {
-				orginRecord = string.IsNullOrEmpty(orginRecord) ? LocalizationConfig.Instance.GetStringById(20012) : orginRecord;
+				orginRecord = string.IsNullOrEmpty(orginRecord) || orginRecord == "0" ? LocalizationConfig.Instance.GetStringById(20012) : orginRecord;
 				UpdateRecord(isComp, curTime, curDis);
 
 				Play2UIPage.Instance.GetNode<GameSuccessNode>().SetAttribute(
@@ -121,7 +121,7 @@ public class Play2ResultNode : Miroza.UI.Node
 				{
 					Again();
 				});
-			orginRecord = string.IsNullOrEmpty(orginRecord) ? LocalizationConfig.Instance.GetStringById(20012) : orginRecord;
+			orginRecord = string.IsNullOrEmpty(orginRecord) || orginRecord == "0" ? LocalizationConfig.Instance.GetStringById(20012) : orginRecord;
 			Play2UIPage.Instance.GetNode<GameFailureNode>().SetAttribute(
 				LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name)) + "-" + ModuleInfo.GetLevelItem().param,
 				LocalizationConfig.Instance.GetStringById(20006) + " " + AppendTracks.instance.GetPassPercent(),

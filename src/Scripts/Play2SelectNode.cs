@@ -33,6 +33,7 @@ public class Play2SelectNode : Miroza.UI.Node
     private void GoToCheckpoint(string txt)
     {
         _txtName = txt;
+        ModuleInfo.InitItemData(System.Linq.Enumerable.FirstOrDefault(Miroza.Config.ConfigUtils.GetConfig<StepPointConfig>()._items.Values, i => i.belong == 2 && i.param == txt));
         AppendTracks.instance.Init();
     }
 

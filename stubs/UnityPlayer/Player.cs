@@ -104,17 +104,19 @@ namespace UnityPlayer
                     target = Find(Arg(parts, 1) + (parts.Length > 2 ? " " + parts[2] : ""), out error);
                     if (target == null)
                         return error;
+                    string clicked = PathOf(target.transform);
                     if (!PointerInput.Click(target))
-                        return "not interactable: " + PathOf(target.transform);
+                        return "not interactable: " + clicked;
                     Frames(FramesPerCommand);
-                    return "clicked " + PathOf(target.transform);
+                    return "clicked " + clicked;
                 case "type":
                     target = Find(Arg(parts, 1), out error);
                     if (target == null)
                         return error;
+                    string typed = PathOf(target.transform);
                     PointerInput.Type(target, parts.Length > 2 ? parts[2] : "");
                     Frames(FramesPerCommand);
-                    return "typed into " + PathOf(target.transform);
+                    return "typed into " + typed;
                 case "press":
                 case "drag":
                 {
@@ -130,11 +132,17 @@ namespace UnityPlayer
                                 return error;
                             PointerInput.Press(target, pos);
                         }
+                        else
+                            PointerInput.Press(null, pos);
                     }
                     else
                     {
+                        // The pointer moves in the next frame; the UI drag event then sees it there, as Unity's input module does.
                         Input.SimulateMove(pos);
+                        Frames(1);
                         PointerInput.Drag(pos);
+                        Frames(1);
+                        return parts[0] + " " + pos.x + " " + pos.y;
                     }
                     Frames(2);
                     return parts[0] + " " + pos.x + " " + pos.y;

@@ -104,7 +104,7 @@ public class ModuleTitleNode : Node
         ShowTitlePosition = new Vector3(0, titleHeight - titleButtonHeight, 0) * 0.5f;
 
         title.localPosition = HideTitlePosition;
-        energyNumber.text = ModuleInfo.OldFenlatixScore.ToString();
+        energyNumber.text = ModuleInfo.OldPlaynovateScore.ToString();
         SetButtonActive(true);
 
         _hasEntryActive = ModuleLocalData.Instance.IsFinishWikiTutorial;
@@ -122,10 +122,10 @@ public class ModuleTitleNode : Node
     public override void Refresh()
     {
         base.Refresh();
-        int temp = ModuleLocalData.Instance.GetFenlatixScore();
-        if (temp > ModuleInfo.OldFenlatixScore)
+        int temp = ModuleLocalData.Instance.GetPlaynovateScore().ToInt();
+        if (temp > ModuleInfo.OldPlaynovateScore)
         {
-            ModuleInfo.OldFenlatixScore = temp;
+            ModuleInfo.OldPlaynovateScore = temp;
             StartCoroutine(FlyStarAnimation(() =>
             {
                 energyNumber.text = temp.ToString();
@@ -150,7 +150,7 @@ public class ModuleTitleNode : Node
     void OnWikiButtonClick()
     {
         PageManager.Instance.OpenPage<BaiKeExaminationHomePage>();
-        BaiKeExaminationHomePage.Instance.ShowBaiKeTestUI(BaiKeExaminationHomePage.BaiKeTestShowUI.BaiKe);
+        BaiKeExaminationHomePage.Instance.ShowBaiKeTestUI(BaiKeExaminationHomePage.BaiKeTestShowUI.BaiKe, new StepPointConfigItem());
     }
     void OnOptionButtonClick()
     {
@@ -159,7 +159,7 @@ public class ModuleTitleNode : Node
     void OnTestButtonClick()
     {
         PageManager.Instance.OpenPage<BaiKeExaminationHomePage>();
-        BaiKeExaminationHomePage.Instance.ShowBaiKeTestUI(BaiKeExaminationHomePage.BaiKeTestShowUI.Test);
+        BaiKeExaminationHomePage.Instance.ShowBaiKeTestUI(BaiKeExaminationHomePage.BaiKeTestShowUI.Test, new StepPointConfigItem());
     }
     void OnReturnButtonClick()
     {

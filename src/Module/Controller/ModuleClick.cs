@@ -68,7 +68,7 @@ public class ModuleClick : MonoBehaviour
             switch (ModuleLocalData.Instance.GetStepPointState(item.id))
             {
                 case StepPointState.Pass:
-                    CurrentClickItem = item;
+                    ModuleCameraAnimation.Instance.CurrentClickItem = item;
                     ModuleInfo.InitItemData(item);
                     ModuleController.Instance.ClickStepShock(obj.transform.parent, delegate()
                     {
@@ -77,7 +77,7 @@ public class ModuleClick : MonoBehaviour
                     break;
                 case StepPointState.Ready:
                 case StepPointState.Finish:
-                    CurrentClickItem = item;
+                    ModuleCameraAnimation.Instance.CurrentClickItem = item;
                     ModuleController.Instance.ClickStepShock(obj.transform.parent, delegate()
                     {
                         ModuleController.Instance.ClickFinishStep(item);

@@ -56,24 +56,29 @@ namespace Miroza.UI
                 return null;
             foreach (Node node in GetComponentsInChildren<Node>(true))
             {
-                if (type.IsInstanceOfType(node))
+                if (type.IsInstanceOfType(node) && !node.m_Removed)
                     return node;
             }
             return null;
         }
 
-        /// <summary>Builds the node from res/UI/<NodeName>.layout under the page, runs its Init with the arguments, and opens it if asked.</summary>
-        public Node AddNode<T>(bool open = false, params object[] args) where T : Node
+        /// <summary>The page's node of the type if it has one (in its layout or added before), else one built from
+        /// res/UI/<NodeName>.layout under the page with its Init run on the arguments; then opened unless asked not to.</summary>
+        public Node AddNode<T>(bool open = true, params object[] args) where T : Node
         {
             return AddNode(typeof(T), open, args);
         }
 
-        public Node AddNode(Type type, bool open = false, params object[] args)
+        public Node AddNode(Type type, bool open = true, params object[] args)
         {
-            GameObject go = UIFactory.Create(type.Name, type, transform);
-            Node node = (Node)go.GetComponent(type);
-            node.ParentPage = this;
-            node.Init(args ?? new object[0]);
+            Node node = GetNode(type);
+            if (node == null)
+            {
+                GameObject go = UIFactory.Create(type.Name, type, transform);
+                node = (Node)go.GetComponent(type);
+                node.ParentPage = this;
+                node.Init(args ?? new object[0]);
+            }
             if (open)
                 node.Open();
             return node;
@@ -84,6 +89,14 @@ namespace Miroza.UI
     {
         [NonSerialized]
         public Page ParentPage;
+        [NonSerialized]
+        internal bool m_Removed;
+
+        /// <summary>The canvas at the root of the UI the node is in.</summary>
+        public Canvas RootCanvas
+        {
+            get { return PageManager.Instance.GetComponent<Canvas>(); }
+        }
 
         public static Node AddAndOpen<T>(Page page, bool open, params object[] args) where T : Node
         {
@@ -105,10 +118,19 @@ namespace Miroza.UI
         {
         }
 
+        /// <summary>Whether the node is open (its object active).</summary>
+        public bool IsShown()
+        {
+            return gameObject.activeSelf;
+        }
+
         public virtual void Close(bool destroy = false)
         {
             if (destroy)
+            {
+                m_Removed = true;
                 Destroy(gameObject);
+            }
             else
                 gameObject.SetActive(false);
         }

@@ -63,12 +63,16 @@ namespace Miroza.UI
             return page;
         }
 
-        /// <summary>Closes the current page and shows the one it was opened from again.</summary>
+        /// <summary>Closes the current page and shows the one it was opened from again; with none in this scene, goes back
+        /// to the scene that was left for this one (LoadSceneManager).</summary>
         public Page OpenLastPage()
         {
             m_History.RemoveAll(p => p == null);
             if (m_History.Count == 0)
+            {
+                LoadSceneManager.Instance.LoadLastScene();
                 return CurrentPage;
+            }
             Page last = m_History[m_History.Count - 1];
             m_History.RemoveAt(m_History.Count - 1);
             if (CurrentPage != null)

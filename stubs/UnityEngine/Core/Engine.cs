@@ -323,6 +323,9 @@ namespace UnityEngine
         /// <summary>Runs one frame of Time.frameTime seconds.</summary>
         public static void Step()
         {
+            // What was destroyed between frames (by the player's input or a test) goes first, as at the end of the frame
+            // in which Unity would have handled that input.
+            FlushDestroys();
             Time.BeginFrame();
             while (s_NextFrame.TryDequeue(out Action action))
                 action();
@@ -364,8 +367,14 @@ namespace UnityEngine
             if (onTweenUpdate != null)
                 onTweenUpdate(Time.deltaTime, Time.unscaledDeltaTime);
             CallAll(behaviours, "LateUpdate");
+            CallAll(behaviours, "OnRenderObject");
             ResumeCoroutines(Coroutine.Phase.EndOfFrame);
 
+            FlushDestroys();
+        }
+
+        static void FlushDestroys()
+        {
             foreach (KeyValuePair<float, Object> entry in s_Destroys.ToArray())
             {
                 if (entry.Key <= Time.time)

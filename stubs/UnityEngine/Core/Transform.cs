@@ -73,7 +73,8 @@ namespace UnityEngine
         public Vector3 localEulerAngles
         {
             get { return m_EulerHint ?? m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); m_EulerHint = value; hasChanged = true; }
+            // Read back in [0, 360), as Unity gives them (-90 reads 270).
+            set { m_LocalRotation = Quaternion.Euler(value); m_EulerHint = new Vector3(Mathf.Repeat(value.x, 360f), Mathf.Repeat(value.y, 360f), Mathf.Repeat(value.z, 360f)); hasChanged = true; }
         }
 
         public Vector3 position

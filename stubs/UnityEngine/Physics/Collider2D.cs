@@ -86,12 +86,14 @@ namespace UnityEngine
         internal override void Build(Shape2D shape)
         {
             Vector2[] outline = points;
-            if (outline == null || outline.Length < 3)
+            if (outline == null)
             {
                 Rect r = ((RectTransform)transform).rect;
                 outline = new[] { new Vector2(r.xMin, r.yMin), new Vector2(r.xMax, r.yMin), new Vector2(r.xMax, r.yMax), new Vector2(r.xMin, r.yMax) };
             }
-            shape.AddPolygon(World(outline));
+            // As in Unity, a path of fewer than three points makes no shape.
+            if (outline.Length >= 3)
+                shape.AddPolygon(World(outline));
         }
     }
 

@@ -108,6 +108,11 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>Copies the drawn screen into the texture in Unity; nothing is drawn here, so the pixels stay as they are.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+        }
+
         public byte[] EncodeToPNG()
         {
             return ImageCodec.EncodePng(m_Width, m_Height, Pixels);

@@ -38,6 +38,9 @@ public class ModuleController : MonoBehaviour {
 
     void Start() {
         InitConfig();
+        ModuleGetReadyNode.OnGoClickCallback = EnterPlay;
+        ModuleGetReadyNode.ExecutePlayCallback = ShowPlayRecord;
+        ModuleLocalData.Instance.CalcScoreAction = CalcPlaynovateScore;
         InitPrefabs();
         InitGameObject();
         LoadModuleStepPointDataByConfig();
@@ -468,7 +471,77 @@ public class ModuleController : MonoBehaviour {
             if(executeType == ModuleExecuteType.MoveDone) { ReadyStep(item); }
             OpenWikiTestPage(BaiKeExaminationHomePage.BaiKeTestShowUI.CustomQueue, item);
             break;
+        case StepPointType.Box:
+            FinishStep(item);
+            PageManager.Instance.OpenPage<BoxHomePage>(true);
+            break;
         }
+    }
+
+    /// <summary>
+    /// 进入Play关卡: the level's scene (PlayConfig res) and page (PlayConfig name)
+    /// </summary>
+    void EnterPlay(StepPointConfigItem item) {
+        ModuleInfo.InitItemData(item);
+        PlayConfigItem play = Config.GetConfig<PlayConfig>().Get(item.belong);
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage(play.res, play.name, false);
+    }
+
+    void ShowPlayRecord(UnityEngine.UI.Text record, UnityEngine.UI.Text beyond, GameObject[] stars, StepPointConfigItem item) {
+        PlayLevelData data;
+        if(!ModuleLocalData.Instance.GetPlayData[item.belong].TryGetValue(item.param, out data)) {
+            return;
+        }
+        if(!string.IsNullOrEmpty(data.RecordData) && data.RecordData != "0") {
+            record.text = LocalizationConfig.Instance.GetStringById(2002, data.RecordData.Split(new string[] { "||" }, StringSplitOptions.None)[0]);
+            record.gameObject.SetActive(true);
+        }
+        if(Config.GetConfig<PlayConfig>().Get(item.belong).showStar) {
+            for(int i = 0;i < stars.Length;i++) {
+                stars[i].SetActive(i < data.Rank);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Playnovate分数: energy of the finished steps, the Play records and the Explore results by ModuleConstantData
+    /// </summary>
+    Int CalcPlaynovateScore() {
+        ModuleConstantData constant = ModuleConstantData.Instance;
+        int score = Config.GetConfig<StepPointConfig>().GetScore(item => ModuleLocalData.Instance.GetStepPointState(item.id) == StepPointState.Finish);
+        float[] play2StandardTimes = { constant.Play2StandardTime_1, constant.Play2StandardTime_2, constant.Play2StandardTime_3, constant.Play2StandardTime_4 };
+        foreach(KeyValuePair<int, Dictionary<string, PlayLevelData>> play in ModuleLocalData.Instance.GetPlayData) {
+            foreach(PlayLevelData data in play.Value.Values) {
+                int id;
+                if(!data.IsFinish || !int.TryParse(data.Id, out id)) {
+                    continue;
+                }
+                switch(play.Key) {
+                case 1:
+                    int record;
+                    if(int.TryParse(data.RecordData, out record)) {
+                        score += record * constant.Play1RecordCoefficient;
+                    }
+                    break;
+                case 2:
+                    float time = ModuleUtils.TimeToFloat(data.RecordData.Split(new string[] { "||" }, StringSplitOptions.None)[0]);
+                    float standard = play2StandardTimes[Mathf.Clamp(id - 1, 0, play2StandardTimes.Length - 1)];
+                    score += (int)(Mathf.Max(0f, 2f * standard - time) * constant.Play2RecordCoefficient);
+                    break;
+                case 3:
+                    score += data.Rank * constant.Play3StarScore;
+                    break;
+                }
+            }
+        }
+        if(ExploreDataUtils._getScore != null) {
+            score += ExploreDataUtils._getScore() * constant.ExploreFreeRecordCoefficient;
+        }
+        if(ExploreDataUtils._getChallengeScore != null) {
+            score += ExploreDataUtils._getChallengeScore() * constant.ExploreChallengeStarScore;
+        }
+        ModuleLocalData.Instance.PlaynovateScore = score;
+        return score;
     }
 
     void PlayVideoNotReachable(StepPointConfigItem item) {

@@ -240,7 +240,7 @@ public class ExploreBuildingNode : Node
             {
                 m_ScrollViewContent.transform.FindChild(name).gameObject.SetActive(true);
             }
-            m_ScrollViewContent.transform.FindChild(name).GetComponentInChildren<Text>().text = number.ToString();
+            m_ScrollViewContent.transform.FindChild(name).GetComponentInChildren<Text>(true).text = number.ToString();
         }
         int activeItemCount = 0;
         //修改列表大小

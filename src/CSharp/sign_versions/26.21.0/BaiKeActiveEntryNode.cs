@@ -81,7 +81,7 @@ public class BaiKeActiveEntryNode : Node
             GameObject go = Instantiate(_displayPrefab);
             go.name = ei._entryId.ToString();
             go.transform.FindChild("Title/No").GetComponent<Text>().text = "No."+ei._entryNo.ToString("000");
-            go.transform.FindChild("EntryContent").GetComponent<Image>().sprite = _spriteAry[ei._entryType - 1];//这里是关键
+            go.transform.FindChild("EntryContent").GetComponent<Image>().sprite = _spriteAry[ei._entryType];//这里是关键
             
             go.transform.FindChild("EntryContent/Text").GetComponent<Text>().text = ei._entryName;
             go.transform.SetParent(_scrollRect.content);

@@ -92,12 +92,12 @@ public class LeaderboardNode : Node, IExtraAsset
 
         if (_scoreData == null)
         {
-            HttpConnection.Instance.Request(HttpConnection.Instance.Url_GetHighestScores, finishCallback, ModuleLocalData.Instance.FenlatixScore.ToString()); 
+            HttpConnection.Instance.Request(HttpConnection.Instance.Url_GetHighestScores, finishCallback, ModuleLocalData.Instance.PlaynovateScore.ToString()); 
         }
         else
         {
             JsonData parameters = new JsonData();
-            parameters["score"] = ModuleLocalData.Instance.FenlatixScore.ToString();
+            parameters["score"] = ModuleLocalData.Instance.PlaynovateScore.ToString();
             finishCallback(true, true, _scoreData, parameters);
         }
     }

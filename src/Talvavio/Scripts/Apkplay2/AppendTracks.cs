@@ -1409,7 +1409,7 @@ public class AppendTracks : MonoBehaviour
         {
             beginRun = false;
             isDead = false;
-            Play2ResultNode.Instance.ShowResult(false, string.Empty);
+            Play2ResultNode.Instance.ShowResult(false, GetOrginRecord());
         }
     }
     /// <summary>
@@ -1617,12 +1617,7 @@ public class AppendTracks : MonoBehaviour
         {
             float dis = 1.5f;
             float time = dis / curSpeed + 0.2f;
-            string orginRecord = string.Empty;
-            if (ModuleLocalData.Instance.GetPlayData[2].ContainsKey(Play2SelectNode._txtName.ToString()))
-            {
-                string[] td = ModuleLocalData.Instance.GetPlayData[2][Play2SelectNode._txtName.ToString()].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
-                orginRecord = td[0];
-            }
+            string orginRecord = GetOrginRecord();
             //还原跑道后，
 
             moveObj.transform.DOMove(moveObj.transform.position + endObj.transform.right.normalized * dis, time, false).SetEase(Ease.OutSine)
@@ -1637,9 +1632,20 @@ public class AppendTracks : MonoBehaviour
         else
         {
             //进入结果场景
-            Play2ResultNode.Instance.ShowResult(false, string.Empty);
+            Play2ResultNode.Instance.ShowResult(false, GetOrginRecord());
         }
         curSpeed = 0;
+    }
+
+    string GetOrginRecord()
+    {
+        string orginRecord = string.Empty;
+        if (ModuleLocalData.Instance.GetPlayData[2].ContainsKey(Play2SelectNode._txtName.ToString()))
+        {
+            string[] td = ModuleLocalData.Instance.GetPlayData[2][Play2SelectNode._txtName.ToString()].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
+            orginRecord = td[0];
+        }
+        return orginRecord;
     }
 
     IEnumerator DelayShowResult(float sec = 0.8f, string orginRecord = "")

@@ -6,7 +6,6 @@ using Miroza.SaveData;
 using Miroza.Config;
 using Miroza.UI;
 using LitJson;
-using Miroza.UI.Page;
 
 public class ModuleLocalData : ISaveData
 {

@@ -161,7 +161,8 @@ public class CompleteBaiKeExamination : ISaveData {
                         PageManager.Instance.CurrentPage.GetNode<ExaminationSelectNode>().InitAllData();
                     }
                 } else {
-                    _completeTodays = _completeTodays + timeStr + "," + score + "|";
+                    _completeTodays = _completeTodays + "|" + timeStr + "," + score;
+                    _completeTodaysDic.Add(timeStr, score);
                     SaveDataUtils.Save<CompleteBaiKeExamination>();
                     PageManager.Instance.CurrentPage.GetNode<ExaminationSelectNode>().InitAllData();
                 }

@@ -1,6 +1,7 @@
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Miroza.UI;
+using Miroza.Config;
 using System;
 using UnityEngine;
 

@@ -36,7 +36,7 @@ public class BaiKeEntryListNode : Node
                         _tfOtherContent.name = "otherEntryContent";
                         _tfOtherContent.SetParent(_allContentParent);
                         _tfOtherContent.localScale = Vector3.one;
-                        _tfOtherContent.FindChild("Title/Text").GetComponent<Text>().text = LocalizationConfig.Instance.GetStringById(3021); 
+                        _tfOtherContent.FindChild("Title/Text").GetComponent<Text>().text = LocalizationConfig.Instance.GetStringById(3020); 
                         _tfOtherContent = _tfOtherContent.FindChild("EntryContent");
                     }
                     GenerateEntryPrefab(_tfOtherContent, ei);

@@ -222,6 +222,8 @@ public class ExaminationInfoNode : Node
                 ParentPage.GetNode<GameSuccessNode>().SetAction("BtnGroup/BtnReset", delegate
                 {
                     ParentPage.GetNode<GameSuccessNode>().Close(false);
+                    ConfigUtils.GetConfig<ExaminationConfig>()._lastNo = -1;
+                    ConfigUtils.GetConfig<ExaminationConfig>().ResetInitRandomList();
                     ShowQuestionInfo(0, true);
                 });
                 ParentPage.GetNode<GameSuccessNode>().SetAction("BtnGroup/BtnContinue", delegate

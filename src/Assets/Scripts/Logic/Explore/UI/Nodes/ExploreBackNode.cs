@@ -32,7 +32,7 @@ public class ExploreBackNode : Node
     /// </summary>
     private void Back()
     {
-        if (m_MainPage.m_Status == ExplorePage.ExploreUIStatus.HideButton)
+        if (m_MainPage.m_Status == ExplorePage.ExploreUIStatus.MainPage)
         {
             LoadSceneManager.Instance.DeletePreLoadObject();
             PageManager.Instance.OpenLastPage();

@@ -4,9 +4,10 @@ using UnityEngine.SceneManagement;
 
 public enum Play1Mode
 {
-	Mode1,
-	Mode2,
-	Mode3
+	Undefine,
+	Nomal,
+	Hard,
+	Challenge
 }
 
 public enum Play1GameState
@@ -14,7 +15,8 @@ public enum Play1GameState
 	Select,
 	Play,
 	Pause,
-	End
+	End,
+	Undefine
 }
 
 public class Play1GameManager : MonoBehaviour
@@ -67,9 +69,9 @@ public class Play1GameManager : MonoBehaviour
 
 	void Start()
 	{
-		Miroza.UI.PageManager.Instance.OpenPage("Play1Page", false, null, false);
-
 		SetGameState(Play1GameState.Select);
+
+		Miroza.UI.PageManager.Instance.OpenPage("Play1Page", false, null, false);
 	}
 
 	void InitReference()
@@ -101,7 +103,7 @@ public class Play1GameManager : MonoBehaviour
 
 		if (level.Equals(1))
 		{
-			if (ModuleLocalData.Instance.GetPlayData[1][((int) mode).ToString()].IsFinishTutorial.Equals(0))
+			if (ModuleLocalData.Instance.GetPlayData[1][level.ToString()].IsFinishTutorial.Equals(0))
 			{
 				if (!TutorialUIManager.Instance.SwitchTransform.gameObject.activeSelf)
 				{
@@ -190,6 +192,7 @@ public class Play1GameManager : MonoBehaviour
 		{
 		case Play1GameState.Select:
 			Time.timeScale = 0;
+			StartCoroutine(SelectLevelState());
 			break;
 
 		case Play1GameState.Play:

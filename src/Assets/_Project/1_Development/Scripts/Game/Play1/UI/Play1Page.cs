@@ -95,7 +95,7 @@ public class Play1Page : Miroza.UI.Page
 			var ret = (int)(score*100);
 			score = ret;
 
-			if((int)Play1DataBase.Instance.TotalScore.ToFloat()==0.0f)
+			if((int)Play1DataBase.Instance.TotalScore.ToFloat()==0.0f || ModuleInfo.GetLevelItem().highestScore == 0)
 			{
 			  score = 0.0f;
 			}
@@ -119,7 +119,7 @@ public class Play1Page : Miroza.UI.Page
 			string result3 = LocalizationConfig.Instance.GetStringById(2003, score);
 
 			gsn.SetAttribute(
-				LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name)) +"-"+
+				(string.IsNullOrEmpty(ModuleInfo.GetLevelItem().name) ? string.Empty : LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name))) +"-"+
 				ModuleInfo.GetLevelItem().param,
 				true,
 				title,
@@ -153,7 +153,7 @@ public class Play1Page : Miroza.UI.Page
 			string result2 = LocalizationConfig.Instance.GetStringById(2002, Play1DataBase.Instance.Record);
 			
 
-			gsn.SetAttribute(LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name)) +"-"+
+			gsn.SetAttribute((string.IsNullOrEmpty(ModuleInfo.GetLevelItem().name) ? string.Empty : LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name))) +"-"+
 			                 ModuleInfo.GetLevelItem().param, 
 			                 result1,
 			                 result2,

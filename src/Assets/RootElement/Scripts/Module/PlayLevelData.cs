@@ -1,0 +1,8 @@
+public struct PlayLevelData
+{
+    public string Id;
+    public bool IsFinish;
+    public int Rank;
+    public string RecordData;
+    public int IsFinishTutorial;
+}

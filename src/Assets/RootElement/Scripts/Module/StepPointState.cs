@@ -1,0 +1,7 @@
+public enum StepPointState
+{
+    Unpass,
+    Pass,
+    Ready,
+    Finish
+}

@@ -1,0 +1,5 @@
+public enum ModuleExecuteType {
+    Click,
+    MoveDone,
+    EnterButton
+}

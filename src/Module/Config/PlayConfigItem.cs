@@ -1,0 +1,8 @@
+public struct PlayConfigItem
+{
+    public int id;
+    public string name;
+    public string res;
+    public int count;
+    public bool showStar;
+}

@@ -1,0 +1,11 @@
+public enum StepPointType
+{
+    Start,
+    Empty,
+    Play,
+    Class,
+    Wiki,
+    Test,
+    Box,
+    Explore
+}

@@ -1,0 +1,7 @@
+public enum ShareType
+{
+    Play1,
+    Play2,
+    Play3,
+    ExploreFree
+}

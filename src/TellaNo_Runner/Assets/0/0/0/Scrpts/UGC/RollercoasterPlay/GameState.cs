@@ -1,0 +1,6 @@
+//与RollercoasterPlay3GameManagerNode.playingStatu比较: 1画笔(编辑) 2橡皮擦
+public static class GameState
+{
+    public const int edit = 1;
+    public const int pause = 2;
+}
