@@ -21,31 +21,34 @@ public class ExploreSocialTests : IDisposable
         _server.Stop();
     }
 
-    // a player in the Explore hub, as the board's Explore step opens it
-    Player Explore(string saveDir, string nickname, string freeTrack = null)
+    // a player in the Explore hub, as the board's Explore step opens it, past the teaching levels and the tutorials
+    Player Explore(string saveDir, string nickname)
     {
         Player player = GameRun.Start(saveDir);
         HttpConnection.Instance.BaseUrl = _server.Url;
         PlayerInfo.Instance.Nickname = nickname;
-        if (freeTrack != null)
-        {
-            ExploreData.Instance.TeachingTutorialStatus = 2;
-            ExploreData.Instance.FreeData = freeTrack;
-        }
+        ExploreData.Instance.TeachingTutorialStatus = 2;
+        ExploreData.Instance.FreeTutorialStatus = 1;
         LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Explore", "ExplorePage", false);
         player.Wait(1f);
         player.Execute("click ExploreWorkShowNode/BtnBack");
         return player;
     }
 
-    // as the success panel's share button does; keeping the screenshot makes it one of my works, which the hub uploads
+    // a free track run to the end; the success panel's share button, keep the picture as one of my works; leaving
+    // free mode sends the track, and the hub uploads the work
     static void ShareWork(Player player)
     {
-        Page page = PageManager.Instance.CurrentPage;
-        page.StartCoroutine(ShareNode.GetScreenshotAndOpenShareNode(page, null));
-        player.Frames(2);
+        player.Do("click ExploreMainNode/ModeFree");
+        foreach (string piece in new[] { "Straight", "Straight", "Straight", "Run" })
+            player.Do("click ExploreBuildingNode/ControlButtons/" + piece);
+        player.Wait(3f);
+        player.Do("click GameSuccessNode/ShareBtn");
         player.Do("click ShareNode/BtnSaveWork");
         player.Do("click ShareNode/BtnBack");
+        player.Do("click GameSuccessNode/BtnGroup/BtnContinue");
+        player.Do("click ExploreBackNode/Back");
+        player.Do("click PromptManager/MessageBox/Yes");
         player.Wait(3.5f);
     }
 
@@ -197,11 +200,7 @@ public class ExploreSocialTests : IDisposable
     public void LearningAnotherPlayersTrackBuildsAndRunsItAndLikesIt()
     {
         string annaDir = GameRun.NewSaveDir();
-        var anna = Explore(annaDir, "Anna", "0|0|0|");
-        anna.Do("click ExploreMainNode/ModeFree");
-        anna.Do("click ExploreBackNode/Back");
-        anna.Do("click PromptManager/MessageBox/Yes");
-        ShareWork(anna);
+        ShareWork(Explore(annaDir, "Anna"));
 
         var ben = Explore(null, "Ben");
         OpenOtherPlayer(ben, "anna");
@@ -216,8 +215,20 @@ public class ExploreSocialTests : IDisposable
         Assert.Equal("Anna", Text(ben, "OtherPanel/User/Name"));
         Assert.Equal("1", Text(ben, "OtherPanel/Right/Count"));
 
-        anna = Explore(annaDir, "Anna");
+        var anna = Explore(annaDir, "Anna");
         Assert.Equal("1", Text(anna, "PlayerLike/PlayerLike/Text"));
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void GiftPopupGivesTheDailyGiftAndCloses()
+    {
+        var anna = Explore(null, "Anna");
+        Assert.NotNull(anna.Find("ReceiveRewardNode/BtnReward/ExploreGift", out string error));
+        anna.Do("click ReceiveRewardNode/BtnReward");
+        Assert.StartsWith("missing", anna.Execute("show ReceiveRewardNode"));
+        Assert.Equal(6, anna.Find("ExploreBonusNode/LayoutGroup", out error).transform.childCount);
+        Assert.Contains(DateTime.Now.ToString("yy-MM-dd"), ExploreData.Instance.TodayPropsData);
         GameRun.NoExceptions();
     }
 }

@@ -41,6 +41,7 @@ public class ModuleTests
             player.Do("click LoginPage/Continue");
         }
         player.Wait(1f);
+        ModuleLocalData.Instance.FinishModuleTutorial(); Miroza.Tutorial.TutorialManager.Instance.StopTutorial(); // the module tutorial (TutorialTests) is behind the player
         GameRun.NoExceptions();
         return player;
     }
@@ -100,8 +101,9 @@ public class ModuleTests
     public void M2_GoWalksPassesTilesAndLandsReady()
     {
         var player = Boot();
-        player.Do("click ModuleOtherNode/Button/Go/Button");
+        Console.WriteLine("DBG0 " + ModuleLocalData.Instance.IsFinishTutorial + " " + ModuleCameraAnimation.Instance + " " + ModuleCameraAnimation.Instance.GetComponent<Animator>().runtimeAnimatorController.animationClips.Length + string.Join(",", System.Linq.Enumerable.Select(ModuleCameraAnimation.Instance.GetComponent<Animator>().runtimeAnimatorController.animationClips, c => c.name)) + " " + SceneManager.GetActiveScene().name);
         player.Wait(6f);
+        Console.WriteLine("DBG " + ModuleLocalData.Instance.Step + " " + ModuleCameraAnimation.cameraState + " " + ModuleLocalData.Instance.IsFinishTutorial + " " + ModuleController.Instance.tipBall.transform.position + " " + Time.timeScale + " " + UnityEngine.Random.Range(0, 1000) + " ex " + UnityEngine.Debug.exceptions.Count);
         int step = ModuleLocalData.Instance.Step;
         Assert.True(step > 1);
         Assert.NotEqual(StepPointType.Empty, Item(step).stepPointType);

@@ -108,9 +108,11 @@ public class Play1Tests
         Shoot(player, 0);
         Assert.Equal(10f, Db.TotalScore.ToFloat());
         Assert.Contains("TotleScore/Text \"10\"", player.Show());
+        Shoot(player, 0);
+        Assert.Contains("Voice_Ouch", AudioManager.Instance.PlayedSfx);
         Shoot(player, 1);
-        Assert.Equal(21f, Db.TotalScore.ToFloat());
-        Assert.Equal(2, Db.Combo);
+        Assert.Equal(33f, Db.TotalScore.ToFloat());
+        Assert.Equal(3, Db.Combo);
         Assert.True(Play1PlayerManager.Instance.TipBalls[1].gameObject.activeSelf);
         Shoot(player, 0, 1.1f, new Vector2(0.2f, 0f));
         Assert.Equal(4, Db.Life);

@@ -8,8 +8,14 @@ using UnityPlayer;
 using Xunit;
 
 // Play3: draw a rollercoaster track between the platforms, place props, run the car for the stars.
-public class Play3Tests
+// Tutorial steps (issue 10's, "APP/Game_P3_*") are kept out of the way with the game's own switch, restored after each test.
+public class Play3Tests : System.IDisposable
 {
+    public void Dispose()
+    {
+        RollercoasterPlay3GameManagerNode.isOpenTutorial = true;
+    }
+
     static RollercoasterPlay3GameManagerNode Gm
     {
         get { return RollercoasterPlay3GameManagerNode.instance; }
@@ -21,14 +27,14 @@ public class Play3Tests
     }
 
     // Opens a checkpoint as the board's Play step does (ModuleController.EnterPlay): the step item in ModuleInfo, then
-    // the scene and page of PlayConfig 3. Without tutorial steps in the way unless asked for.
-    static Player Open(int checkpoint, bool tutorial = false)
+    // the scene and page of PlayConfig 3.
+    static Player Open(int checkpoint)
     {
         Player player = GameRun.Start();
         StepPointConfigItem item = ConfigUtils.GetConfig<StepPointConfig>()._items.Values
             .First(i => i.stepPointType == StepPointType.Play && i.belong == 3 && i.param == checkpoint.ToString());
         ModuleInfo.InitItemData(item);
-        RollercoasterPlay3GameManagerNode.isOpenTutorial = tutorial;
+        RollercoasterPlay3GameManagerNode.isOpenTutorial = false;
         LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("rollerCoasterPlay3", "RollercoasterPlay3Page", false);
         player.Wait(0.5f);
         return player;
@@ -49,6 +55,16 @@ public class Play3Tests
             for (int s = 1; s <= steps; s++)
                 player.Do("drag " + Xy(Vector2.Lerp(points[i - 1], points[i], (float)s / steps)));
         }
+        player.Do("release");
+    }
+
+    // A prop dragged from the bar and dropped at the point (the last move is held a moment, as a finger does).
+    static void DragProp(Player player, string id, Vector2 to)
+    {
+        player.Do("press 100 900 PropBar/" + id);
+        player.Do("drag " + Xy(Vector2.Lerp(new Vector2(100, 900), to, 0.5f)));
+        player.Do("drag " + Xy(to));
+        player.Do("drag " + Xy(to));
         player.Do("release");
     }
 
@@ -82,6 +98,7 @@ public class Play3Tests
         System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "ModuleLocalData.json"), "{\"step\":" + step + ",\"stepPointStates\":\"" + states
             + "\",\"finish\":false,\"isFinishTutorial\":true,\"isFinishWikiTutorial\":true,\"isFinishExamTutorial\":true,\"playLevelData\":\"\",\"shareNote\":\"\"}");
         Player player = GameRun.Start(dir);
+        RollercoasterPlay3GameManagerNode.isOpenTutorial = false;
         player.Do("click LoginPage/Continue");
         player.Do("type LoginPanel/Phone 13800000000");
         player.Do("click LoginPanel/Confirm");
@@ -126,28 +143,28 @@ public class Play3Tests
 
         // A steady track from the bar snaps its start to the end of the stroke.
         Vector2 strokeEnd = Orb.allOrbitalAdsorbPoint[3];
-        player.Do("press 100 900 PropBar/1");
-        player.Do("drag 600 700");
-        player.Do("drag " + Xy(strokeEnd + new Vector2(70, 10)));
-        player.Do("release");
+        DragProp(player, "1", strokeEnd + new Vector2(70, 10));
         GameObject prop = Orb.realOrbitalListGb.Cast<Transform>().Single(t => t.tag == "Play3_prop").gameObject;
         Assert.True((RollercoasterPlay3Prop.GetPropAdsorbPoint(prop, 1) - strokeEnd).magnitude < 0.01f);
         Assert.Contains("PropBar/1/Number \"0\"", player.Show());
 
-        // Undo takes the last thing placed: the prop, whose count comes back.
-        player.Do("click BtnBackspace");
-        Assert.DoesNotContain(Orb.realOrbitalListGb.Cast<Transform>(), t => t.tag == "Play3_prop");
+        // The eraser takes a prop it touches, and gives it back to the bar.
+        player.Do("click BtnEraser");
+        player.Do("press " + Xy(prop.transform.position) + " RealOrbitalList/" + prop.name);
+        player.Do("release");
+        Assert.True(prop == null);
         Assert.Contains("PropBar/1/Number \"1\"", player.Show());
 
-        // The eraser takes the segments under the pointer and cuts the stroke in two.
+        // It takes the segments under the pointer and cuts the stroke in two; undo takes the last piece.
         int before = Orb.allRealOrbitalList.Count;
-        player.Do("click BtnEraser");
-        Vector2 cut = Vector2.Lerp(StartPoint, mid, 0.5f);
+        Vector2 cut = Vector2.Lerp(StartPoint, mid, 0.3f);
         player.Do("press " + Xy(cut));
         player.Do("drag " + Xy(cut + Vector2.right));
         player.Do("release");
         Assert.True(Orb.allRealOrbitalList.Count < before);
         Assert.Equal(2, Strokes().Count(s => s.childCount > 0));
+        player.Do("click BtnBackspace");
+        Assert.Single(Strokes());
 
         player.Do("click BtnHidePropBar");
         player.Wait(0.5f);
@@ -182,7 +199,6 @@ public class Play3Tests
     public void ReachingTheEndWithTheStarsSucceedsSavesTheRankAndShowsOnTheBoard()
     {
         Player player = FromBoard(13);
-        player.Do("click BtnPaintBrush");
         Draw(player, StartPoint, EndPoint);
         player.Do("click BtnGo");
         RunToResult(player, 6f);
@@ -243,9 +259,7 @@ public class Play3Tests
     public void ABrakeTrackStopsTheCarAndTooSlowIsAFailure()
     {
         Player player = Open(2);
-        player.Do("press 100 900 PropBar/3");
-        player.Do("drag " + Xy(StartPoint + new Vector2(60, 0)));
-        player.Do("release");
+        DragProp(player, "3", StartPoint + new Vector2(60, 0));
         player.Do("click BtnGo");
         RunToResult(player, 4f);
         Assert.Contains("GameFailureNode/Describe \"The car was too slow and stopped\"", player.Show());
@@ -259,10 +273,7 @@ public class Play3Tests
         Player player = Open(3);
         Vector2 loopIn = new Vector2(900, 450);
         Draw(player, StartPoint, loopIn);
-        player.Do("press 100 900 PropBar/4");
-        player.Do("drag 700 700");
-        player.Do("drag 1080 555");
-        player.Do("release");
+        DragProp(player, "4", new Vector2(1080, 555));
         Transform loop = Orb.realOrbitalListGb.Cast<Transform>().Single(t => t.tag == "Play3_roundOrbital");
         Assert.True((loopIn - RollercoasterPlay3Prop.GetRoundOrbitalAdsorbPoint(loop.gameObject, 1)).magnitude < 0.01f);
         Assert.True(loop.GetChild(3).gameObject.activeSelf);

@@ -33,6 +33,7 @@ namespace UnityPlayer
             Engine.Reset();
             DG.Tweening.DOTween.KillAll();
             SaveDataUtils.Clear();
+            Miroza.Tutorial.TutorialManager.Instance.Reset();
             Application.persistentDataPath = Path.GetFullPath(saveDir ?? Setting("UNITY_SAVE_DIR", "save"));
             Directory.CreateDirectory(Application.persistentDataPath);
             UnityEngine.Random.InitState(int.Parse(Setting("UNITY_SEED", "1")));
@@ -137,12 +138,8 @@ namespace UnityPlayer
                     }
                     else
                     {
-                        // The pointer moves in the next frame; the UI drag event then sees it there, as Unity's input module does.
                         Input.SimulateMove(pos);
-                        Frames(1);
                         PointerInput.Drag(pos);
-                        Frames(1);
-                        return parts[0] + " " + pos.x + " " + pos.y;
                     }
                     Frames(2);
                     return parts[0] + " " + pos.x + " " + pos.y;

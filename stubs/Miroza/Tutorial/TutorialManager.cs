@@ -112,6 +112,12 @@ namespace Miroza.Tutorial
             EndStep(script);
         }
 
+        /// <summary>A new start of the game: forgets the running tutorial without ending its steps (their objects are gone).</summary>
+        public void Reset()
+        {
+            m_Current = null;
+        }
+
         // Unity's resource paths ignore case ("APP/Game_P3_101" is "App/Game_P3_101"): each part is matched without it.
         static string FindFile(string name)
         {

@@ -124,12 +124,13 @@ namespace Miroza.Tutorial
             m_Switch.gameObject.SetActive(false);
         }
 
-        /// <summary>Shows the dialog with the text; onNext is called once when the player clicks "Next".</summary>
+        /// <summary>Shows the dialog with the text; onNext is called once when the player clicks "Next" (shown only with an onNext).</summary>
         public void ShowDialog(string text, Action onNext)
         {
             transform.SetAsLastSibling();
             m_DialogText.text = text;
             m_OnNext = onNext;
+            m_Dialog.transform.Find("Next").gameObject.SetActive(onNext != null);
             m_Dialog.SetActive(true);
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController, AnimationClip and the legacy
 // Animation: data holders. An animator keeps its parameters and the state last played; its clips are named in the
-// layout (Animator.clipNames = [Name, Name:seconds]); nothing moves. Part of the plain stand-in of the Unity engine,
+// layout (Animator.clipNames = [Name, Name:seconds]); nothing moves. The controller's transitions on an int parameter
+// (Animator.transitions = [Param=value:Clip]) and the clips' animation events (Animator.events = [Clip:seconds:Method],
+// the method sent to the animator's object) are named in the layout too. Part of the plain stand-in of the Unity engine,
 // written from the game's callers.
 using System.Collections.Generic;
 using System.Globalization;
@@ -79,6 +81,10 @@ namespace UnityEngine
         RuntimeAnimatorController m_Controller;
         public float speed = 1f;
         public AnimatorUpdateMode updateMode = AnimatorUpdateMode.Normal;
+        /// <summary>"Param=value:Clip": setting the int parameter to the value plays the clip.</summary>
+        public string[] transitions = new string[0];
+        /// <summary>"Clip:seconds:Method": the method is sent to this object when the clip, played, reaches that time.</summary>
+        public string[] events = new string[0];
 
         [System.NonSerialized]
         Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
@@ -86,6 +92,10 @@ namespace UnityEngine
         string m_State;
         [System.NonSerialized]
         float m_StateStart;
+        [System.NonSerialized]
+        float m_EventTime = -1f;
+        [System.NonSerialized]
+        bool m_Watching;
 
         /// <summary>The controller set in code or the layout, else one holding the clips named in clipNames.</summary>
         public RuntimeAnimatorController runtimeAnimatorController
@@ -124,6 +134,12 @@ namespace UnityEngine
         public void SetInteger(string name, int value)
         {
             m_Parameters[name] = value;
+            string condition = name + "=" + value.ToString(CultureInfo.InvariantCulture) + ":";
+            foreach (string entry in transitions ?? new string[0])
+            {
+                if (entry.StartsWith(condition))
+                    Play(entry.Substring(condition.Length));
+            }
         }
 
         public int GetInteger(string name)
@@ -151,6 +167,53 @@ namespace UnityEngine
         {
             m_State = stateName;
             m_StateStart = Time.time - normalizedTime * ClipLength(stateName);
+            m_EventTime = -1f;
+            WatchEvents();
+        }
+
+        // Playing a state with events: they are looked at once a frame (at its start) until the state has passed them all.
+        void WatchEvents()
+        {
+            if (!m_Watching && events != null && System.Array.Exists(events, e => e.StartsWith(m_State + ":")))
+            {
+                m_Watching = true;
+                Engine.onFrameStart += FireEvents;
+            }
+        }
+
+        // The events of the state played whose time has come since the last frame.
+        void FireEvents()
+        {
+            if (this == null)
+            {
+                Engine.onFrameStart -= FireEvents;
+                return;
+            }
+            if (!isActiveAndEnabled)
+                return;
+            string state = m_State;
+            float last = m_EventTime;
+            float now = (Time.time - m_StateStart) * speed;
+            m_EventTime = now;
+            bool pending = false;
+            foreach (string entry in events)
+            {
+                string[] parts = entry.Split(':');
+                if (parts.Length != 3 || parts[0] != state)
+                    continue;
+                float at = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                if (at > now)
+                    pending = true;
+                else if (at > last)
+                    SendMessage(parts[2], null, SendMessageOptions.DontRequireReceiver);
+                if (m_State != state)
+                    return;
+            }
+            if (!pending)
+            {
+                m_Watching = false;
+                Engine.onFrameStart -= FireEvents;
+            }
         }
 
         float ClipLength(string stateName)
