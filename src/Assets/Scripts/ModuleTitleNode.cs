@@ -122,7 +122,7 @@ public class ModuleTitleNode : Node
     public override void Refresh()
     {
         base.Refresh();
-        int temp = ModuleLocalData.Instance.GetPlaynovateScore().ToInt();
+        int temp = ModuleLocalData.Instance.GetPlaynovateScore();
         if (temp > ModuleInfo.OldPlaynovateScore)
         {
             ModuleInfo.OldPlaynovateScore = temp;

@@ -23,6 +23,11 @@ public struct Int : IEquatable<Int>
         return new Int(value);
     }
 
+    public static implicit operator int(Int value)
+    {
+        return value.ToInt();
+    }
+
     public static Int operator +(Int a, Int b)
     {
         return new Int(a.ToInt() + b.ToInt());
