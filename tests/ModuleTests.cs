@@ -17,6 +17,7 @@ public class ModuleTests
     static void ForgetEarlierRun()
     {
         ModuleInfo.OldPlaynovateScore = 0;
+        ModuleInfo.isOpenedApplication = false;
         foreach (Type t in typeof(ModuleInfo).Assembly.GetTypes())
         {
             if (!typeof(ISaveData).IsAssignableFrom(t))
@@ -29,7 +30,7 @@ public class ModuleTests
         }
     }
 
-    static Player Boot(string saveDir = null)
+    static Player Start(string saveDir)
     {
         ForgetEarlierRun();
         var player = GameRun.Start(saveDir);
@@ -41,9 +42,19 @@ public class ModuleTests
             player.Do("click LoginPage/Continue");
         }
         player.Wait(1f);
-        ModuleLocalData.Instance.FinishModuleTutorial(); Miroza.Tutorial.TutorialManager.Instance.StopTutorial(); // the module tutorial (TutorialTests) is behind the player
         GameRun.NoExceptions();
         return player;
+    }
+
+    // At the hub, the first visit's tutorial done.
+    static Player Boot(string saveDir = null)
+    {
+        saveDir = saveDir ?? GameRun.NewSaveDir();
+        var player = Start(saveDir);
+        if (ModuleLocalData.Instance.IsFinishTutorial)
+            return player;
+        ModuleLocalData.Instance.FinishModuleTutorial();
+        return Start(saveDir);
     }
 
     // The tipball stands on the step (landed there, Ready), the game restarted on that save.
@@ -81,15 +92,18 @@ public class ModuleTests
     public void M1_BootBuildsTheBoardFromConfigAndSave()
     {
         string dir = GameRun.NewSaveDir();
-        var player = Boot(dir);
-        GameRun.NoExceptions();
+        var player = Start(dir);
         Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
         Assert.Equal("Hall", AudioManager.Instance.CurrentMusic);
+        Assert.True(ModuleInfo.isOpenedApplication);
+        Assert.Equal("App/APP", Miroza.Tutorial.TutorialManager.Instance.GetCurrentScript().Name);
         Assert.Equal(17, ModuleController.Instance.GetStepTrans.Count);
         Assert.Equal(-8f, ModuleController.Instance.tipBall.transform.position.x, 3);
         Assert.Contains("Button/Go/Button", player.Show());
+        ModuleLocalData.Instance.FinishModuleTutorial();
         ModuleLocalData.Instance.MoveStep(4);
-        Boot(dir);
+        Start(dir);
+        Assert.Null(Miroza.Tutorial.TutorialManager.Instance.GetCurrentScript());
         Assert.Equal(StepPointState.Pass, State(4));
         Assert.Equal(StepPointState.Unpass, State(6));
         Assert.Equal(-4f, ModuleController.Instance.tipBall.transform.position.x, 3);
@@ -101,9 +115,8 @@ public class ModuleTests
     public void M2_GoWalksPassesTilesAndLandsReady()
     {
         var player = Boot();
-        Console.WriteLine("DBG0 " + ModuleLocalData.Instance.IsFinishTutorial + " " + ModuleCameraAnimation.Instance + " " + ModuleCameraAnimation.Instance.GetComponent<Animator>().runtimeAnimatorController.animationClips.Length + string.Join(",", System.Linq.Enumerable.Select(ModuleCameraAnimation.Instance.GetComponent<Animator>().runtimeAnimatorController.animationClips, c => c.name)) + " " + SceneManager.GetActiveScene().name);
+        player.Do("click ModuleOtherNode/Button/Go/Button");
         player.Wait(6f);
-        Console.WriteLine("DBG " + ModuleLocalData.Instance.Step + " " + ModuleCameraAnimation.cameraState + " " + ModuleLocalData.Instance.IsFinishTutorial + " " + ModuleController.Instance.tipBall.transform.position + " " + Time.timeScale + " " + UnityEngine.Random.Range(0, 1000) + " ex " + UnityEngine.Debug.exceptions.Count);
         int step = ModuleLocalData.Instance.Step;
         Assert.True(step > 1);
         Assert.NotEqual(StepPointType.Empty, Item(step).stepPointType);

@@ -12,6 +12,7 @@ public class Play1Tests
     static Player StartFromBoard(int step)
     {
         Player player = GameRun.Start();
+        ModuleLocalData.Instance.UpdatePlayData(1, "1", 0, "0", false, 1); // the level-1 tutorial (TutorialTests) is behind the player
         ModuleInfo.InitItemData(ConfigUtils.GetConfig<StepPointConfig>().Get(step));
         LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play1", "Play1Page", false, null, null);
         player.Wait(0.5f);
