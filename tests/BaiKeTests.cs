@@ -14,10 +14,8 @@ public class BaiKeTests
 {
     static readonly string Today = DateTime.Now.ToString("yy-MM-dd");
 
-    // A process restart forgets the save's static instance; an in-process one must too.
     static Player Start(string dir, string save = null)
     {
-        typeof(CompleteBaiKeExamination).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         if (save != null)
             File.WriteAllText(Path.Combine(dir, "CompleteBaiKeExamination.json"), save);
         return GameRun.Start(dir);

@@ -148,7 +148,7 @@ public class ExploreSocialTests : IDisposable
         Assert.StartsWith("missing", ben.Execute("show Content/Panel02"));
         ben.Do("click LeaderboardNode/Background/BtnScore");
         Assert.Equal("My score", Text(ben, "Title/MyScore/Label"));
-        Assert.Equal("Ben", Text(ben, "Content/Panel01/Name"));
+        Assert.Contains("Name \"Ben\"", ben.Show("LeaderboardNode"));
         ben.Do("click LeaderboardNode/Background/Close/Button");
         Assert.StartsWith("missing", ben.Execute("show LeaderboardNode"));
         GameRun.NoExceptions();

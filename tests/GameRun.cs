@@ -2,7 +2,9 @@
 // loopback port, as the player would on a new machine.
 using System;
 using System.IO;
+using System.Reflection;
 using Miroza.Config;
+using Miroza.SaveData;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
@@ -26,6 +28,14 @@ public static class GameRun
         }
     }
 
+    /// <summary>The next start gets a server stand-in of its own, with no players of earlier tests.</summary>
+    public static void UseNewServer()
+    {
+        if (s_Server != null)
+            s_Server.Stop();
+        s_Server = null;
+    }
+
     public static string NewSaveDir()
     {
         string dir = Path.Combine(Path.GetTempPath(), "brivetro-test-" + Guid.NewGuid().ToString("N"));
@@ -33,9 +43,30 @@ public static class GameRun
         return dir;
     }
 
+    // A new start of the game, as a new process would be: its statics fresh (the first visit of the board, the score
+    // shown, the save data kept in statics).
+    static void ForgetEarlierRun()
+    {
+        ModuleInfo.isOpenedApplication = false;
+        ModuleInfo.OldPlaynovateScore = 0;
+        foreach (string cache in new[] { "_scoreData", "_likeData" })
+            typeof(LeaderboardNode).GetField(cache, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        foreach (Type t in typeof(ModuleInfo).Assembly.GetTypes())
+        {
+            if (!typeof(ISaveData).IsAssignableFrom(t))
+                continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.FieldType == t && !f.IsInitOnly)
+                    f.SetValue(null, null);
+            }
+        }
+    }
+
     /// <summary>Starts the game on the given save folder (a new one if none) and returns the player at the Login page.</summary>
     public static Player Start(string saveDir = null)
     {
+        ForgetEarlierRun();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", ServerUrl);
         UnityEngine.Debug.output = null;
         UnityEngine.Debug.exceptions.Clear();

@@ -14,25 +14,8 @@ using Xunit;
 public class ModuleTests
 {
     // A new start of the game has its statics fresh: the save data kept in a static of its own type are read again.
-    static void ForgetEarlierRun()
-    {
-        ModuleInfo.OldPlaynovateScore = 0;
-        ModuleInfo.isOpenedApplication = false;
-        foreach (Type t in typeof(ModuleInfo).Assembly.GetTypes())
-        {
-            if (!typeof(ISaveData).IsAssignableFrom(t))
-                continue;
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (f.FieldType == t && !f.IsInitOnly)
-                    f.SetValue(null, null);
-            }
-        }
-    }
-
     static Player Start(string saveDir)
     {
-        ForgetEarlierRun();
         var player = GameRun.Start(saveDir);
         player.Do("click LoginPage/Continue");
         if (PlayerInfo.Instance.LoginPhone == "")
@@ -309,6 +292,7 @@ public class ModuleTests
     [Fact]
     public void S2_LeaderboardOfScores()
     {
+        GameRun.UseNewServer();
         string dir = GameRun.NewSaveDir();
         Boot(dir);
         ModuleLocalData.Instance.ChangeStep(Item(2), StepPointState.Finish);

@@ -21,16 +21,8 @@ public class TutorialTests : IDisposable
         RollercoasterPlay3GameManagerNode.isOpenTutorial = true;
     }
 
-    // A new start of the game: its statics fresh (the first visit of the board, the save data kept in statics).
     static Player Start(string dir = null)
     {
-        ModuleInfo.isOpenedApplication = false;
-        ModuleInfo.OldPlaynovateScore = 0;
-        foreach (Type t in typeof(ModuleInfo).Assembly.GetTypes().Where(t => typeof(ISaveData).IsAssignableFrom(t)))
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.FieldType == t && !f.IsInitOnly))
-                f.SetValue(null, null);
-        }
         return GameRun.Start(dir);
     }
 

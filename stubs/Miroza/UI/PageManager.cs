@@ -1,6 +1,7 @@
 // Working replacement of the maker's page manager (Miroza.UI): the UI root "UIRoot", which opens pages, keeps their history
 // for OpenLastPage, and knows the current page. Written from the game's callers.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -79,8 +80,16 @@ namespace Miroza.UI
                 DestroyPage(CurrentPage);
             CurrentPage = last;
             last.gameObject.SetActive(true);
-            last.Open();
+            StartCoroutine(OpenNextFrame(last));
             return last;
+        }
+
+        // The page shown again opens in the next frame, after what its caller sets on it right after going back.
+        IEnumerator OpenNextFrame(Page page)
+        {
+            yield return null;
+            if (page != null && page == CurrentPage)
+                page.Open();
         }
 
         void DestroyPage(Page page)
