@@ -111,6 +111,7 @@ public class TutorialTests : IDisposable
         player.Do(Next);
         player.Do(Next);
         Assert.True(ModuleLocalData.Instance.IsFinishWikiTutorial);
+        Assert.Contains("Title/wiki", player.Show("ModuleTitleNode"));
 
         StepPointConfigItem test = Item(7);
         ModuleController.Instance.OpenWikiTestPage(BaiKeExaminationHomePage.BaiKeTestShowUI.CustomQueue, test);
@@ -125,6 +126,7 @@ public class TutorialTests : IDisposable
         player.Do(Next);
         player.Do(Next);
         Assert.True(ModuleLocalData.Instance.IsFinishExamTutorial);
+        Assert.Contains("Title/test", player.Show("ModuleTitleNode"));
         Assert.Null(Running());
 
         player = Start(dir);
