@@ -147,6 +147,19 @@ namespace UnityEngine
             return b == 0f ? 0f : a / b;
         }
 
+        /// <summary>The world-space box around a local box: its eight corners through this transform.</summary>
+        internal Bounds TransformBounds(Bounds local)
+        {
+            Vector3 min = local.min, max = local.max;
+            Bounds world = new Bounds(TransformPoint(min), Vector3.zero);
+            for (int i = 1; i < 8; i++)
+            {
+                Vector3 corner = new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z);
+                world.Encapsulate(TransformPoint(corner));
+            }
+            return world;
+        }
+
         public Vector3 TransformDirection(Vector3 d)
         {
             return rotation * d;
