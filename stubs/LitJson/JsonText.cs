@@ -137,27 +137,21 @@ namespace LitJson
         /// <summary>Writes a double so that it reads back as a double: "2.0", "0.1", "1E+20".</summary>
         public static void WriteDouble(StringBuilder sb, double value)
         {
-            if (double.IsNaN(value) || double.IsInfinity(value))
-            {
-                sb.Append("null");
-                return;
-            }
-            string text = value.ToString("R", CultureInfo.InvariantCulture);
-            sb.Append(text);
-            if (text.IndexOf('.') < 0 && text.IndexOf('E') < 0)
-            {
-                sb.Append(".0");
-            }
+            WriteNumber(sb, double.IsNaN(value) || double.IsInfinity(value) ? null : value.ToString("R", CultureInfo.InvariantCulture));
         }
 
         public static void WriteFloat(StringBuilder sb, float value)
         {
-            if (float.IsNaN(value) || float.IsInfinity(value))
+            WriteNumber(sb, float.IsNaN(value) || float.IsInfinity(value) ? null : value.ToString("R", CultureInfo.InvariantCulture));
+        }
+
+        static void WriteNumber(StringBuilder sb, string text)
+        {
+            if (text == null)
             {
                 sb.Append("null");
                 return;
             }
-            string text = value.ToString("R", CultureInfo.InvariantCulture);
             sb.Append(text);
             if (text.IndexOf('.') < 0 && text.IndexOf('E') < 0)
             {
