@@ -188,10 +188,14 @@ public class ModuleTests
         Assert.Equal("1", VideoPlayManager.Instance.LastVideo);
         Assert.Equal(StepPointState.Finish, State(2));
         player.Wait(3f);
+        Assert.True(Shown(player, "ModuleOtherNode/Button/Enter/Button"));
+        Assert.False(Shown(player, "ModuleOtherNode/Button/Go/Button"));
         Tap(player, 4);
         player.Wait(0.5f);
         Assert.Contains("Slingshot", player.Show("ModuleGetReadyNode/panel/TargetName"));
         player.Do("click ModuleGetReadyNode/return");
+        ModuleController.Instance.FinishStep(Item(4));
+        Assert.True(Shown(player, "ModuleOtherNode/Button/Go/Button"));
         Tap(player, 9);
         Assert.Contains("AchievementNode/panel/Score", player.Show());
         GameRun.NoExceptions();
@@ -209,6 +213,15 @@ public class ModuleTests
         player.Wait(3f);
         Assert.Contains("\"100\"", player.Show("ModuleTitleNode/Title/energyBg/energyNumber"));
         Assert.Contains("\"0\"", player.Show("ModuleTitleNode/Title/heart/heartNumber"));
+        // A won level, then back to the board as a game goes back: the title shows the score the report card shows.
+        ModuleLocalData.Instance.UpdatePlayData(1, "1", 2, "300", true, 1);
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Module", "ModulePage", false, null, null);
+        player.Wait(3f);
+        string title = player.Show("ModuleTitleNode/Title/energyBg/energyNumber");
+        Assert.DoesNotContain("\"100\"", title);
+        player.Do("click ModuleOtherNode/Button/Achievement/Button");
+        Assert.Contains(title.Substring(title.IndexOf('"')), player.Show("AchievementNode/panel/Score"));
+        player.Do("click AchievementNode/panel/Close");
         player.Do("click ModuleTitleNode/Title/option");
         Assert.Contains("OptionNode/Close", player.Show());
         DebugConfigController.Instance._Debug = true;

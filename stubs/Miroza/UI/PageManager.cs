@@ -37,13 +37,17 @@ namespace Miroza.UI
             return (T)OpenPage(typeof(T).Name, keepCurrent, args);
         }
 
-        /// <summary>Opens the page from res/UI/<name>.layout. The current page is kept, hidden, for OpenLastPage when keepCurrent is set, else closed for good.</summary>
-        public Page OpenPage(string name, bool keepCurrent = true, object[] args = null, bool refresh = false)
+        /// <summary>Opens the page from res/UI/<name>.layout. The current page is kept, hidden, for OpenLastPage when keepCurrent is set, else closed for good.
+        /// When the page is already current it is closed and opened again, as it stands now, unless reopen is false.</summary>
+        public Page OpenPage(string name, bool keepCurrent = true, object[] args = null, bool reopen = true)
         {
             if (CurrentPage != null && CurrentPage.GetType().Name == name)
             {
-                if (refresh)
-                    CurrentPage.Refresh();
+                if (reopen)
+                {
+                    CurrentPage.Close();
+                    CurrentPage.Open();
+                }
                 return CurrentPage;
             }
             if (CurrentPage != null)

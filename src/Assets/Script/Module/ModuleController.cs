@@ -608,7 +608,7 @@ public class ModuleController : MonoBehaviour {
     public void FinishStep(StepPointConfigItem item) {
         if(!ModuleLocalData.Instance.GetStepPointState(item.id).Equals(StepPointState.Finish)) {
             ModuleLocalData.Instance.ChangeStep(item, StepPointState.Finish);
-            ModulePage.Instance.ModuleOtherNode.RefreshState(StepPointState.Finish);
+            ModulePage.Instance.ModuleOtherNode.RefreshState(ModuleLocalData.Instance.GetStepPointState());
             RefreshStepPointArtPresent(item);
         }
     }
