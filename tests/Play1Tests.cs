@@ -19,6 +19,19 @@ public class Play1Tests
         return player;
     }
 
+    // Starts Play1 without a level as the program does (the settings' Cheat in debug, Play1's select Return): SelectScenePage
+    // clears the level item that the board left and loads the game's scene and page.
+    static Player StartFromSelectScenePage()
+    {
+        Player player = GameRun.Start();
+        ModuleInfo.InitItemData(ConfigUtils.GetConfig<StepPointConfig>().Get(11));
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("SelectScene", "SelectScenePage");
+        player.Wait(0.5f);
+        player.Do("click SelectScenePage/Play1");
+        player.Wait(0.5f);
+        return player;
+    }
+
     // Once the ball is ready and the cars are in place, drags from the screen's middle so that the ball, launched as the
     // game launches it, flies for t seconds to the point above the car (or to target when given), and releases.
     static void Shoot(Player player, int car, float t = 1.1f, Vector2? target = null)
@@ -60,10 +73,7 @@ public class Play1Tests
     [Fact]
     public void WithoutALevelTheModeIsChosenOnTheSelectNode()
     {
-        Player player = GameRun.Start();
-        ModuleInfo.ResetItemData();
-        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play1", "Play1Page", false, null, null);
-        player.Wait(0.5f);
+        Player player = StartFromSelectScenePage();
         Assert.Equal(Play1GameState.Select, Play1GameManager.Instance.GameState);
         player.Do("click SelectLevel/Challenge");
         Assert.Equal(Play1Mode.Challenge, Db.Mode);
@@ -196,10 +206,7 @@ public class Play1Tests
     [Fact]
     public void OnTheSelectPathTheFinishedTutorialStaysDoneAndGameOverNeedsNoLevel()
     {
-        Player player = GameRun.Start();
-        ModuleInfo.ResetItemData();
-        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play1", "Play1Page", false, null, null);
-        player.Wait(0.5f);
+        Player player = StartFromSelectScenePage();
         Play1GameManager.Instance.FinishTutorial();
         TutorialUIManager.Instance.Hide();
         player.Do("click SelectLevel/Hard");
@@ -212,6 +219,12 @@ public class Play1Tests
         Assert.Contains("GameSuccessNode/Achievement \"Better than 0% of players\"", ui);
         player.Do("click GameSuccessNode/BtnGroup/BtnContinue");
         Assert.Contains("SelectLevel/Nomal", player.Show());
+        player.Do("click SelectLevel/Return");
+        player.Wait(0.5f);
+        Assert.IsType<SelectScenePage>(PageManager.Instance.CurrentPage);
+        player.Do("click SelectScenePage/Return");
+        player.Wait(1f);
+        Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
         GameRun.NoExceptions();
     }
 }

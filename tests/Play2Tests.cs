@@ -70,8 +70,10 @@ public class Play2Tests
     public void WithoutALevelOneIsPickedAndBecomesTheLevelItem()
     {
         Player player = GameRun.Start();
-        ModuleInfo.ResetItemData();
-        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("rollerCoasterPlay2", "Play2UIPage", false, null, null);
+        ModuleInfo.InitItemData(ConfigUtils.GetConfig<StepPointConfig>().Get(15)); // the board's last level, cleared by the page
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("SelectScene", "SelectScenePage");
+        player.Wait(0.5f);
+        player.Do("click SelectScenePage/Play2");
         player.Wait(0.5f);
         player.Do("click Select/Content/2");
         Assert.Equal("2", ModuleInfo.GetLevelItem().param);
