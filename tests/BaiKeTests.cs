@@ -200,6 +200,14 @@ public class BaiKeTests
         Assert.Equal("1", Text(p, "Stats/Correct"));
         Assert.Equal("50%", Text(p, "Stats/Percent/Value"));
         Assert.Contains("\"completeTests\":\"1,2,\"", Saved(dir));
+        // Left within the second after a right answer: the next quiz waits for an answer and ends in its result dialog.
+        p.Do("click ExaminationTopTitleNode/Back");
+        p.Do("click Modes/Random");
+        string first = Text(p, "ExaminationInfoNode/No");
+        p.Wait(1.2f);
+        Assert.Equal(first, Text(p, "ExaminationInfoNode/No"));
+        AnswerAllFirst(p, 3);
+        Assert.Equal("Accuracy: 100%", Text(p, "GameSuccessNode/Achievement"));
         GameRun.NoExceptions();
     }
 
@@ -244,6 +252,14 @@ public class BaiKeTests
         Player p = Module(dir);
         StepPointConfigItem step = ConfigUtils.GetConfig<StepPointConfig>()._items.Values.First(i => i.stepPointType == StepPointType.Test);
         int count = ConfigUtils.GetConfig<ExaminationConfig>().GetRelaTestQuestionConfigItemByIds(step.param).Count;
+        // Standing on it, its questions answered before, through the entries' related tests in the wiki.
+        ModuleLocalData.Instance.MoveStep(step.id - 1);
+        ModuleLocalData.Instance.ChangeStep(step, StepPointState.Ready);
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Module", "ModulePage", false);
+        p.Wait(3f);
+        Assert.True(Shown(p, "ModuleOtherNode/Button/Enter/Button"));
+        foreach (ExaminationConfigItem q in ConfigUtils.GetConfig<ExaminationConfig>().GetRelaTestQuestionConfigItemByIds(step.param))
+            q._questionStatus = ExaminationConfigItemStatus.Completed;
         ModuleController.Instance.OpenWikiTestPage(Mode.CustomQueue, step);
         p.Frames(5);
         for (int i = 0; i < count; i++)
@@ -256,6 +272,8 @@ public class BaiKeTests
         Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
         Assert.Equal(StepPointState.Finish, ModuleLocalData.Instance.GetStepPointState(step.id));
         Assert.True(ConfigUtils.GetConfig<ExaminationConfig>().IsQuestionsComplete(step.param));
+        p.Wait(1f);
+        Assert.True(Shown(p, "ModuleOtherNode/Button/Go/Button"));
         GameRun.NoExceptions();
     }
 

@@ -143,7 +143,7 @@ public class BaiKeExaminationHomePage : Page {
                 _instance.GetNode<ExaminationSelectNode>().Open();
                 break;
             case BaiKeTestShowUI.CustomQueue:
-                if (isComplete && !_disableNextStep) {
+                if (isComplete) {
                     ModuleController.Instance.FinishStepByOtherPage(_currentStep);
                 }
                 PageManager.Instance.OpenLastPage();

@@ -43,6 +43,7 @@ public class ExaminationInfoNode : Node
             ParentPage.GetNode<ExaminationTopTitleNode>()._backBtn.GetComponent<Button>().onClick.RemoveAllListeners();
             UIUtils.RegisterButton(ParentPage.GetNode<ExaminationTopTitleNode>()._backBtn.name, delegate
             {
+                _nextCountDown = 0;
                 BaiKeExaminationHomePage.BaiKeTestQuestionBack(false, 0);
             }, ParentPage.GetNode<ExaminationTopTitleNode>()._backBtn.transform.parent);
         }
