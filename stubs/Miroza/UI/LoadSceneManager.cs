@@ -49,7 +49,7 @@ public class LoadSceneManager
         SceneManager.LoadScene(scene);
         // the scene's objects start in the next frame, before the page opens; what they build in their Start starts after
         yield return null;
-        PageManager.Instance.OpenPage(page, false, args);
+        PageManager.Instance.OpenPage(page, false, args, false);
         if (onLoaded != null)
             onLoaded();
     }
