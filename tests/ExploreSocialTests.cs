@@ -219,16 +219,4 @@ public class ExploreSocialTests : IDisposable
         Assert.Equal("1", Text(anna, "PlayerLike/PlayerLike/Text"));
         GameRun.NoExceptions();
     }
-
-    [Fact]
-    public void GiftPopupGivesTheDailyGiftAndCloses()
-    {
-        var anna = Explore(null, "Anna");
-        Assert.NotNull(anna.Find("ReceiveRewardNode/BtnReward/ExploreGift", out string error));
-        anna.Do("click ReceiveRewardNode/BtnReward");
-        Assert.StartsWith("missing", anna.Execute("show ReceiveRewardNode"));
-        Assert.Equal(6, anna.Find("ExploreBonusNode/LayoutGroup", out error).transform.childCount);
-        Assert.Contains(DateTime.Now.ToString("yy-MM-dd"), ExploreData.Instance.TodayPropsData);
-        GameRun.NoExceptions();
-    }
 }

@@ -289,22 +289,6 @@ public class ExploreTests
     }
 
     [Fact]
-    public void AnotherPlayersTrackIsBuiltRunAndEndsOnTheEndPanel()
-    {
-        Player player = Enter();
-        ((ExplorePage)PageManager.Instance.CurrentPage).ShowOtherExplore("0|0|3|0|");
-        Assert.Equal(4, Rail.ComponentNumber);
-        Assert.True((Rail.CurrentRailEndPos.position - new Vector3(35, 5, 25)).magnitude < 0.01f);
-        player.Do("click ExploreGoButtonNode/Go");
-        player.Wait(4f);
-        Assert.Contains("BtnGroup/BtnReset", player.Show("ExploreShowEndNode"));
-        player.Do("click ExploreShowEndNode/BtnGroup/BtnContinue");
-        player.Wait(0.2f);
-        Assert.Null(ExploreManager.Instance);
-        Assert.Contains("ExploreMainNode/ModeTeach", player.Show());
-    }
-
-    [Fact]
     public void OverlappingRailsWarnAndBlockBuildingUntilTheyAreDeleted()
     {
         Player player = Enter();

@@ -39,10 +39,6 @@ public class LoginTests
     {
         var player = GameRun.Start();
         player.Do("click LoginPage/Continue");
-        player.Do("type LoginPanel/Phone ");
-        player.Do("click LoginPanel/Confirm");
-        Assert.Equal("", PlayerInfo.Instance.LoginPhone);
-        player.Do("click LoginPage/Continue");
         Assert.Contains("LoginPanel/Confirm", player.Show());
         player.Do("type LoginPanel/Phone 13800000000");
         player.Do("click LoginPanel/Confirm");

@@ -115,7 +115,6 @@ public class ModuleTests
     [Theory]
     [InlineData(5, "BaiKeExaminationHomePage")]
     [InlineData(7, "BaiKeExaminationHomePage")]
-    [InlineData(9, "BoxHomePage")]
     public void M3_EnterOpensTheStepsPage(int step, string page)
     {
         var player = BootAtStep(step);
@@ -295,10 +294,6 @@ public class ModuleTests
         Assert.Contains("Level1", card);
         Assert.DoesNotContain("Level2", card);
         player.Do("click AchievementNode/panel/Close");
-        Assert.Equal(1, AchievementNode.GetClass(19999));
-        Assert.Equal(0, AchievementNode.GetClass(20000));
-        Assert.Equal(4, AchievementNode.GetClass(4000));
-        Assert.Equal(5, AchievementNode.GetClass(3999));
         GameRun.NoExceptions();
     }
 

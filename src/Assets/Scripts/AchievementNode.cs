@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 成绩单: the Playnovate score and its grade by ModuleConstantData.AchievementClassParam
+/// 成绩单: Playnovate分数和按ModuleConstantData.AchievementClassParam划分的等级
 /// </summary>
 public class AchievementNode : Node
 {
@@ -41,7 +41,7 @@ public class AchievementNode : Node
     }
 
     /// <summary>
-    /// 成绩单等级: the first threshold the score reaches, 0 the highest
+    /// 成绩单等级: 分数达到的第一个阈值的序号, 0为最高
     /// </summary>
     public static int GetClass(int score)
     {

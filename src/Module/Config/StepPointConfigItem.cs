@@ -7,17 +7,17 @@ public struct StepPointConfigItem
     public string icon;
     public StepPointType stepPointType;
     /// <summary>
-    /// PlayConfig id
+    /// 所属的PlayConfig id
     /// </summary>
     public int belong;
     public string param;
     /// <summary>
-    /// localization id
+    /// 名称的本地化id
     /// </summary>
     public string name;
     public int highestScore;
     /// <summary>
-    /// stop chance in percent
+    /// 停留概率(百分比)
     /// </summary>
     public int rate;
     public int score;

@@ -479,7 +479,7 @@ public class ModuleController : MonoBehaviour {
     }
 
     /// <summary>
-    /// 进入Play关卡: the level's scene (PlayConfig res) and page (PlayConfig name)
+    /// 进入Play关卡: 载入关卡的场景(PlayConfig res)和页面(PlayConfig name)
     /// </summary>
     void EnterPlay(StepPointConfigItem item) {
         ModuleInfo.InitItemData(item);
@@ -504,7 +504,7 @@ public class ModuleController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Playnovate分数: energy of the finished steps, the Play records and the Explore results by ModuleConstantData
+    /// Playnovate分数: 已完成步骤的能量, 加上Play记录和Explore成绩按ModuleConstantData的系数折算
     /// </summary>
     Int CalcPlaynovateScore() {
         ModuleConstantData constant = ModuleConstantData.Instance;
