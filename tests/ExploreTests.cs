@@ -230,6 +230,12 @@ public class ExploreTests
         player.Wait(3f);
         Assert.Contains("\"1/1\"", player.Show("ExploreTipNode/Stars/StarNumber"));
         Assert.Contains("You reached the goal! Go on to the next level?", Tips(player));
+        player.Do("click PromptManager/MessageBox/No");
+        Build(player, "Straight");
+        Assert.Equal(5, Rail.ComponentNumber);
+        Build(player, "Delete", "Run");
+        player.Wait(3f);
+        Assert.Contains("\"1/1\"", player.Show("ExploreTipNode/Stars/StarNumber"));
         player.Do("click PromptManager/MessageBox/Yes");
         Assert.Contains("Stars: 1, points: 50", player.Show("GameSuccessNode"));
         player.Do("click GameSuccessNode/BtnGroup/BtnContinue");

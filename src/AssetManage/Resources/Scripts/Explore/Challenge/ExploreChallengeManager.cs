@@ -328,7 +328,7 @@ public class ExploreChallengeManager : ExploreManager
                         }
                         else
                         {
-                            (PageManager.Instance.CurrentPage as ExplorePage).EnterBuilding();
+                            (PageManager.Instance.CurrentPage as ExplorePage).Stop();
                         }
                     });
                 }
