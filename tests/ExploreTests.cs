@@ -196,12 +196,13 @@ public class ExploreTests
     public void TeachingGoalOpensOtherModesAndLevelUpShowsMaskThenBonusPad()
     {
         Player player = Enter();
+        SaveDataUtils.GetSaveData<ExploreData>().TeachComponentNumber = "8020009;1|8020003;1|";
         player.Do("click ExploreMainNode/ModeTeach");
+        Assert.Contains("\"2\"", player.Show("Content/Resistance/Number"));
         Build(player, "Straight", "Straight", "Straight", "Straight", "Run");
         player.Wait(3f);
         Assert.Contains("Free and Challenge modes are open", player.Show("GameSuccessNode"));
         Assert.Equal(2, Saved().TeachingTutorialStatus);
-        Assert.Equal(1, Rail.ComponentLeftNumber["8020003"].ToInt());
         player.Do("click GameSuccessNode/BtnGroup/BtnContinue");
         Assert.Equal(ExploreManager.ExploreStatus.LevelUpAnimation, ExploreManager.Instance.m_Status);
         Assert.Contains("ExploreMaskNode", player.Show("ExploreMaskNode"));
@@ -213,7 +214,7 @@ public class ExploreTests
         Assert.Equal(1, Obj(player, "ExplorePage/ExploreBonusNode/LayoutGroup").transform.childCount);
         player.Do("click ExploreBonusNode/ConfirmBtn");
         Assert.Equal(2, ExploreManager.Instance.CurrentLevelID);
-        Assert.Contains("Content/Small_Horizontal_Helix", player.Show("ExploreBuildingNode"));
+        Assert.Contains("Content/Small_Horizontal_Helix/Number \"2\"", player.Show("ExploreBuildingNode"));
         Build(player, "TurnRight", "Straight", "Straight", "Straight", "Straight", "Run");
         player.Wait(8f);
         Assert.Contains("Teaching level complete", player.Show("GameSuccessNode"));
@@ -224,6 +225,7 @@ public class ExploreTests
     public void ChallengeCollectsStarsLevelsUpAndSavesTheBest()
     {
         Player player = Enter(true);
+        SaveDataUtils.GetSaveData<ExploreData>().ChallengeComponentNumber = "8020006;2|";
         player.Do("click ExploreMainNode/ModeChallenge");
         Assert.Contains("Mission: collect 1 stars", player.Show("ExploreTipNode/MissionPad"));
         Build(player, "Straight", "Straight", "Straight", "Straight", "Run");
@@ -244,6 +246,7 @@ public class ExploreTests
         Assert.Equal(2, ExploreManager.Instance.CurrentLevelID);
         Assert.Contains("\"2\"", player.Show("ExploreTipNode/Level/Text"));
         Assert.Equal(2, GameObject.FindObjectsOfType<ExploreStarRotate>().Length);
+        Assert.Contains("\"3\"", player.Show("Content/Small_Vertical_Helix/Number"));
         ExploreData saved = Saved();
         Assert.Equal(1, saved.ChallengeHighScore);
         Assert.Equal(2, saved.ChallengeHighestLevel);

@@ -195,7 +195,7 @@ public class ExploreTeachManager : ExploreManager
             {
                 m_CreateRail.ComponentLeftNumber[item.Key] += item.Value;
                 string comName = m_CreateRail.GetComponentNameByID(item.Key);
-                PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, item.Value);
+                PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, m_CreateRail.ComponentLeftNumber[item.Key].ToInt());
             }
         }
     }
@@ -244,7 +244,7 @@ public class ExploreTeachManager : ExploreManager
             {
                 m_CreateRail.ComponentLeftNumber[item.Key] += item.Value;
                 string comName = m_CreateRail.GetComponentNameByID(item.Key);
-                PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, item.Value);
+                PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, m_CreateRail.ComponentLeftNumber[item.Key].ToInt());
             }
             SaveData(true);
         }

@@ -252,7 +252,7 @@ public class ExploreChallengeManager : ExploreManager
         {
             m_CreateRail.ComponentLeftNumber[temp.Key] += temp.Value;
             string comName = m_CreateRail.GetComponentNameByID(temp.Key);
-            PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, temp.Value);
+            PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, m_CreateRail.ComponentLeftNumber[temp.Key].ToInt());
         }
     }
 
