@@ -35,8 +35,8 @@ public class ExploreSocialTests : IDisposable
         return player;
     }
 
-    // a free track run to the end; the success panel's share button, keep the picture as one of my works; leaving
-    // free mode sends the track, and the hub uploads the work
+    // a free track run to the end; the success panel's share button, keep the picture as one of my works, which the
+    // hub, hidden under the building controls, uploads; leaving free mode sends the track
     static void ShareWork(Player player)
     {
         player.Do("click ExploreMainNode/ModeFree");
@@ -47,6 +47,8 @@ public class ExploreSocialTests : IDisposable
         player.Do("click ShareNode/BtnSaveWork");
         player.Do("click ShareNode/BtnBack");
         player.Do("click GameSuccessNode/BtnGroup/BtnContinue");
+        player.Wait(3.5f);
+        Assert.Equal(WorkData.HttpTextureState.Done, LikeSaveData.Load(0).WorkDatas.Last().TextureState);
         player.Do("click ExploreBackNode/Back");
         player.Do("click PromptManager/MessageBox/Yes");
         player.Wait(3.5f);
@@ -70,8 +72,6 @@ public class ExploreSocialTests : IDisposable
     public void LikesHubUploadsMyWorkAndShowsItToAnotherPlayer()
     {
         ShareWork(Explore(null, "Anna"));
-        WorkData work = LikeSaveData.Load(0).WorkDatas.Single();
-        Assert.Equal(WorkData.HttpTextureState.Done, work.TextureState);
 
         var ben = Explore(null, "Ben");
         var hub = PageManager.Instance.CurrentPage.GetNode<ExploreLikeNode>();

@@ -290,7 +290,7 @@ namespace UnityEngine
                     entry.time += entry.repeat;
                 else
                     s_Invokes.Remove(entry);
-                if (entry.target != null && entry.target.isActiveAndEnabled)
+                if (entry.target != null)
                     Messages.Call(entry.target, entry.method, null);
             }
         }
