@@ -902,9 +902,10 @@ public class AppendTracks : MonoBehaviour
     /// <returns></returns>
     public static string ParseTimeToStr(Float timeVal)
     {
-        int minLength = (int)(timeVal.ToFloat() / 60f);
-        int sec = (int)(timeVal.ToFloat() % 60f);
-        string msec = timeVal.ToString("f2");
+        float time = Mathf.Round(timeVal.ToFloat() * 100f) / 100f;
+        int minLength = (int)(time / 60f);
+        int sec = (int)(time % 60f);
+        string msec = time.ToString("f2");
         if (msec.IndexOf(".") != -1)
         {
             msec = msec.Substring(msec.IndexOf(".") + 1);
