@@ -90,7 +90,15 @@ public class Play2Tests
         Assert.Equal(0f, AppendTracks.instance.CurRunSpeed);
         player.Wait(1.6f);
         player.Do("key D");
-        player.Wait(1.5f);
+        // Frame by frame the clock only goes on, through each whole second too (00:00:98, 00:01:00).
+        string clock = "";
+        for (int i = 0; i < 75; i++)
+        {
+            player.Frames(1);
+            string shown = player.Find("ShowInfo/Time", out string error).GetComponent<UnityEngine.UI.Text>().text;
+            Assert.True(string.CompareOrdinal(shown, clock) >= 0, clock + " then " + shown);
+            clock = shown;
+        }
         Assert.Equal(0.5f, Lane, 2);
         Assert.True(AppendTracks.instance.CurRunSpeed > 1f);
         string ui = player.Show();
