@@ -120,6 +120,10 @@ public class Play2Tests
         string ui = player.Show();
         Assert.Contains("GameSuccessNode/Score/Current \"Time: <color=\"90ed23\">" + record + "</color>\"", ui);
         Assert.Contains("No record yet", ui);
+        // The beaten percent comes from the level's par time, inside its range.
+        int beaten = (int)((ModuleInfo.GetLevelItem().highestScore - AppendTracks.instance.GetUseTimef().ToFloat()) * 0.2f * 100);
+        Assert.InRange(beaten, 23, 98);
+        Assert.Contains("GameSuccessNode/Achievement \"Better than " + beaten + "% of players\"", ui);
         Assert.Equal(0f, Time.timeScale);
         player.Do("click GameSuccessNode/BtnGroup/BtnReset");
         player.Wait(1f);
