@@ -199,6 +199,8 @@ public class Play3Tests : System.IDisposable
     public void ReachingTheEndWithTheStarsSucceedsSavesTheRankAndShowsOnTheBoard()
     {
         Player player = FromBoard(13);
+        // An earlier run took all three stars: this run's two keep the best rank and record.
+        ModuleLocalData.Instance.UpdatePlayData(3, "2", 3, "3", true);
         Draw(player, StartPoint, EndPoint);
         player.Do("click BtnGo");
         RunToResult(player, 6f);
@@ -208,9 +210,10 @@ public class Play3Tests : System.IDisposable
         Assert.Contains("Voice_Yeah", AudioManager.Instance.PlayedSfx);
         PlayLevelData saved = ModuleLocalData.Instance.GetPlayData[3]["2"];
         Assert.True(saved.IsFinish);
-        Assert.Equal(2, saved.Rank);
-        Assert.Equal("2", saved.RecordData);
-        Assert.Contains("*2,True,2,2,0*", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ModuleLocalData.json")));
+        Assert.Equal(2, Gm.starNum);
+        Assert.Equal(3, saved.Rank);
+        Assert.Equal("3", saved.RecordData);
+        Assert.Contains("*2,True,3,3,0*", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ModuleLocalData.json")));
 
         player.Do("click GameSuccessNode/BtnGroup/BtnContinue");
         player.Wait(3f);

@@ -550,13 +550,14 @@ public class RollercoasterPlay3GameManagerNode : Node
                 }));
                 sn.SetAction("BtnGroup/BtnContinue", (UnityAction)(Back));
                 //保存数据
+                int record = Mathf.Max(starNum, int.Parse(ModuleLocalData.Instance.GetPlayData[Play3Index][currentCheckpointId.ToString()].RecordData));//记录只在被打破时更新
                 if(currentCheckpointId==1)
                 {
-                    ModuleLocalData.Instance.UpdatePlayData(Play3Index, currentCheckpointId.ToString(), curStar, starNum.ToString(),true,1);
+                    ModuleLocalData.Instance.UpdatePlayData(Play3Index, currentCheckpointId.ToString(), curStar, record.ToString(),true,1);
                 }
                 else
                 {
-                    ModuleLocalData.Instance.UpdatePlayData(Play3Index, currentCheckpointId.ToString(), curStar, starNum.ToString(),true,0);
+                    ModuleLocalData.Instance.UpdatePlayData(Play3Index, currentCheckpointId.ToString(), curStar, record.ToString(),true,0);
                 }
 
                 if(enableTutorial)
