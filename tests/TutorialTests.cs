@@ -68,6 +68,12 @@ public class TutorialTests : IDisposable
         return script == null ? null : script.Name;
     }
 
+    // A tutorial finger shows on the tutorial's layer.
+    static bool Finger()
+    {
+        return TutorialUIManager.Instance.SwitchTransform.Cast<Transform>().Any(t => t.name.StartsWith("Finger"));
+    }
+
     static void Tap(Player player, string xy)
     {
         player.Do("press " + xy);
@@ -265,6 +271,17 @@ public class TutorialTests : IDisposable
     public void TheSecondRollercoasterTutorialEndsWhenThePropIsPlaced()
     {
         Player player = OpenPlay3(13);
+        Assert.Equal(Line(90306), Dialog(player));
+        // Leaving by Back takes the tutorial, its line and its finger, off the screen; it starts again with the checkpoint.
+        Assert.True(Finger());
+        player.Do("click BtnPause");
+        player.Do("click GamePauseNode/BtnBack");
+        Assert.IsNotType<RollercoasterPlay3Page>(PageManager.Instance.CurrentPage);
+        Assert.Null(Running());
+        Assert.Equal("", Dialog(player));
+        Assert.False(Finger());
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("rollerCoasterPlay3", "RollercoasterPlay3Page", false);
+        player.Wait(0.5f);
         Assert.Equal(Line(90306), Dialog(player));
         player.Do("press 100 900 PropBar/3");
         player.Do("drag 530 600");

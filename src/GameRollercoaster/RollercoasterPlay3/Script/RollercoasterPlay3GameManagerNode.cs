@@ -233,6 +233,10 @@ public class RollercoasterPlay3GameManagerNode : Node
     /// </summary>
     void Back()
     {
+        if (enableTutorial)
+        {
+            TutorialManager.Instance.StopTutorial();
+        }
         RollercoasterPlay3GameManagerNode.isOpenTutorial = true;
         PageManager.Instance.OpenLastPage();
     }
