@@ -92,7 +92,15 @@ public class Play2Tests
         Assert.Equal(0f, AppendTracks.instance.CurRunSpeed);
         player.Wait(1.6f);
         player.Do("key D");
-        player.Wait(1.5f);
+        // Frame by frame the clock only goes on, through each whole second too (00:00:98, 00:01:00).
+        string clock = "";
+        for (int i = 0; i < 75; i++)
+        {
+            player.Frames(1);
+            string shown = player.Find("ShowInfo/Time", out string error).GetComponent<UnityEngine.UI.Text>().text;
+            Assert.True(string.CompareOrdinal(shown, clock) >= 0, clock + " then " + shown);
+            clock = shown;
+        }
         Assert.Equal(0.5f, Lane, 2);
         Assert.True(AppendTracks.instance.CurRunSpeed > 1f);
         string ui = player.Show();
@@ -114,6 +122,10 @@ public class Play2Tests
         string ui = player.Show();
         Assert.Contains("GameSuccessNode/Score/Current \"Time: <color=\"90ed23\">" + record + "</color>\"", ui);
         Assert.Contains("No record yet", ui);
+        // The beaten percent comes from the level's par time, inside its range.
+        int beaten = (int)((ModuleInfo.GetLevelItem().highestScore - AppendTracks.instance.GetUseTimef().ToFloat()) * 0.2f * 100);
+        Assert.InRange(beaten, 23, 98);
+        Assert.Contains("GameSuccessNode/Achievement \"Better than " + beaten + "% of players\"", ui);
         Assert.Equal(0f, Time.timeScale);
         player.Do("click GameSuccessNode/BtnGroup/BtnReset");
         player.Wait(1f);
