@@ -19,8 +19,8 @@ namespace UnityEngine
 
         /// <summary>Called once per fixed step after FixedUpdate (physics).</summary>
         public static event Action<float> onFixedStep;
-        /// <summary>Called once per frame after coroutines with (scaled, unscaled) delta time (tweens).</summary>
-        public static event Action<float, float> onTweenUpdate;
+        /// <summary>Called once per frame after coroutines with the delta time (tweens).</summary>
+        public static event Action<float> onTweenUpdate;
         /// <summary>Called at the start of each frame, before FixedUpdate (input).</summary>
         public static event Action onFrameStart;
         /// <summary>Called when the scene's objects are unloaded.</summary>
@@ -365,7 +365,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(Coroutine.Phase.Update);
             if (onTweenUpdate != null)
-                onTweenUpdate(Time.deltaTime, Time.unscaledDeltaTime);
+                onTweenUpdate(Time.deltaTime);
             CallAll(behaviours, "LateUpdate");
             CallAll(behaviours, "OnRenderObject");
             ResumeCoroutines(Coroutine.Phase.EndOfFrame);

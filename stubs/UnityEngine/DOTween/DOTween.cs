@@ -15,37 +15,17 @@ namespace DG.Tweening
             return new TweenerCore<float>(getter, setter, endValue, duration, Mathf.LerpUnclamped);
         }
 
-        public static TweenerCore<Vector2> To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
+        /// <summary>Kills the tweens whose target is the given object; returns how many.</summary>
+        public static int Kill(object target)
         {
-            return new TweenerCore<Vector2>(getter, setter, endValue, duration, Vector2.LerpUnclamped);
-        }
-
-        public static TweenerCore<Vector3> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-        {
-            return new TweenerCore<Vector3>(getter, setter, endValue, duration, Vector3Plugin.Lerp);
-        }
-
-        public static TweenerCore<Color> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-        {
-            return new TweenerCore<Color>(getter, setter, endValue, duration, Color.LerpUnclamped);
-        }
-
-        public static Sequence Sequence()
-        {
-            return new Sequence();
-        }
-
-        /// <summary>Kills the tweens whose target or id is the given object; returns how many.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
-        {
-            if (targetOrId == null)
+            if (target == null)
                 return 0;
-            return TweenManager.KillWhere(t => ReferenceEquals(t.m_Target, targetOrId) || Equals(t.m_Id, targetOrId), complete);
+            return TweenManager.KillWhere(t => ReferenceEquals(t.m_Target, target));
         }
 
-        public static int KillAll(bool complete = false)
+        public static int KillAll()
         {
-            return TweenManager.KillWhere(t => true, complete);
+            return TweenManager.KillWhere(t => true);
         }
     }
 
@@ -70,26 +50,26 @@ namespace DG.Tweening
             s_Tweens.Remove(t);
         }
 
-        internal static int KillWhere(Func<Tween, bool> match, bool complete)
+        internal static int KillWhere(Func<Tween, bool> match)
         {
             int count = 0;
             foreach (Tween t in s_Tweens.ToArray())
             {
                 if (t.m_Active && match(t))
                 {
-                    t.DoKill(complete);
+                    t.DoKill();
                     count++;
                 }
             }
             return count;
         }
 
-        static void Update(float scaledDt, float unscaledDt)
+        static void Update(float dt)
         {
             foreach (Tween t in s_Tweens.ToArray())
             {
-                if (t.m_Active && t.m_Parent == null)
-                    t.Tick(scaledDt, unscaledDt);
+                if (t.m_Active)
+                    t.Tick(dt);
             }
         }
     }
@@ -102,7 +82,7 @@ namespace DG.Tweening.Core
     public delegate void DOSetter<in T>(T value);
 
     /// <summary>Tweens one value from what the getter reads at start to the end value, through the setter.</summary>
-    public class TweenerCore<T> : Tweener
+    public class TweenerCore<T> : Tween
     {
         internal DOGetter<T> m_Getter;
         internal DOSetter<T> m_Setter;
@@ -127,11 +107,9 @@ namespace DG.Tweening.Core
                 m_StartValue = m_PrepareStart(m_StartValue, m_EndValue);
         }
 
-        internal override void Apply(float position, int loop, bool forward)
+        internal override void Apply(float position)
         {
             float f = m_Duration > 0f ? Mathf.Clamp01(position / m_Duration) : 1f;
-            if (m_LoopType == LoopType.Incremental)
-                f += loop;
             m_Setter(m_Lerp(m_StartValue, m_EndValue, f));
         }
     }
@@ -141,11 +119,6 @@ namespace DG.Tweening.Plugins
 {
     public static class Vector3Plugin
     {
-        public static Vector3 Lerp(Vector3 from, Vector3 to, float t)
-        {
-            return Vector3.LerpUnclamped(from, to, t);
-        }
-
         public static Vector3 Lerp(Vector3 from, Vector3 to, float t, VectorOptions options)
         {
             Vector3 v = Vector3.LerpUnclamped(from, to, t);

@@ -29,7 +29,7 @@ namespace DG.Tweening
         /// <summary>Turns the transform's world euler angles to endValue.</summary>
         public static TweenerCore<Vector3> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            TweenerCore<Vector3> t = new TweenerCore<Vector3>(() => target.eulerAngles, v => target.eulerAngles = v, endValue, duration, Vector3Plugin.Lerp);
+            TweenerCore<Vector3> t = new TweenerCore<Vector3>(() => target.eulerAngles, v => target.eulerAngles = v, endValue, duration, Vector3.LerpUnclamped);
             t.m_Target = target;
             if (mode == RotateMode.Fast)
             {
@@ -40,9 +40,9 @@ namespace DG.Tweening
         }
 
         /// <summary>Kills the tweens whose target is this component; returns how many.</summary>
-        public static int DOKill(this Component target, bool complete = false)
+        public static int DOKill(this Component target)
         {
-            return DOTween.Kill(target, complete);
+            return DOTween.Kill(target);
         }
     }
 }
