@@ -1,13 +1,10 @@
-// Stand-in for UnityEngine.Texture, Texture2D and Sprite: sizes and pixels kept in memory, real PNG/JPEG bytes out,
-// sizes (and PNG pixels) read back in; nothing is drawn. Part of the plain stand-in of the Unity engine, written from the game's callers.
+// Stand-in for UnityEngine.Texture, Texture2D and Sprite: sizes and pixels kept in memory, a blank picture's size
+// carried through JPEG bytes; nothing is drawn. Part of the plain stand-in of the Unity engine, written from the game's callers.
 namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGB24 = 3
     }
 
     public class Texture : Object
@@ -35,43 +32,27 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        TextureFormat m_Format = TextureFormat.RGBA32;
         // Row by row from the bottom row, as Unity counts y; made on first use (a blank image is transparent black).
-        Color32[] m_Pixels;
+        Color[] m_Pixels;
 
-        public Texture2D()
-        {
-        }
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
             m_Width = width;
             m_Height = height;
-            m_Format = textureFormat;
         }
 
-        public TextureFormat format
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
         {
-            get { return m_Format; }
         }
 
-        Color32[] Pixels
+        Color[] Pixels
         {
             get
             {
                 if (m_Pixels == null || m_Pixels.Length != m_Width * m_Height)
-                    m_Pixels = new Color32[m_Width * m_Height];
+                    m_Pixels = new Color[m_Width * m_Height];
                 return m_Pixels;
             }
-        }
-
-        int Index(int x, int y)
-        {
-            return Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1);
         }
 
         public void SetPixel(int x, int y, Color color)
@@ -82,25 +63,7 @@ namespace UnityEngine
 
         public Color GetPixel(int x, int y)
         {
-            return Pixels[Index(x, y)];
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            Color32[] pixels = Pixels;
-            if (colors.Length != pixels.Length)
-                throw new System.ArgumentException("Texture2D.SetPixels: " + colors.Length + " colours for " + pixels.Length + " pixels");
-            for (int i = 0; i < pixels.Length; i++)
-                pixels[i] = colors[i];
-        }
-
-        public Color[] GetPixels()
-        {
-            Color32[] pixels = Pixels;
-            Color[] colors = new Color[pixels.Length];
-            for (int i = 0; i < pixels.Length; i++)
-                colors[i] = pixels[i];
-            return colors;
+            return Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)];
         }
 
         /// <summary>Uploads to the graphics card in Unity; here the pixels are already where they are read.</summary>
@@ -113,38 +76,34 @@ namespace UnityEngine
         {
         }
 
-        public byte[] EncodeToPNG()
-        {
-            return ImageCodec.EncodePng(m_Width, m_Height, Pixels);
-        }
-
+        /// <summary>A JPEG file of a blank picture: no pixel data, only the frame header that gives its size.</summary>
         public byte[] EncodeToJPG()
         {
-            return ImageCodec.EncodeJpeg(m_Width, m_Height, Pixels);
+            return new byte[]
+            {
+                0xFF, 0xD8,
+                0xFF, 0xC0, 0, 17, 8, (byte)(m_Height >> 8), (byte)m_Height, (byte)(m_Width >> 8), (byte)m_Width, 3, 1, 0x11, 0, 2, 0x11, 0, 3, 0x11, 0,
+                0xFF, 0xD9
+            };
         }
 
-        public byte[] EncodeToJPG(int quality)
-        {
-            return EncodeToJPG();
-        }
-
-        /// <summary>Takes a PNG's or JPEG's size (and a PNG's pixels); false when the bytes are neither.</summary>
+        /// <summary>Takes a JPEG's size from its frame header (the pixels stay blank); false when the bytes are no JPEG.</summary>
         public bool LoadImage(byte[] data)
         {
-            if (!ImageCodec.Decode(data, out int w, out int h, out Color32[] pixels))
+            if (data == null || data.Length < 4 || data[0] != 0xFF || data[1] != 0xD8)
                 return false;
-            m_Width = w;
-            m_Height = h;
-            m_Pixels = pixels;
-            return true;
-        }
-
-        internal override Object CloneAsset()
-        {
-            Texture2D copy = (Texture2D)base.CloneAsset();
-            if (m_Pixels != null)
-                copy.m_Pixels = (Color32[])m_Pixels.Clone();
-            return copy;
+            for (int at = 2; at + 9 < data.Length && data[at] == 0xFF; at += 2 + (data[at + 2] << 8 | data[at + 3]))
+            {
+                int marker = data[at + 1];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    m_Height = data[at + 5] << 8 | data[at + 6];
+                    m_Width = data[at + 7] << 8 | data[at + 8];
+                    m_Pixels = null;
+                    return true;
+                }
+            }
+            return false;
         }
     }
 
