@@ -85,31 +85,6 @@ namespace LitJson
             get { return type == JsonType.Object; }
         }
 
-        public bool IsString
-        {
-            get { return type == JsonType.String; }
-        }
-
-        public bool IsInt
-        {
-            get { return type == JsonType.Int; }
-        }
-
-        public bool IsLong
-        {
-            get { return type == JsonType.Long; }
-        }
-
-        public bool IsDouble
-        {
-            get { return type == JsonType.Double; }
-        }
-
-        public bool IsBoolean
-        {
-            get { return type == JsonType.Boolean; }
-        }
-
         /// <summary>Number of members of an object or items of an array (0 while uninitialised).</summary>
         public int Count
         {
@@ -144,7 +119,7 @@ namespace LitJson
                 {
                     throw new InvalidOperationException("Instance of JsonData is not a dictionary");
                 }
-                return new KeyCollection(this);
+                return objectKeys.AsReadOnly();
             }
         }
 
@@ -408,61 +383,6 @@ namespace LitJson
                 throw new InvalidCastException("Instance of JsonData doesn't hold a string");
             }
             return data.instString;
-        }
-
-        private sealed class KeyCollection : ICollection<string>
-        {
-            private readonly JsonData owner;
-
-            public KeyCollection(JsonData owner)
-            {
-                this.owner = owner;
-            }
-
-            public int Count
-            {
-                get { return owner.objectKeys.Count; }
-            }
-
-            public bool IsReadOnly
-            {
-                get { return true; }
-            }
-
-            public bool Contains(string item)
-            {
-                return item != null && owner.objectValues.ContainsKey(item);
-            }
-
-            public void CopyTo(string[] array, int arrayIndex)
-            {
-                owner.objectKeys.CopyTo(array, arrayIndex);
-            }
-
-            public IEnumerator<string> GetEnumerator()
-            {
-                return owner.objectKeys.GetEnumerator();
-            }
-
-            IEnumerator IEnumerable.GetEnumerator()
-            {
-                return GetEnumerator();
-            }
-
-            public void Add(string item)
-            {
-                throw new NotSupportedException("The keys of a JsonData are read-only");
-            }
-
-            public void Clear()
-            {
-                throw new NotSupportedException("The keys of a JsonData are read-only");
-            }
-
-            public bool Remove(string item)
-            {
-                throw new NotSupportedException("The keys of a JsonData are read-only");
-            }
         }
     }
 }

@@ -16,8 +16,6 @@ public class AudioManager
     public string CurrentMusic { get; private set; }
     /// <summary>Every sound effect started, in order.</summary>
     public readonly List<string> PlayedSfx = new List<string>();
-    /// <summary>The looping sound effects that still sound.</summary>
-    public readonly List<string> LoopingSfx = new List<string>();
     /// <summary>True between PauseSound and ResumeSound (a video plays).</summary>
     public bool Paused { get; private set; }
 
@@ -114,28 +112,20 @@ public class AudioManager
         Debug.Log("AudioManager: music " + name);
     }
 
-    /// <summary>Starts a sound effect; loop keeps it sounding until StopSfx, stopOthers first stops the ones sounding.</summary>
+    /// <summary>Records a sound effect as started (on a device, loop keeps it until StopSfx, stopOthers stops the others first).</summary>
     public void PlaySfx(string name, bool loop = false, bool stopOthers = false)
     {
         if (!Sfx || Paused)
         {
             return;
         }
-        if (stopOthers)
-        {
-            LoopingSfx.Clear();
-        }
         PlayedSfx.Add(name);
-        if (loop)
-        {
-            LoopingSfx.Add(name);
-        }
         Debug.Log("AudioManager: sfx " + name + (loop ? " (loop)" : ""));
     }
 
     public void StopSfx()
     {
-        LoopingSfx.Clear();
+        Debug.Log("AudioManager: sfx stopped");
     }
 
     public void PauseSound()

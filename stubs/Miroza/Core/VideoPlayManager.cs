@@ -9,8 +9,6 @@ public class VideoPlayManager
 
     /// <summary>The last video asked for.</summary>
     public string LastVideo { get; private set; }
-    /// <summary>True from PlayVideo until its end (the next frame).</summary>
-    public bool IsPlaying { get; private set; }
 
     public static VideoPlayManager Instance
     {
@@ -27,11 +25,9 @@ public class VideoPlayManager
     public void PlayVideo(string name, Action onEnd)
     {
         LastVideo = name;
-        IsPlaying = true;
         Debug.Log("VideoPlayManager: video " + name);
         Engine.RunNextFrame(() =>
         {
-            IsPlaying = false;
             Debug.Log("VideoPlayManager: video " + name + " ended");
             if (onEnd != null)
             {

@@ -50,20 +50,10 @@ namespace Miroza.UI
         public string Url_Explore_GetSomeOtherData { get { return "explore/others"; } }
         public string Url_Explore_GetSearchData { get { return "explore/search"; } }
 
-        // names of each path's parameters, so that a callback reads what was sent by name (parameters["score"])
+        // names of each path's parameters that a callback reads by name (parameters["score"])
         private static readonly Dictionary<string, string[]> ParameterNames = new Dictionary<string, string[]>
         {
-            { "player/nickname/update", new[] { "nickname" } },
-            { "score/update", new[] { "score" } },
             { "score/highest", new[] { "score" } },
-            { "explore/score/update", new[] { "score" } },
-            { "explore/data/update", new[] { "data" } },
-            { "explore/data/get", new[] { "uuid" } },
-            { "explore/screenshot/upload", new[] { "image", "thumbnail" } },
-            { "explore/screenshot/delete", new[] { "index" } },
-            { "explore/screenshot/like", new[] { "uuid", "index" } },
-            { "explore/data/like", new[] { "uuid" } },
-            { "explore/search", new[] { "nickname", "page" } },
         };
 
         private static readonly HttpClient Client = new HttpClient(
@@ -71,7 +61,6 @@ namespace Miroza.UI
 
         private class SentRequest
         {
-            public int Channel;
             public string Url;
             public HttpResponse Response;
             public object[] Parameters;
@@ -100,9 +89,6 @@ namespace Miroza.UI
             set { _baseUrl = value; }
         }
 
-        // why the last request failed, for a look while debugging
-        public string LastError { get; private set; }
-
         public void Request(string url, HttpResponse response, params object[] parameters)
         {
             Request(-1, url, response, parameters);
@@ -112,7 +98,6 @@ namespace Miroza.UI
         {
             SentRequest request = new SentRequest
             {
-                Channel = channel,
                 Url = url,
                 Response = response,
                 Parameters = parameters ?? new object[0],
@@ -148,7 +133,6 @@ namespace Miroza.UI
             bool done = false;
             bool success = false;
             JsonData data = null;
-            LastError = null;
             try
             {
                 using (HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, address))
@@ -162,25 +146,16 @@ namespace Miroza.UI
                         {
                             text = reader.ReadToEnd();
                         }
-                        if (answer.StatusCode != HttpStatusCode.OK)
-                        {
-                            LastError = string.Format("{0}: HTTP {1}", address, (int)answer.StatusCode);
-                        }
-                        else
+                        if (answer.StatusCode == HttpStatusCode.OK)
                         {
                             data = ReadAnswer(text, out success);
-                            if (!success)
-                            {
-                                LastError = string.Format("{0}: refused: {1}", address, text);
-                            }
                         }
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // no answer in time, no server, or an answer that is not JSON
-                LastError = string.Format("{0}: {1}", address, e.Message);
                 success = false;
                 data = null;
             }

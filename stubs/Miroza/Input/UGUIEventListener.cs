@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 public class UGUIEventListener : MonoBehaviour,
-    IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
+    IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler,
     IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public delegate void VoidDelegate(GameObject go);
@@ -13,7 +13,6 @@ public class UGUIEventListener : MonoBehaviour,
     public VoidDelegate onDown;
     public VoidDelegate onUp;
     public VoidDelegate onEnter;
-    public VoidDelegate onExit;
     public VoidDelegate onDragStart;
     public VoidDelegate onDrag;
     public VoidDelegate onDragEnd;
@@ -51,11 +50,6 @@ public class UGUIEventListener : MonoBehaviour,
     public void OnPointerEnter(PointerEventData eventData)
     {
         Raise(onEnter, gameObject);
-    }
-
-    public void OnPointerExit(PointerEventData eventData)
-    {
-        Raise(onExit, gameObject);
     }
 
     public void OnBeginDrag(PointerEventData eventData)

@@ -9,16 +9,10 @@ namespace Miroza.Tutorial
     {
         /// <summary>The key in the step's JSON object.</summary>
         public string Key { get; private set; }
-        /// <summary>The key of the switch this field belongs to (an editor hint; "" for none).</summary>
-        public string Parent { get; private set; }
-        /// <summary>What the field means (an editor hint).</summary>
-        public string Description { get; private set; }
-
+        /// <summary>parent (the key of the switch this field belongs to) and description are editor hints.</summary>
         public JsonAttribute(string key, string parent = "", string description = "")
         {
             Key = key;
-            Parent = parent;
-            Description = description;
         }
     }
 }

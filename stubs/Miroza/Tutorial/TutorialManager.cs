@@ -61,12 +61,6 @@ namespace Miroza.Tutorial
             }
         }
 
-        /// <summary>True while a tutorial runs.</summary>
-        public bool IsRunning
-        {
-            get { return m_Current != null; }
-        }
-
         /// <summary>The running tutorial, or null.</summary>
         public TutorialScript GetCurrentScript()
         {

@@ -52,12 +52,6 @@ namespace Miroza.Tutorial
             get { return m_Switch; }
         }
 
-        /// <summary>The dialog's text (under "Switch/Tutorial/Text").</summary>
-        public Text DialogText
-        {
-            get { return m_DialogText; }
-        }
-
         static GameObject NewUI(string name, Transform parent)
         {
             GameObject go = new GameObject(name);

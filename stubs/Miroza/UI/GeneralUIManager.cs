@@ -1,17 +1,13 @@
-// Working replacement of the maker's GeneralUIManager (global namespace), written from the game's callers: the switch for
-// touch on the framework's own UI (prompts, tutorials), turned off while a full-screen video plays.
+// Working replacement of the maker's GeneralUIManager (global namespace), written from the game's callers: the game
+// turns touch on the framework's own UI off while a full-screen video plays and on after it; the framework's UI here
+// reads no such switch, so the calls change nothing.
 public static class GeneralUIManager
 {
-    /// <summary>False between DisableTouch and EnableTouch.</summary>
-    public static bool TouchEnabled { get; private set; } = true;
-
     public static void DisableTouch()
     {
-        TouchEnabled = false;
     }
 
     public static void EnableTouch()
     {
-        TouchEnabled = true;
     }
 }

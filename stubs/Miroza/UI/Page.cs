@@ -8,13 +8,9 @@ namespace Miroza.UI
 {
     public abstract class Page : MonoBehaviour
     {
-        [NonSerialized]
-        public object[] Args = new object[0];
-
         /// <summary>Called once when the page is built, with the arguments OpenPage was given.</summary>
         public virtual void Init(params object[] args)
         {
-            Args = args ?? new object[0];
         }
 
         public virtual void Open()

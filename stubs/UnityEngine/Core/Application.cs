@@ -28,18 +28,10 @@ namespace UnityEngine
             get { return false; }
         }
 
-        /// <summary>The URLs the game asked to open, in order (a device would open a browser).</summary>
-        public static readonly List<string> openedUrls = new List<string>();
-
+        /// <summary>A device would open a browser; here the URL is logged.</summary>
         public static void OpenURL(string url)
         {
-            openedUrls.Add(url);
             Debug.Log("OpenURL " + url);
-        }
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
         }
     }
 
@@ -76,16 +68,6 @@ namespace UnityEngine
         public static void LogError(object message)
         {
             Write("error: ", message);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write("", string.Format(format, args));
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write("error: ", string.Format(format, args));
         }
 
         public static void LogException(Exception exception)

@@ -61,43 +61,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
-        }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal enum Phase
@@ -191,8 +154,6 @@ namespace UnityEngine
                 return other.m_Done;
             if (m_Wait is CustomYieldInstruction custom)
                 return !custom.keepWaiting;
-            if (m_Wait is AsyncOperation op)
-                return op.isDone;
             return true;
         }
     }

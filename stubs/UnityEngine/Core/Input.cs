@@ -30,10 +30,13 @@ namespace UnityEngine
         static readonly bool[] s_Up = new bool[3];
         static readonly Queue<Action> s_Pending = new Queue<Action>();
         static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
-        public static Vector2 mouseScrollDelta { get; private set; }
+        public static Vector2 mouseScrollDelta
+        {
+            get { return Vector2.zero; }
+        }
+
         public static int touchCount
         {
             get { return 0; }
@@ -50,7 +53,6 @@ namespace UnityEngine
             Array.Clear(s_Down, 0, 3);
             Array.Clear(s_Up, 0, 3);
             s_KeysDown.Clear();
-            mouseScrollDelta = Vector2.zero;
             if (s_Pending.Count > 0)
                 s_Pending.Dequeue()();
         }
@@ -89,11 +91,6 @@ namespace UnityEngine
             s_Pending.Enqueue(() => s_KeysDown.Add(key));
         }
 
-        public static void SimulateScroll(float delta)
-        {
-            s_Pending.Enqueue(() => mouseScrollDelta = new Vector2(0f, delta));
-        }
-
         public static bool GetMouseButton(int button)
         {
             return s_Held[button];
@@ -112,17 +109,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return s_KeysDown.Contains(key);
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return s_KeysDown.Contains(key) || s_KeysHeld.Contains(key);
-        }
-
-        public static void ResetInputAxes()
-        {
-            Array.Clear(s_Held, 0, 3);
-            s_Pending.Clear();
         }
     }
 }

@@ -34,11 +34,6 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Has(object target, string name)
-        {
-            return Find(target.GetType(), name, null) != null;
-        }
-
         /// <summary>Calls the message if the object has it; returns whether it had it. An exception is logged, as Unity does.</summary>
         public static bool Call(object target, string name, object arg)
         {

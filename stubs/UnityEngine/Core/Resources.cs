@@ -160,9 +160,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static void UnloadUnusedAssets()
-        {
-        }
     }
 }

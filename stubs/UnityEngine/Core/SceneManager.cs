@@ -7,17 +7,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
-
-        public bool IsValid()
-        {
-            return name != null;
-        }
-    }
-
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
     }
 
     public static class SceneManager
@@ -29,28 +18,16 @@ namespace UnityEngine.SceneManagement
             return s_Active;
         }
 
+        /// <summary>Unloads the scene's objects (but those kept by DontDestroyOnLoad) and builds the new scene's layout.</summary>
         public static void LoadScene(string sceneName)
         {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
-        /// <summary>Unloads the scene's objects (but those kept by DontDestroyOnLoad) and builds the new scene's layout.</summary>
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            if (mode == LoadSceneMode.Single)
-                Engine.UnloadScene();
+            Engine.UnloadScene();
             s_Active = new Scene { name = sceneName };
             string file = Resources.FilePath("Scenes/" + sceneName, ".layout");
             if (file == null)
                 throw new FileNotFoundException("No scene layout res/Scenes/" + sceneName + ".layout");
             List<GameObject> roots = Layout.Build(File.ReadAllText(file), "Scenes/" + sceneName);
             Engine.MarkInScene(roots.ToArray());
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            LoadScene(sceneName);
-            return new AsyncOperation { isDone = true, progress = 1f };
         }
     }
 }

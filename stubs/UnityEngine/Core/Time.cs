@@ -7,7 +7,6 @@ namespace UnityEngine
         public static float frameTime = 0.02f;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.3333333f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float fixedTime { get; internal set; }
@@ -21,12 +20,6 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
-
-        public static float smoothDeltaTime
-        {
-            get { return deltaTime; }
-        }
 
         public static float realtimeSinceStartup
         {

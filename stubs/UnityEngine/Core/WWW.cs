@@ -33,11 +33,6 @@ namespace UnityEngine
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
 
-        public bool isDone
-        {
-            get { return true; }
-        }
-
         public override bool keepWaiting
         {
             get { return false; }

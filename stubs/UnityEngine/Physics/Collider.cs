@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider, MeshCollider and Rigidbody: 3D colliders are their
+// Stand-in for UnityEngine.Collider, BoxCollider, MeshCollider and Rigidbody: 3D colliders are their
 // world-space bounds (plain stand-in of the Unity engine, written from the game's callers).
 namespace UnityEngine
 {
@@ -45,17 +45,6 @@ namespace UnityEngine
         internal override Bounds LocalBounds()
         {
             return new Bounds(center, size);
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-
-        internal override Bounds LocalBounds()
-        {
-            return new Bounds(center, Vector3.one * (2f * radius));
         }
     }
 

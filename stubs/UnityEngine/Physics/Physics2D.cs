@@ -15,19 +15,12 @@ namespace UnityEngine
     public class Collision2D
     {
         internal Collider2D m_Collider;
-        internal Collider2D m_OtherCollider;
         internal ContactPoint2D[] m_Contacts;
 
         /// <summary>The collider that was hit (the other one).</summary>
         public Collider2D collider
         {
             get { return m_Collider; }
-        }
-
-        /// <summary>The collider of the object receiving the message.</summary>
-        public Collider2D otherCollider
-        {
-            get { return m_OtherCollider; }
         }
 
         public Transform transform
@@ -337,7 +330,6 @@ namespace UnityEngine
                 Collision2D toA = new Collision2D
                 {
                     m_Collider = contact.b,
-                    m_OtherCollider = contact.a,
                     m_Contacts = new[] { new ContactPoint2D { point = contact.point, normal = contact.normal } }
                 };
                 PhysicsWorld.Send(contact.a.gameObject, BodyObject(contact.a), message, toA);
@@ -347,7 +339,6 @@ namespace UnityEngine
                 Collision2D toB = new Collision2D
                 {
                     m_Collider = contact.a,
-                    m_OtherCollider = contact.b,
                     m_Contacts = new[] { new ContactPoint2D { point = contact.point, normal = -contact.normal } }
                 };
                 PhysicsWorld.Send(contact.b.gameObject, BodyObject(contact.b), message, toB);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController, AnimationClip and the legacy
-// Animation: data holders. An animator keeps its parameters and the state last played; its clips are named in the
+// Animation: data holders. An animator keeps the state last played; its clips are named in the
 // layout (Animator.clipNames = [Name, Name:seconds]); nothing moves. The controller's transitions on an int parameter
 // (Animator.transitions = [Param=value:Clip]) and the clips' animation events (Animator.events = [Clip:seconds:Method],
 // the method sent to the animator's object) are named in the layout too. Part of the plain stand-in of the Unity engine,
@@ -53,7 +53,6 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string m_Name;
         internal float m_Length;
         internal float m_Time;
 
@@ -66,11 +65,6 @@ namespace UnityEngine
         public float normalizedTime
         {
             get { return m_Length > 0f ? m_Time / m_Length : 0f; }
-        }
-
-        public bool IsName(string name)
-        {
-            return m_Name == name;
         }
     }
 
@@ -86,8 +80,6 @@ namespace UnityEngine
         /// <summary>"Clip:seconds:Method": the method is sent to this object when the clip, played, reaches that time.</summary>
         public string[] events = new string[0];
 
-        [System.NonSerialized]
-        Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
         [System.NonSerialized]
         string m_State;
         [System.NonSerialized]
@@ -116,45 +108,23 @@ namespace UnityEngine
             set { m_Controller = value; }
         }
 
+        // No layout names a transition on a trigger or a bool, and nothing reads them back: they change nothing.
         public void SetTrigger(string name)
         {
-            m_Parameters[name] = true;
         }
 
         public void SetBool(string name, bool value)
         {
-            m_Parameters[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return m_Parameters.TryGetValue(name, out object v) && v is bool b && b;
         }
 
         public void SetInteger(string name, int value)
         {
-            m_Parameters[name] = value;
             string condition = name + "=" + value.ToString(CultureInfo.InvariantCulture) + ":";
             foreach (string entry in transitions ?? new string[0])
             {
                 if (entry.StartsWith(condition))
                     Play(entry.Substring(condition.Length));
             }
-        }
-
-        public int GetInteger(string name)
-        {
-            return m_Parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            m_Parameters[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return m_Parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         }
 
         /// <summary>Records stateName as the current state, from its start.</summary>
@@ -237,7 +207,6 @@ namespace UnityEngine
             }
             return new AnimatorStateInfo
             {
-                m_Name = state,
                 m_Length = ClipLength(state),
                 m_Time = (Time.time - m_StateStart) * speed
             };
@@ -255,11 +224,6 @@ namespace UnityEngine
         public bool isPlaying
         {
             get { return m_Playing != null && Time.time < m_End; }
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return isPlaying && m_Playing == name;
         }
 
         /// <summary>Plays the default clip (an unnamed one-second clip when the layout gives none).</summary>

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Material and Shader: materials keep their shader, named colour, float and texture properties and
-// the main texture's tiling and offset; nothing is drawn. Part of the plain stand-in of the Unity engine, written from the game's callers.
+// Stand-in for UnityEngine.Material and Shader: materials keep their shader and the main texture's tiling and offset;
+// nothing is drawn. Part of the plain stand-in of the Unity engine, written from the game's callers.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,10 +28,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
-        Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
         // A blank material (Resources.Load and layouts make these).
         public Material() : this(Shader.Find("Standard"))
@@ -52,22 +49,7 @@ namespace UnityEngine
         void CopyFrom(Material source)
         {
             shader = source.shader;
-            m_Colors = new Dictionary<string, Color>(source.m_Colors);
-            m_Floats = new Dictionary<string, float>(source.m_Floats);
             m_Vectors = new Dictionary<string, Vector4>(source.m_Vectors);
-            m_Textures = new Dictionary<string, Texture>(source.m_Textures);
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
         }
 
         // The main texture's tiling and offset, kept as Unity does in the vector "_MainTex_ST" (scale x, y, offset x, y).
@@ -103,37 +85,6 @@ namespace UnityEngine
                 Vector4 st = MainTextureST;
                 MainTextureST = new Vector4(st.x, st.y, value.x, value.y);
             }
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            m_Colors[name] = value;
-        }
-
-        /// <summary>The colour set under that name; white when none was set.</summary>
-        public Color GetColor(string name)
-        {
-            return m_Colors.TryGetValue(name, out Color c) ? c : Color.white;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            m_Floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return m_Floats.TryGetValue(name, out float f) ? f : 0f;
-        }
-
-        public void SetTexture(string name, Texture value)
-        {
-            m_Textures[name] = value;
-        }
-
-        public Texture GetTexture(string name)
-        {
-            return m_Textures.TryGetValue(name, out Texture t) ? t : null;
         }
 
         internal override Object CloneAsset()

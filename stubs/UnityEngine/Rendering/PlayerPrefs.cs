@@ -1,59 +1,11 @@
-// Stand-in for UnityEngine.PlayerPrefs: values kept in memory for the run. Part of the plain stand-in of the Unity
-// engine, written from the game's callers.
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.PlayerPrefs: the game only clears it and stores nothing there. Part of the plain stand-in
+// of the Unity engine, written from the game's callers.
 namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
-
-        public static void SetInt(string key, int value)
-        {
-            s_Values[key] = value;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return s_Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            s_Values[key] = value;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return s_Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            s_Values[key] = value;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return s_Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return s_Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            s_Values.Remove(key);
-        }
-
+        /// <summary>Clears the stored preferences; nothing in the game stores any.</summary>
         public static void DeleteAll()
-        {
-            s_Values.Clear();
-        }
-
-        public static void Save()
         {
         }
     }

@@ -19,36 +19,12 @@ namespace UnityEngine.UI
         public bool horizontal = true;
         public bool vertical = true;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        // Where the content is in its scroll range, (0, 1) = left, top; onValueChanged passes it.
         [SerializeField]
         Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
         // The content's position at normalized (0, 1), worked out when a drag begins.
         [NonSerialized]
         Vector2 m_Origin;
-
-        /// <summary>A plain value (0, 1) = left, top; setting a new one fires onValueChanged.</summary>
-        public Vector2 normalizedPosition
-        {
-            get { return m_NormalizedPosition; }
-            set
-            {
-                if (m_NormalizedPosition == value)
-                    return;
-                m_NormalizedPosition = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.y; }
-            set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-        }
 
         // How far the content can scroll along each axis.
         Vector2 Range()

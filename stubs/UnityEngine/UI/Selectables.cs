@@ -188,19 +188,16 @@ namespace UnityEngine.UI
 
         [SerializeField]
         string m_Text = string.Empty;
-        public int characterLimit;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
 
-        /// <summary>Cut to characterLimit (when above 0); a change fires onValueChanged, also when set by code.</summary>
+        /// <summary>A change fires onValueChanged, also when set by code.</summary>
         public string text
         {
             get { return m_Text; }
             set
             {
                 string v = value ?? string.Empty;
-                if (characterLimit > 0 && v.Length > characterLimit)
-                    v = v.Substring(0, characterLimit);
                 if (m_Text == v)
                     return;
                 m_Text = v;
