@@ -13,7 +13,7 @@ public class ExploreSocialTests : IDisposable
 
     public ExploreSocialTests()
     {
-        _server.Start(GameServer.Server.FreeLoopbackUrl());
+        _server.Start(GameRun.FreeLoopbackUrl());
     }
 
     public void Dispose()
@@ -161,7 +161,7 @@ public class ExploreSocialTests : IDisposable
         ShareWork(anna);
         anna.Do("click MyShow/BtnShow");
         anna.Do("click WorkView/Viewport/Content/BtnTemp(Clone)");
-        HttpConnection.Instance.BaseUrl = GameServer.Server.FreeLoopbackUrl();
+        HttpConnection.Instance.BaseUrl = GameRun.FreeLoopbackUrl();
         anna.Do("click MyPanel/BtnDelete");
         anna.Do("click PromptManager/MessageBox/Yes");
         Assert.Equal(WorkData.HttpTextureState.WaitDelete, LikeSaveData.Load(0).WaitDelete.Single().TextureState);

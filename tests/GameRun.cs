@@ -2,6 +2,9 @@
 // loopback port, as the player would on a new machine.
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Miroza.Config;
 using Miroza.SaveData;
@@ -22,7 +25,7 @@ public static class GameRun
             if (s_Server == null)
             {
                 s_Server = new GameServer.Server(null);
-                s_Server.Start(GameServer.Server.FreeLoopbackUrl());
+                s_Server.Start(FreeLoopbackUrl());
             }
             return s_Server.Url;
         }
@@ -36,6 +39,16 @@ public static class GameRun
         s_Server = null;
     }
 
+    /// <summary>A loopback URL on a port that is free right now.</summary>
+    public static string FreeLoopbackUrl()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return "http://127.0.0.1:" + port + "/";
+    }
+
     public static string NewSaveDir()
     {
         string dir = Path.Combine(Path.GetTempPath(), "brivetro-test-" + Guid.NewGuid().ToString("N"));
@@ -44,9 +57,11 @@ public static class GameRun
     }
 
     // A new start of the game, as a new process would be: its statics fresh (the first visit of the board, the score
-    // shown, the save data kept in statics).
+    // shown, the save data kept in statics, the configs read from res/Config).
     static void ForgetEarlierRun()
     {
+        foreach (Type t in typeof(ModuleInfo).Assembly.GetTypes().Concat(typeof(IConfig).Assembly.GetTypes()).Where(type => typeof(IConfig).IsAssignableFrom(type)))
+            ConfigUtils.UnloadConfig(t);
         ModuleInfo.isOpenedApplication = false;
         ModuleInfo.OldPlaynovateScore = 0;
         foreach (string cache in new[] { "_scoreData", "_likeData" })
@@ -70,7 +85,6 @@ public static class GameRun
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", ServerUrl);
         UnityEngine.Debug.output = null;
         UnityEngine.Debug.exceptions.Clear();
-        ConfigUtils.UnloadAll();
         Player player = new Player();
         player.Start(saveDir ?? NewSaveDir());
         return player;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -65,16 +64,6 @@ namespace GameServer
         public bool IsRunning
         {
             get { return _listener != null && _listener.IsListening; }
-        }
-
-        // a loopback URL on a port that is free right now
-        public static string FreeLoopbackUrl()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return string.Format("http://127.0.0.1:{0}/", port);
         }
 
         public void Start(string url)

@@ -48,11 +48,5 @@ namespace Miroza.Config
         {
             s_Configs.Remove(type);
         }
-
-        /// <summary>Forgets every loaded config, for a fresh start (the player and tests).</summary>
-        public static void UnloadAll()
-        {
-            s_Configs.Clear();
-        }
     }
 }
