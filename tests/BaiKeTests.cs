@@ -192,6 +192,7 @@ public class BaiKeTests
         Assert.False(Shown(p, "Feedback/Wrong"));
         p.Do("click Index1");
         Assert.True(Shown(p, "Index1/Img"));
+        Assert.Equal("1秒后进入下一题", Text(p, "Feedback/Correct/NextExam"));
         Assert.Equal("No.001", Text(p, "ExaminationInfoNode/No"));
         p.Wait(1.2f);
         Assert.Equal("No.002", Text(p, "ExaminationInfoNode/No"));
@@ -208,6 +209,21 @@ public class BaiKeTests
         Assert.Equal(first, Text(p, "ExaminationInfoNode/No"));
         AnswerAllFirst(p, 3);
         Assert.Equal("Accuracy: 100%", Text(p, "GameSuccessNode/Achievement"));
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void B6_ErrorReviewAsksEachSavedMistakeAndSavesAWrongAnswerOnce()
+    {
+        string dir = GameRun.NewSaveDir();
+        Player p = Open(Mode.Test, "{\"activeEntries\":\"1,2,\",\"errorTests\":\"2, 3,\"}", dir: dir);
+        p.Do("click Modes/ErrorReview");
+        p.Do("click Index2");
+        Assert.Contains("\"errorTests\":\"2, 3,\"", Saved(dir));
+        p.Do("click Feedback/Wrong/AgainBtn");
+        p.Do("click Index1");
+        p.Wait(1.2f);
+        Assert.Equal("No.003", Text(p, "ExaminationInfoNode/No"));
         GameRun.NoExceptions();
     }
 

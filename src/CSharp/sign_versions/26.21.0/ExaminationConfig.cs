@@ -173,7 +173,7 @@ public class ExaminationConfig : IConfig
                     }
                 }
             }
-            if(hv)_errorReviewList.Add(Get(s));
+            if(hv)_errorReviewList.Add(Get(s.Trim()));
         }
     }
 

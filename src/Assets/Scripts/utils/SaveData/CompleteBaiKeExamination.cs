@@ -184,7 +184,7 @@ public class CompleteBaiKeExamination : ISaveData {
                 result = result + add + ",";
             }
         }
-        _errorTests = _errorTests + test._questionId + ",";
+        _errorTests = test._questionId + "," + result;
         SaveDataUtils.Save<CompleteBaiKeExamination>();
     }
 

@@ -235,6 +235,7 @@ public class ExaminationInfoNode : Node
             }
             else
             {
+                answerScrollRect.transform.FindChild("Feedback/Correct").gameObject.SetActive(true);
                 StartCoroutine(GoToNext(1));
             }
         }
