@@ -35,7 +35,7 @@ public class BaiKeEntryInfoNode : Node
     public override void Refresh()
     {
         base.Refresh();
-        if (_lastEi._entryId != 0)
+        if (_lastEi != null && _lastEi._entryId != 0)
         {
             FillContent(_lastEi);
         }

@@ -56,14 +56,18 @@ public class CombineTextAndImgToContent : MonoBehaviour {
             var go = Instantiate(_answerSignPrefab);
             go.transform.SetParent(transform);
             go.transform.localScale = Vector3.one;
-            PageManager.Instance.StartCoroutine(ResetAnswerSign(go.GetComponent<RectTransform>(), 60f, obj.GetComponent<RectTransform>()));
+            if (obj != null) {
+                PageManager.Instance.StartCoroutine(ResetAnswerSign(go.GetComponent<RectTransform>(), 60f, obj.GetComponent<RectTransform>()));
+            }
             go.name = "Index" + _curIndex;
             go.GetComponentInChildren<Text>().text = NunberToChar(_curIndex);
             go.SetActive(true);
 
             if (clkAction != null) {
                 UIUtils.RegisterButton(go.name, () => { clkAction(); }, go.transform.parent);
-                UIUtils.RegisterButton(obj.name, () => { clkAction(); }, obj.transform.parent);
+                if (obj != null) {
+                    UIUtils.RegisterButton(obj.name, () => { clkAction(); }, obj.transform.parent);
+                }
             }
 
             _curIndex++;
@@ -101,6 +105,7 @@ public class CombineTextAndImgToContent : MonoBehaviour {
 
     public void Clear() {
         UIUtils.DestroyChildren(transform);
+        _curIndex = 1;
     }
 
     public void FillContent(string id, string content, Action clkAction, bool isAnswer = false) {
