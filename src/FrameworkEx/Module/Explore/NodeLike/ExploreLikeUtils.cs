@@ -45,9 +45,11 @@ public static class ExploreLikeUtils {
         yield return www;
         if (!string.IsNullOrEmpty(www.error)) {
             LogManager.Log("下载图片失败: " + url + " " + www.error);
+            www.Dispose();
             yield break;
         }
         FileCacheUtils.Store(fileName, www.bytes);
+        www.Dispose();
         var parts = fileName.Split('_');
         if (finish != null) {
             finish(int.Parse(parts[1]), int.Parse(parts[2]));
