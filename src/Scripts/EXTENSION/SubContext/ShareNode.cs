@@ -80,4 +80,10 @@ public class ShareNode : Node
         transform.Find("RawImage").GetComponent<RawImage>().texture = _content;
         transform.Find("BtnSaveWork").gameObject.SetActive(_canSaveWork && ParentPage.GetNode<ExploreLikeNode>() != null);
     }
+
+    private void OnDestroy()
+    {
+        Destroy(_content);
+        Destroy(_thumb);
+    }
 }
