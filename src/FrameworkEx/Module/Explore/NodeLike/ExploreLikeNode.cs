@@ -35,6 +35,7 @@ public class ExploreLikeNode : Node, IExtraAsset {
     private readonly float _dragDistane = 10;
     private readonly float _autoTimeSpan = 2;
     private bool _isChecking;
+    private Coroutine _delayCoroutine;
     private UserData _myUserData = new UserData();
     private List<UserData> _userDatasList = new List<UserData>();
     private readonly int _getOtherDataChanel = 2000;
@@ -155,6 +156,8 @@ public class ExploreLikeNode : Node, IExtraAsset {
             _otherShow.Find("Name").GetComponent<Text>().text = _userDatasList[index].Name;
             if (_userDatasList[index].WorkDatas.Count > 0) {
                 _otherShow.Find("Count").GetComponent<Text>().text = string.Format("{0}", _userDatasList[index].WorkDatas[_defaultIndex].LikeCount);
+            } else {
+                _otherShow.Find("Count").GetComponent<Text>().text = "0";
             }
         } else {
             _otherShow.Find("Name").GetComponent<Text>().text = _defaultName;
@@ -242,7 +245,8 @@ public class ExploreLikeNode : Node, IExtraAsset {
             RequestHttpData(Refresh);
         } else {
             Refresh();
-            ParentPage.StartCoroutine(DecreaseDelayTime());
+            if (_delayCoroutine != null) { ParentPage.StopCoroutine(_delayCoroutine); }
+            _delayCoroutine = ParentPage.StartCoroutine(DecreaseDelayTime());
         }
     }
 
@@ -357,7 +361,8 @@ public class ExploreLikeNode : Node, IExtraAsset {
                 }
 
                 RefreshDelayTime = _delayTime;
-                ParentPage.StartCoroutine(DecreaseDelayTime());
+                if (_delayCoroutine != null) { ParentPage.StopCoroutine(_delayCoroutine); }
+                _delayCoroutine = ParentPage.StartCoroutine(DecreaseDelayTime());
                 if (refresh != null) { refresh(); }
                 if (RefreshEvent != null) { RefreshEvent(); }
             }
@@ -485,7 +490,7 @@ public class ExploreLikeNode : Node, IExtraAsset {
     }
 
     private void CheckUpload() {
-        if (!MiscUtils.IsOnline() && _isChecking) {
+        if (!MiscUtils.IsOnline() || _isChecking) {
             return;
         }
 
