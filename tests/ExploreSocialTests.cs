@@ -36,8 +36,8 @@ public class ExploreSocialTests : IDisposable
     }
 
     // a free track run to the end; the success panel's share button, keep the picture as one of my works, which the
-    // hub, hidden under the building controls, uploads; leaving free mode sends the track
-    static void ShareWork(Player player)
+    // hub, hidden under the building controls, uploads when online
+    static void SaveWork(Player player)
     {
         player.Do("click ExploreMainNode/ModeFree");
         foreach (string piece in new[] { "Straight", "Straight", "Straight", "Run" })
@@ -48,6 +48,12 @@ public class ExploreSocialTests : IDisposable
         player.Do("click ShareNode/BtnBack");
         player.Do("click GameSuccessNode/BtnGroup/BtnContinue");
         player.Wait(3.5f);
+    }
+
+    // a work saved and uploaded; leaving free mode sends the track
+    static void ShareWork(Player player)
+    {
+        SaveWork(player);
         Assert.Equal(WorkData.HttpTextureState.Done, LikeSaveData.Load(0).WorkDatas.Last().TextureState);
         player.Do("click ExploreBackNode/Back");
         player.Do("click PromptManager/MessageBox/Yes");
@@ -86,6 +92,25 @@ public class ExploreSocialTests : IDisposable
     }
 
     [Fact]
+    public void MyWorkWaitsForTheNetworkToUpload()
+    {
+        var anna = Explore(null, "Anna");
+        Environment.SetEnvironmentVariable("GAME_OFFLINE", "1");
+        try
+        {
+            SaveWork(anna);
+            Assert.Equal(WorkData.HttpTextureState.Upload, LikeSaveData.Load(0).WorkDatas.Last().TextureState);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_OFFLINE", null);
+        }
+        anna.Wait(3.5f);
+        Assert.Equal(WorkData.HttpTextureState.Done, LikeSaveData.Load(0).WorkDatas.Last().TextureState);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
     public void GalleryFindsAnotherPlayerByNicknameAndLikesTheWorkOnce()
     {
         ShareWork(Explore(null, "Anna"));
@@ -101,6 +126,9 @@ public class ExploreSocialTests : IDisposable
         ben.Do("type Search/InputField zed");
         ben.Do("click Search/BtnSearch");
         Assert.Contains("No player called \"zed\"", ben.Show("PromptManager"));
+        ben.Do("click Search/BtnClear");
+        ben.Do("click Search/BtnSearch");
+        Assert.Contains("BtnTemp(Clone)/Name \"Anna\"", ben.Show("WorkView"));
         GameRun.NoExceptions();
     }
 
@@ -116,11 +144,14 @@ public class ExploreSocialTests : IDisposable
         var anna = Explore(annaDir, "Anna");
         anna.Do("click MyShow/BtnShow");
         Assert.Equal("1", Text(anna, "WorkView/Viewport/Content/BtnTemp(Clone)/Count"));
+        Assert.Equal(new[] { "Ben" }, LikeSaveData.Load(0).WorkDatas.Single().LikeNames);
         anna.Do("click WorkView/Viewport/Content/BtnTemp(Clone)");
         Assert.Equal("1", Text(anna, "MyPanel/Count"));
         anna.Do("click MyPanel/BtnShare");
         Assert.StartsWith("inactive", anna.Execute("click ShareNode/BtnSaveWork"));
+        Texture shared = anna.Find("ShareNode/RawImage", out string error).GetComponent<RawImage>().texture;
         anna.Do("click ShareNode/BtnBack");
+        Assert.True(shared == null);
         anna.Do("click MyPanel/BtnDelete");
         anna.Do("click PromptManager/MessageBox/Yes");
         Assert.Empty(LikeSaveData.Load(0).WorkDatas);
@@ -189,6 +220,23 @@ public class ExploreSocialTests : IDisposable
         Assert.Equal("Release to refresh", Text(ben, "WorkView/Viewport/TipText"));
         ben.Do("release");
         Assert.Equal(2, PageManager.Instance.CurrentPage.GetNode<ExploreLikeNode>().UserDatasList.Count);
+        ben.Do("press 500 500 ExploreWorkShowNode/WorkView");
+        ben.Do("drag 500 200");
+        Assert.StartsWith("You can refresh again in", Text(ben, "WorkView/Viewport/TipText"));
+        ben.Do("release");
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void TheRefreshCooldownRunsItsFullTimeWhenTheHubOpensAgain()
+    {
+        ShareWork(Explore(null, "Anna"));
+        var ben = Explore(null, "Ben");
+        ben.Do("click ExploreMainNode/ModeFree");
+        ben.Do("click ExploreBackNode/Back");
+        ben.Do("click PromptManager/MessageBox/Yes");
+        ben.Wait(5f);
+        ben.Do("click OtherShow/BtnMask");
         ben.Do("press 500 500 ExploreWorkShowNode/WorkView");
         ben.Do("drag 500 200");
         Assert.StartsWith("You can refresh again in", Text(ben, "WorkView/Viewport/TipText"));

@@ -393,6 +393,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
                             var nicks = infos[i]["nick"];
                             if (nicks.IsArray)
                             {
+                                _myUserData_WS.WorkDatas[workIndex].LikeNames.Clear();
                                 for (int j = 0; j < nicks.Count; j++)
                                 {
                                     _myUserData_WS.WorkDatas[workIndex].LikeNames.Add(nicks[j].ToString());
@@ -885,7 +886,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void OnSearchFromNet()
     {
-        _isSearchState = true;
+        _isSearchState = !string.IsNullOrEmpty(_searchInput.text);
         ExploreLikeNode.RefreshDelayTime = 0;
         string text = _searchInput.text.ToLower();
         if (string.IsNullOrEmpty(text))
