@@ -201,6 +201,7 @@ public class Play1Tests
         player.Do("click GamePauseNode/BtnBack");
         player.Wait(1f);
         Assert.Equal("Module", SceneManager.GetActiveScene().name);
+        Assert.True(Play1GameManager.Instance is null && Play1Page.Instance is null && Play1DataBase.Instance is null && Play1PlayerManager.Instance is null);
     }
 
     [Fact]

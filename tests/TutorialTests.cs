@@ -188,6 +188,50 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
+    public void LeavingTheSlingshotByPauseDuringItsTutorialEndsIt()
+    {
+        Player player = Board(4, GameRun.NewSaveDir());
+        player.Do("click ModuleOtherNode/Button/Enter/Button");
+        player.Do("click ModuleGetReadyNode/panel/Enter");
+        player.Wait(0.5f);
+        Assert.Equal(Line(90101), Dialog(player));
+        player.Do("click GameRunning/Pause");
+        player.Do("click GamePauseNode/BtnBack");
+        player.Wait(1f);
+        Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
+        Assert.Null(Running());
+        Assert.Equal("", Dialog(player));
+        GameRun.NoExceptions();
+    }
+
+    // The slingshot's full-car step shoots when the third car fills, before the train leaves; the full-car and mouse-move
+    // steps unhook from the player when they end.
+    [Fact]
+    public void TheSlingshotFullCarStepShootsOnTheFullCarAndEndedStepsUnhook()
+    {
+        Player player = Start();
+        ModuleLocalData.Instance.UpdatePlayData(1, "1", 0, "0", false, 1);
+        ModuleInfo.InitItemData(Item(4));
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play1", "Play1Page", false, null, null);
+        player.Wait(0.5f);
+        TutorialEvent mouseMove = new Play1MouseMoveEvent();
+        mouseMove.Init(TutorialManager.Instance, e => { });
+        mouseMove.Cancel();
+        TutorialEvent fullCar = new Play1FullCarEvent();
+        fullCar.Init(TutorialManager.Instance, e => { });
+        fullCar.Cancel();
+        Assert.True(Play1PlayerManager.Instance._mouseMoveEvent == null && Play1PlayerManager.Instance._fullCarEvent == null);
+        int progress = -1;
+        new Play1FullCarEvent().Init(TutorialManager.Instance, e => progress = Play1DataBase.Instance.TaskProgress);
+        Shoot(player, 0);
+        Shoot(player, 2);
+        Shoot(player, 1);
+        player.Wait(2f);
+        Assert.Equal(0, progress);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
     public void TheDownhillTutorialSpeaksAtEachStopAndGoesAwayOnTheTap()
     {
         Player player = Start();

@@ -210,11 +210,12 @@ public class Play1FullCarEvent : TutorialEvent
     public override void Init(TutorialManager manager, System.Action<TutorialEvent> shootEvent)
     {
         base.Init(manager, shootEvent);
-        Play1PlayerManager.Instance._carBackEvent += Shoot;      
+        Play1PlayerManager.Instance._fullCarEvent += Shoot;      
     }
 
     public override void Cancel()
     {
+        Play1PlayerManager.Instance._fullCarEvent -= Shoot;
     }
 }
 /// <summary>
@@ -259,6 +260,6 @@ public class Play1MouseMoveEvent : TutorialEvent
     }
     public override void Cancel()
     {
-        
+        Play1PlayerManager.Instance._mouseMoveEvent -= Shoot;
     }
 }

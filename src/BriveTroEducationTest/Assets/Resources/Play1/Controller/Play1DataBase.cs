@@ -277,7 +277,7 @@ public class Play1DataBase : MonoBehaviour
 
     }
     /// <summary>注销时触发</summary>
-    void OnDestory()
+    void OnDestroy()
     {
         _instance = null;
     }
@@ -549,8 +549,8 @@ public class Play1DataBase : MonoBehaviour
         Vector3 v = new Vector3();
         float orthographicSize = Camera.main.orthographicSize;
         float wSize = orthographicSize * AspectRatio;
-        v.y = origin.y / orthographicSize * Screen.height;
-        v.x = origin.x / wSize * Screen.width;
+        v.y = origin.y / (2 * orthographicSize) * Screen.height;
+        v.x = origin.x / (2 * wSize) * Screen.width;
         v.z = 0;
         return v;
     }

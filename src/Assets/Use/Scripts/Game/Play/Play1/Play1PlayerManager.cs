@@ -120,7 +120,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		}
 	}
 
-	void OnDestory()
+	void OnDestroy()
 	{
 		_instance = null;
 	}

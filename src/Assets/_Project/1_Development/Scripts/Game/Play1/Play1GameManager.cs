@@ -42,7 +42,7 @@ public class Play1GameManager : MonoBehaviour
 		get { return _instance;}
 	}
 
-	void OnDestory()
+	void OnDestroy()
 	{
 		_instance = null;
 	}
@@ -141,6 +141,8 @@ public class Play1GameManager : MonoBehaviour
 
 	public void GameReturn()
 	{
+		if(TutorialManager.Instance.GetCurrentScript() != null)
+			TutorialManager.Instance.StopTutorial();
 		if(!string.IsNullOrEmpty(ModuleInfo.GetLevelItem().param))
 		{
 			RefreshLocalData();
@@ -216,7 +218,7 @@ public class Play1GameManager : MonoBehaviour
 
 	System.Collections.IEnumerator SelectLevelState()
 	{
-		while(Play1Page.Instance.SelectLevelNode.Equals(null))
+		while(Play1Page.Instance.SelectLevelNode == null)
 		{
 			yield return null;
 		}

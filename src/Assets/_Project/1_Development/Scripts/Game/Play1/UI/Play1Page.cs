@@ -30,7 +30,7 @@ public class Play1Page : Miroza.UI.Page
 		get { return _instance;}
 	}
 	
-	void OnDestory()
+	void OnDestroy()
 	{
 		_instance = null;
 	}
