@@ -32,6 +32,19 @@ public class LoginTests
         }
         var same = GameRun.Start();
         Assert.StartsWith("missing", same.Show("PromptManager/MessageBox"));
+        // Versions compare by number: 1.10.0 is newer than 1.9.0.
+        string installed = Application.version;
+        Application.version = "1.9.0";
+        Environment.SetEnvironmentVariable("GAME_LATEST_VERSION", "1.10.0");
+        try
+        {
+            Assert.Contains("1.10.0", GameRun.Start().Show("PromptManager/MessageBox"));
+        }
+        finally
+        {
+            Application.version = installed;
+            Environment.SetEnvironmentVariable("GAME_LATEST_VERSION", null);
+        }
     }
 
     [Fact]

@@ -51,7 +51,7 @@ public class LoginPage : Page
             if (success)
             {
                 AssetBundleSaveData saveData = SaveDataUtils.GetSaveData<AssetBundleSaveData>();
-                if (data["latest"].ToString().CompareTo(MiscUtils.GetVersion()) > 0)
+                if (new System.Version(data["latest"].ToString()).CompareTo(new System.Version(MiscUtils.GetVersion())) > 0)
                 {
                     if (data.Keys.Contains("latest_url"))
                     {
