@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Miroza.SaveData;
 using Miroza.Config;
 using Miroza.UI;
@@ -91,6 +92,22 @@ public class ModuleTests
         Assert.Equal(StepPointState.Unpass, State(6));
         Assert.Equal(-4f, ModuleController.Instance.tipBall.transform.position.x, 3);
         Assert.Equal("UnpassTexture", ModuleController.Instance.GetStepTransform(6).Find("Texture").GetComponent<MeshRenderer>().sharedMaterial.name);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void M1_BootsFromASaveOfAnOlderBoard()
+    {
+        // A save from before Play3 level 3 was on the board and before the tiles' states were kept.
+        string dir = GameRun.NewSaveDir();
+        Boot(dir);
+        ModuleLocalData.Instance.GetPlayData[3].Remove("3");
+        ModuleLocalData.Instance.Save();
+        string file = Path.Combine(dir, "ModuleLocalData.json");
+        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"stepPointStates\":\"[^\"]*\",", ""));
+        var player = Boot(dir);
+        Assert.False(ModuleLocalData.Instance.GetPlayData[3]["3"].IsFinish);
+        Assert.Contains("Button/Go/Button", player.Show());
         GameRun.NoExceptions();
     }
 
@@ -340,5 +357,13 @@ public class ModuleTests
         // 100 energy + 300 * 1 + (2 * 15 - 10) * 10 + 3 * 50
         Assert.Equal(750, ModuleLocalData.Instance.GetPlaynovateScore().ToInt());
         Assert.Equal(750, ModuleLocalData.Instance.PlaynovateScore.ToInt());
+    }
+
+    [Fact]
+    public void M8_ResultOfALevelOffTheBoardKeepsItsStars()
+    {
+        Boot();
+        ModuleLocalData.Instance.UpdatePlayData(3, "9", 2, "2", true);
+        Assert.Equal(2, ModuleLocalData.Instance.GetPlayData[3]["9"].Rank);
     }
 }

@@ -222,14 +222,16 @@ public class ModuleLocalData : ISaveData
         get
         {
             #region 初始化游戏数据
-            if (PlayDatas.Count == 0)
             {
                 //初始化Play字典
                 foreach (var item in ConfigUtils.GetConfig<PlayConfig>()._items)
                 {
                     Dictionary<string, PlayLevelData> dic = new Dictionary<string, PlayLevelData>();
 
-                    PlayDatas.Add(item.Value.id, dic);
+                    if (!PlayDatas.ContainsKey(item.Value.id))
+                    {
+                        PlayDatas.Add(item.Value.id, dic);
+                    }
                 }
 
                 if (string.IsNullOrEmpty(OldPlay1DataString))
@@ -348,7 +350,7 @@ public class ModuleLocalData : ISaveData
     {
         var data = JsonMapper.ToObject(json);
         step = int.Parse(data.TryGetString("step", "1"));
-        StepPointStates = StringToDic(data.TryGetString("stepPointStates", "0"));
+        StepPointStates = StringToDic(data.TryGetString("stepPointStates", string.Empty));
         IsFinish = bool.Parse(data.TryGetString("finish", string.Empty));
         isFinishTutorial = bool.Parse(data.TryGetString("isFinishTutorial", string.Empty));
         if(!string.IsNullOrEmpty(data.TryGetString("isFinishWikiTutorial", string.Empty)))
@@ -475,6 +477,7 @@ public class ModuleLocalData : ISaveData
         data.IsFinish = isFinish;
         if (!GetPlayData[playIndex].ContainsKey(currentId))
         {
+            data.Rank = rank;
             GetPlayData[playIndex].Add(currentId, data);
         }
         else
