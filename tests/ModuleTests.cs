@@ -112,6 +112,22 @@ public class ModuleTests
     }
 
     [Fact]
+    public void M1_LeavingTheBoardReleasesIt()
+    {
+        var player = Boot();
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Module", "ModulePage", false, null, null);
+        player.Wait(3f);
+        Assert.Single(ModuleController.SetExtraArtCallback.GetInvocationList());
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("SelectScene", "SelectScenePage");
+        player.Wait(1f);
+        Assert.Null(ModuleController.Instance);
+        Assert.Null(ModuleDataBase.Instance);
+        Assert.Null(ModulePage.Instance);
+        Assert.Null(ModuleCameraAnimation.Instance);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
     public void M2_GoWalksPassesTilesAndLandsReady()
     {
         var player = Boot();

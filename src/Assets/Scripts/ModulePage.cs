@@ -21,7 +21,7 @@ public class ModulePage : Page
     public ModuleOtherNode ModuleOtherNode;
     [HideInInspector]
     public ModuleGetReadyNode ModuleGetReadyNode;
-    void OnDestory()
+    void OnDestroy()
     {
         _instance = null;
     }

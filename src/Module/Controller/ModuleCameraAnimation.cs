@@ -52,7 +52,7 @@ public class ModuleCameraAnimation : MonoBehaviour
         _instance = this;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         _instance = null;
     }

@@ -32,7 +32,7 @@ public class ModuleController : MonoBehaviour {
         _instance = this;
     }
 
-    void OnDestory() {
+    void OnDestroy() {
         _instance = null;
     }
 

@@ -67,7 +67,7 @@ public class ModuleDataBase : MonoBehaviour {
         _instance = this;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         _instance = null;
     }

@@ -33,6 +33,11 @@ public class StepPointArtProcess : MonoBehaviour
         };
     }
 
+    void OnDestroy()
+    {
+        ModuleController.SetExtraArtCallback -= CustomPlaySetArtPresent;
+    }
+
     void CustomPlaySetArtPresent(StepPointConfigItem item,StepPointState _state,Transform tran)
     {
         switch(item.stepPointType)
