@@ -281,6 +281,14 @@ public class ModuleTests
         player.Do("type OptionNode/NickName/Input bad name!");
         player.Do("click OptionNode/NickName/Modify");
         Assert.Equal("", PlayerInfo.Instance.Nickname);
+        string url = HttpConnection.Instance.BaseUrl;
+        HttpConnection.Instance.BaseUrl = GameRun.FreeLoopbackUrl();
+        player.Do("type OptionNode/NickName/Input Tibo");
+        player.Do("click OptionNode/NickName/Modify");
+        HttpConnection.Instance.BaseUrl = url;
+        Assert.Equal("", PlayerInfo.Instance.Nickname);
+        Assert.Contains(LocalizationConfig.Instance.GetStringById(3058), player.Show("PromptManager/FloatingTip"));
+        player.Wait(2f);
         player.Do("type OptionNode/NickName/Input Tibo");
         player.Do("click OptionNode/NickName/Modify");
         Assert.Equal("Tibo", PlayerInfo.Instance.Nickname);

@@ -104,16 +104,20 @@ public class OptionNode : Node
         {
             return;
         }
-        PlayerInfo.Instance.Nickname = newName;
-        Miroza.SaveData.SaveDataUtils.Save<PlayerInfo>();
-        ParentPage.GetNode<ModuleTitleNode>().Refresh();
-
         HttpResponse response = new HttpResponse((done, success, data, parameters) =>
         {
+            if (!success)
+            {
+                PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(3058), null);
+                return;
+            }
+            PlayerInfo.Instance.Nickname = newName;
+            Miroza.SaveData.SaveDataUtils.Save<PlayerInfo>();
+            ParentPage.GetNode<ModuleTitleNode>().Refresh();
+
+            PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(2029), null);
         });
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_UpdateNickname, response, newName);
-
-        PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(2029), null);
     }
 
     private void ModifyHeadPhoto()
