@@ -228,7 +228,7 @@ public class ModuleTitleNode : Node
         ModuleInfo.ResetItemData();
         if (tf == null)
         {
-            flyStar.position = DefaultStartBeginPosition.localPosition;
+            flyStar.position = DefaultStartBeginPosition.position;
         }
         else
         {

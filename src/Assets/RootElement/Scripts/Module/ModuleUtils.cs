@@ -26,7 +26,7 @@ public class ModuleUtils
 
     public static float GetAngle(Vector3 from, Vector3 to)
     {
-        if (Vector3.Cross(from, to).z > 0)
+        if (Vector3.Cross(from, to).z >= 0)
         {
             return Vector3.Angle(from, to);
         }

@@ -174,6 +174,7 @@ public class MeshTool : MonoBehaviour
 
 			mesh.vertices = vertices;
 			mesh.triangles = triangles;
+			mesh.RecalculateNormals ();
 			return mesh;
 		}
 		Debug.LogError ("pointList invalid, pointList.Count < 2");

@@ -57,7 +57,7 @@ public class TipOrWarning : MonoBehaviour
 		}
 		else
 		{
-			if(transform.GetComponent<Text>().color.a > targetAlpha)
+			if(transform.GetComponent<Text>().color.a > targetAlpha || (targetAlpha == startAlpha && Vector3.Distance(useWorld ? transform.position : transform.localPosition, startPoint) < Vector3.Distance(targetPoint, startPoint)))
 			{
 				StartCoroutine (Move ());
 			}
