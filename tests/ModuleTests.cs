@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Miroza.SaveData;
 using Miroza.Config;
 using Miroza.UI;
@@ -91,6 +92,38 @@ public class ModuleTests
         Assert.Equal(StepPointState.Unpass, State(6));
         Assert.Equal(-4f, ModuleController.Instance.tipBall.transform.position.x, 3);
         Assert.Equal("UnpassTexture", ModuleController.Instance.GetStepTransform(6).Find("Texture").GetComponent<MeshRenderer>().sharedMaterial.name);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void M1_BootsFromASaveOfAnOlderBoard()
+    {
+        // A save from before Play3 level 3 was on the board and before the tiles' states were kept.
+        string dir = GameRun.NewSaveDir();
+        Boot(dir);
+        ModuleLocalData.Instance.GetPlayData[3].Remove("3");
+        ModuleLocalData.Instance.Save();
+        string file = Path.Combine(dir, "ModuleLocalData.json");
+        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"stepPointStates\":\"[^\"]*\",", ""));
+        var player = Boot(dir);
+        Assert.False(ModuleLocalData.Instance.GetPlayData[3]["3"].IsFinish);
+        Assert.Contains("Button/Go/Button", player.Show());
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void M1_LeavingTheBoardReleasesIt()
+    {
+        var player = Boot();
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Module", "ModulePage", false, null, null);
+        player.Wait(3f);
+        Assert.Single(ModuleController.SetExtraArtCallback.GetInvocationList());
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("SelectScene", "SelectScenePage");
+        player.Wait(1f);
+        Assert.Null(ModuleController.Instance);
+        Assert.Null(ModuleDataBase.Instance);
+        Assert.Null(ModulePage.Instance);
+        Assert.Null(ModuleCameraAnimation.Instance);
         GameRun.NoExceptions();
     }
 
@@ -248,6 +281,14 @@ public class ModuleTests
         player.Do("type OptionNode/NickName/Input bad name!");
         player.Do("click OptionNode/NickName/Modify");
         Assert.Equal("", PlayerInfo.Instance.Nickname);
+        string url = HttpConnection.Instance.BaseUrl;
+        HttpConnection.Instance.BaseUrl = GameRun.FreeLoopbackUrl();
+        player.Do("type OptionNode/NickName/Input Tibo");
+        player.Do("click OptionNode/NickName/Modify");
+        HttpConnection.Instance.BaseUrl = url;
+        Assert.Equal("", PlayerInfo.Instance.Nickname);
+        Assert.Contains(LocalizationConfig.Instance.GetStringById(3058), player.Show("PromptManager/FloatingTip"));
+        player.Wait(2f);
         player.Do("type OptionNode/NickName/Input Tibo");
         player.Do("click OptionNode/NickName/Modify");
         Assert.Equal("Tibo", PlayerInfo.Instance.Nickname);
@@ -340,5 +381,13 @@ public class ModuleTests
         // 100 energy + 300 * 1 + (2 * 15 - 10) * 10 + 3 * 50
         Assert.Equal(750, ModuleLocalData.Instance.GetPlaynovateScore().ToInt());
         Assert.Equal(750, ModuleLocalData.Instance.PlaynovateScore.ToInt());
+    }
+
+    [Fact]
+    public void M8_ResultOfALevelOffTheBoardKeepsItsStars()
+    {
+        Boot();
+        ModuleLocalData.Instance.UpdatePlayData(3, "9", 2, "2", true);
+        Assert.Equal(2, ModuleLocalData.Instance.GetPlayData[3]["9"].Rank);
     }
 }
