@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using Miroza.Config;
 using Miroza.UI;
 using UnityEngine;
@@ -187,5 +189,26 @@ public class Play2Tests
         Assert.Contains("GameSuccessNode", player.Show());
         Assert.Equal(1, ModuleLocalData.Instance.GetPlayData[2]["1"].IsFinishTutorial);
         GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void TheClockRunsUnderACommaDecimalCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Player player = StartFromBoard(12);
+            player.Do("key UpArrow");
+            player.Wait(2.5f);
+            Assert.Matches("ShowInfo/Time \"00:0[1-9]:[0-9]{2}\"", player.Show());
+            GameRun.NoExceptions();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

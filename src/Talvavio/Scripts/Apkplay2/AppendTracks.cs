@@ -905,7 +905,7 @@ public class AppendTracks : MonoBehaviour
         float time = Mathf.Round(timeVal.ToFloat() * 100f) / 100f;
         int minLength = (int)(time / 60f);
         int sec = (int)(time % 60f);
-        string msec = time.ToString("f2");
+        string msec = time.ToString("f2", System.Globalization.CultureInfo.InvariantCulture);
         if (msec.IndexOf(".") != -1)
         {
             msec = msec.Substring(msec.IndexOf(".") + 1);
