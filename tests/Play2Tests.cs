@@ -211,4 +211,25 @@ public class Play2Tests
             CultureInfo.CurrentCulture = culture;
         }
     }
+
+    [Fact]
+    public void ALevelFileWithAnEmptyEntryBuildsAllSectionsAndLikeCurvesShareAMesh()
+    {
+        Dictionary<string, Object> cache = (Dictionary<string, Object>)typeof(Resources).GetField("s_Cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        cache["UnityEngine.TextAsset:Play2/data/2"] = new TextAsset("0,0,1|1|1;1,0,1|1|1;;1,0,1|1|1;1,0,1|1|1;0,0,1|1|1");
+        try
+        {
+            StartFromBoard(12);
+            Transform track = AppendTracks.instance.transform;
+            Assert.Equal(6, track.childCount);
+            Assert.True(AppendTracks.instance.endObj.activeSelf);
+            for (int j = 0; j < 3; j++)
+                Assert.Same(track.GetChild(2).Find("Sign").GetChild(j).GetComponent<MeshFilter>().sharedMesh, track.GetChild(3).Find("Sign").GetChild(j).GetComponent<MeshFilter>().sharedMesh);
+            GameRun.NoExceptions();
+        }
+        finally
+        {
+            Resources.root = Resources.root;
+        }
+    }
 }

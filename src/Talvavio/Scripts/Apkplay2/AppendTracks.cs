@@ -650,7 +650,7 @@ public class AppendTracks : MonoBehaviour
             string[] frictionAry = datas[2].Split('|');
 
             RoadSection rs = new RoadSection();
-            AppendRoadSection(ref rs, (RoadSectionType)types, scopeTemp, frictionAry, i);
+            AppendRoadSection(ref rs, (RoadSectionType)types, scopeTemp, frictionAry, roadSectionList.Count - 1);
         }
         GenerateGroundSign();
 

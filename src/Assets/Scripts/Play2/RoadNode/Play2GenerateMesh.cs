@@ -500,6 +500,7 @@ public class Play2GenerateMesh : MonoBehaviour
         mesh.triangles = triangles;
         mesh.uv = uvs;
 
+        meshDic.Add(key, mesh);
         return mesh;
     }
 }
