@@ -213,6 +213,17 @@ public class Play2Tests
     }
 
     [Fact]
+    public void AFirstClearWithoutARecordEntrySavesTheTime()
+    {
+        Player player = StartFromBoard(12);
+        ModuleLocalData.Instance.GetPlayData[2].Remove("2");
+        RaceLevel2(player);
+        Assert.Contains("Last best: <color=\"2bdef5\">No record yet</color>", player.Show());
+        Assert.Matches("00:0[0-9]:[0-9]{2}", ModuleLocalData.Instance.GetPlayData[2]["2"].RecordData);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
     public void ALevelFileWithAnEmptyEntryBuildsAllSectionsAndLikeCurvesShareAMesh()
     {
         Dictionary<string, Object> cache = (Dictionary<string, Object>)typeof(Resources).GetField("s_Cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);

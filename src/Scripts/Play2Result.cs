@@ -81,7 +81,7 @@ public class Play2ResultNode : Miroza.UI.Node
 			{
 				Back();
 			});
-			if (orginRecord == "0" || curTime.CompareTo(orginRecord) < 0)
+			if (string.IsNullOrEmpty(orginRecord) || orginRecord == "0" || curTime.CompareTo(orginRecord) < 0)
             {
 				orginRecord = string.IsNullOrEmpty(orginRecord) || orginRecord == "0" ? LocalizationConfig.Instance.GetStringById(20012) : orginRecord;
 				UpdateRecord(isComp, curTime, curDis);
