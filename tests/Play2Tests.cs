@@ -243,4 +243,15 @@ public class Play2Tests
             Resources.root = Resources.root;
         }
     }
+
+    [Fact]
+    public void LoadingAnotherLevelReplacesTheTrack()
+    {
+        Player player = StartFromBoard(12);
+        Play2SelectNode._txtName = "3";
+        AppendTracks.instance.Init();
+        player.Frames(1);
+        Assert.Equal(28, AppendTracks.instance.transform.childCount);
+        GameRun.NoExceptions();
+    }
 }

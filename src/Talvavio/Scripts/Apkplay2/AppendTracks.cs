@@ -606,6 +606,10 @@ public class AppendTracks : MonoBehaviour
         horizontalOpList.Clear();
         ClearMockFly();
         ChangeEffect(0);
+        foreach (RoadSection rs in roadSectionList)
+        {
+            Destroy(rs.relaGo);
+        }
         roadSectionList.Clear();
     }
 
@@ -869,7 +873,7 @@ public class AppendTracks : MonoBehaviour
                 StartCoroutine(DelaySetGuidParam());
             }
         }
-        Play2UIPage.Instance.transform.GetComponentInChildren<Play2SelectNode>().Close(false);
+        Play2UIPage.Instance.transform.GetComponentInChildren<Play2SelectNode>(true).Close(false);
     }
     /// <summary>
     /// 延迟初始化引导参数
