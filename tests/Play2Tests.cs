@@ -104,6 +104,7 @@ public class Play2Tests
             clock = shown;
         }
         Assert.Equal(0.5f, Lane, 2);
+        Assert.InRange(Lane, 0.5f, 0.5025f); // slowing into the lane, it stops near it
         Assert.True(AppendTracks.instance.CurRunSpeed > 1f);
         string ui = player.Show();
         Assert.Matches("ShowInfo/Speed \"[1-9][0-9]*km/h\"", ui);

@@ -296,7 +296,7 @@ public class AppendTracks : MonoBehaviour
                     horizontalSpeed += horizontalAccelerate * t;
                     break;
                 case MoveType.Decelerate:
-                    dis = horizontalSpeed * t + 0.5f * horizontalAccelerate * Mathf.Pow(t, 2);
+                    dis = horizontalSpeed * t - 0.5f * horizontalAccelerate * Mathf.Pow(t, 2);
                     horizontalSpeed -= horizontalAccelerate * t;
                     break;
                 case MoveType.Uniform:
