@@ -201,6 +201,10 @@ public class Play2HelpToolNode : Node
     /// </summary>
     void ChgSectionScope(int index, float scope)
     {
+        if (!SaveDataUtils.GetSaveData<PlayHelpToolDic>()._dataDic.ContainsKey(index))
+        {
+            return;
+        }
         SaveDataUtils.GetSaveData<PlayHelpToolDic>()._dataDic[index]._scope = scope;
         SaveDataUtils.Save<PlayHelpToolDic>();
 
