@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using Miroza.Config;
 using Miroza.UI;
 using UnityEngine;
@@ -102,6 +104,7 @@ public class Play2Tests
             clock = shown;
         }
         Assert.Equal(0.5f, Lane, 2);
+        Assert.InRange(Lane, 0.5f, 0.5025f); // slowing into the lane, it stops near it
         Assert.True(AppendTracks.instance.CurRunSpeed > 1f);
         string ui = player.Show();
         Assert.Matches("ShowInfo/Speed \"[1-9][0-9]*km/h\"", ui);
@@ -186,6 +189,70 @@ public class Play2Tests
         player.Wait(4f);
         Assert.Contains("GameSuccessNode", player.Show());
         Assert.Equal(1, ModuleLocalData.Instance.GetPlayData[2]["1"].IsFinishTutorial);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void TheClockRunsUnderACommaDecimalCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Player player = StartFromBoard(12);
+            player.Do("key UpArrow");
+            player.Wait(2.5f);
+            Assert.Matches("ShowInfo/Time \"00:0[1-9]:[0-9]{2}\"", player.Show());
+            GameRun.NoExceptions();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void AFirstClearWithoutARecordEntrySavesTheTime()
+    {
+        Player player = StartFromBoard(12);
+        ModuleLocalData.Instance.GetPlayData[2].Remove("2");
+        RaceLevel2(player);
+        Assert.Contains("Last best: <color=\"2bdef5\">No record yet</color>", player.Show());
+        Assert.Matches("00:0[0-9]:[0-9]{2}", ModuleLocalData.Instance.GetPlayData[2]["2"].RecordData);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void ALevelFileWithAnEmptyEntryBuildsAllSectionsAndLikeCurvesShareAMesh()
+    {
+        Dictionary<string, Object> cache = (Dictionary<string, Object>)typeof(Resources).GetField("s_Cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        cache["UnityEngine.TextAsset:Play2/data/2"] = new TextAsset("0,0,1|1|1;1,0,1|1|1;;1,0,1|1|1;1,0,1|1|1;0,0,1|1|1");
+        try
+        {
+            StartFromBoard(12);
+            Transform track = AppendTracks.instance.transform;
+            Assert.Equal(6, track.childCount);
+            Assert.True(AppendTracks.instance.endObj.activeSelf);
+            for (int j = 0; j < 3; j++)
+                Assert.Same(track.GetChild(2).Find("Sign").GetChild(j).GetComponent<MeshFilter>().sharedMesh, track.GetChild(3).Find("Sign").GetChild(j).GetComponent<MeshFilter>().sharedMesh);
+            GameRun.NoExceptions();
+        }
+        finally
+        {
+            Resources.root = Resources.root;
+        }
+    }
+
+    [Fact]
+    public void LoadingAnotherLevelReplacesTheTrack()
+    {
+        Player player = StartFromBoard(12);
+        Play2SelectNode._txtName = "3";
+        AppendTracks.instance.Init();
+        player.Frames(1);
+        Assert.Equal(28, AppendTracks.instance.transform.childCount);
         GameRun.NoExceptions();
     }
 }

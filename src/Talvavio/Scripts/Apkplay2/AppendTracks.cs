@@ -296,7 +296,7 @@ public class AppendTracks : MonoBehaviour
                     horizontalSpeed += horizontalAccelerate * t;
                     break;
                 case MoveType.Decelerate:
-                    dis = horizontalSpeed * t + 0.5f * horizontalAccelerate * Mathf.Pow(t, 2);
+                    dis = horizontalSpeed * t - 0.5f * horizontalAccelerate * Mathf.Pow(t, 2);
                     horizontalSpeed -= horizontalAccelerate * t;
                     break;
                 case MoveType.Uniform:
@@ -606,6 +606,10 @@ public class AppendTracks : MonoBehaviour
         horizontalOpList.Clear();
         ClearMockFly();
         ChangeEffect(0);
+        foreach (RoadSection rs in roadSectionList)
+        {
+            Destroy(rs.relaGo);
+        }
         roadSectionList.Clear();
     }
 
@@ -650,7 +654,7 @@ public class AppendTracks : MonoBehaviour
             string[] frictionAry = datas[2].Split('|');
 
             RoadSection rs = new RoadSection();
-            AppendRoadSection(ref rs, (RoadSectionType)types, scopeTemp, frictionAry, i);
+            AppendRoadSection(ref rs, (RoadSectionType)types, scopeTemp, frictionAry, roadSectionList.Count - 1);
         }
         GenerateGroundSign();
 
@@ -869,7 +873,7 @@ public class AppendTracks : MonoBehaviour
                 StartCoroutine(DelaySetGuidParam());
             }
         }
-        Play2UIPage.Instance.transform.GetComponentInChildren<Play2SelectNode>().Close(false);
+        Play2UIPage.Instance.transform.GetComponentInChildren<Play2SelectNode>(true).Close(false);
     }
     /// <summary>
     /// 延迟初始化引导参数
@@ -905,7 +909,7 @@ public class AppendTracks : MonoBehaviour
         float time = Mathf.Round(timeVal.ToFloat() * 100f) / 100f;
         int minLength = (int)(time / 60f);
         int sec = (int)(time % 60f);
-        string msec = time.ToString("f2");
+        string msec = time.ToString("f2", System.Globalization.CultureInfo.InvariantCulture);
         if (msec.IndexOf(".") != -1)
         {
             msec = msec.Substring(msec.IndexOf(".") + 1);
