@@ -83,11 +83,18 @@ public class Play3Tests : System.IDisposable
         return Orb.realOrbitalListGb.Cast<Transform>().Where(t => t.name == "orbitalGroup").ToList();
     }
 
-    // Runs until a result panel stops the time, at most the given seconds.
-    static void RunToResult(Player player, float seconds)
+    // Runs until a result panel stops the time, at most the given seconds; returns the car's largest turn in one frame.
+    static float RunToResult(Player player, float seconds)
     {
-        for (float t = 0; t < seconds && Time.timeScale > 0; t += 0.1f)
-            player.Wait(0.1f);
+        float turn = 0, z = Gm.carImage.transform.localEulerAngles.z;
+        for (float t = 0; t < seconds && Time.timeScale > 0; t += Time.frameTime)
+        {
+            player.Frames(1);
+            float was = z;
+            z = Gm.carImage.transform.localEulerAngles.z;
+            turn = Mathf.Max(turn, Mathf.Abs(Mathf.DeltaAngle(was, z)));
+        }
+        return turn;
     }
 
     // Signs in on a save whose board stands on the given Play3 step, ready to enter, and enters it from the board.
@@ -184,6 +191,8 @@ public class Play3Tests : System.IDisposable
         Assert.Contains("TestRunUI/EnergyConversion/KineticEnergy/Text \"Kinetic energy\"", player.Show());
         player.Wait(1.5f);
         Assert.True(Gm.rollercoasterCar.transform.position.x > StartPoint.x + 200);
+        // The kinetic energy bar follows the average of the last speeds (none of them 0 while the car rolls).
+        Assert.InRange(Gm.GetCurrentAverageSpeed() - Gm.carSpeedHistory.Average(), -0.01, 0.01);
         Assert.Equal(1, Gm.starNum);
         Assert.Contains("Star", AudioManager.Instance.PlayedSfx);
 
@@ -203,7 +212,8 @@ public class Play3Tests : System.IDisposable
         ModuleLocalData.Instance.UpdatePlayData(3, "2", 3, "3", true);
         Draw(player, StartPoint, EndPoint);
         player.Do("click BtnGo");
-        RunToResult(player, 6f);
+        // From the slope onto the level end platform the car turns a few degrees a frame, from its own angle.
+        Assert.InRange(RunToResult(player, 6f), 0f, 10f);
         string ui = player.Show();
         Assert.Contains("GameSuccessNode/Title \"Rollercoaster-2\"", ui);
         Assert.Contains("GameSuccessNode/Tip \"The car reached the end!\"", ui);
@@ -262,10 +272,13 @@ public class Play3Tests : System.IDisposable
     public void ABrakeTrackStopsTheCarAndTooSlowIsAFailure()
     {
         Player player = Open(2);
+        // A slower device: 20 frames a second, two or three physics steps in each.
+        Time.frameTime = 0.05f;
         DragProp(player, "3", StartPoint + new Vector2(60, 0));
         player.Do("click BtnGo");
         RunToResult(player, 4f);
         Assert.Contains("GameFailureNode/Describe \"The car was too slow and stopped\"", player.Show());
+        Assert.DoesNotContain("BtnDisplayPreset", player.Show());
         Assert.InRange(Gm.rollercoasterCar.transform.position.x, StartPoint.x, StartPoint.x + 100);
         GameRun.NoExceptions();
     }

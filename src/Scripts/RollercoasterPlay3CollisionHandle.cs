@@ -150,7 +150,7 @@ public class RollercoasterPlay3CollisionHandle : MonoBehaviour {
                 }
                 if (currentAngle.z > 270 && targetAngle.z < 90)
                 {
-                    currentAngle = Vector3.forward * 360 - currentAngle;  
+                    currentAngle = currentAngle - Vector3.forward * 360;  
                 }
                 else if (targetAngle.z > 270 && currentAngle.z < 90)
                 {

@@ -286,6 +286,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         carImage.transform.position = carStartPosition;
         carImage.transform.localEulerAngles = Vector3.zero;
         lastFrameCarPosition = carStartPosition;
+        lowSpeedTime = 0;
         Rigidbody2D rb = rollercoasterCar.GetComponent<Rigidbody2D>();
         rb.isKinematic = false;
         rb.drag = 0;
@@ -729,12 +730,12 @@ public class RollercoasterPlay3GameManagerNode : Node
             }
         }
 
-        int loopBoundary = Mathf.Max(carSpeedHistory.Count - 1, 0);
+        int loopBoundary = carSpeedHistory.Count;
         if(carSpeedHistory.Count>1)
         {
             if(carSpeedHistory[carSpeedHistory.Count-1]==0)
             {
-                loopBoundary = carSpeedHistory.Count;
+                loopBoundary = carSpeedHistory.Count - 1;
             }
         }
 
@@ -774,7 +775,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         {
             lowSpeedTime = 0;
         }
-        if (lowSpeedTime >= maxLowSpeedTime)
+        if (lowSpeedTime >= maxLowSpeedTime && playingStatu == 3)
         {
             GameOver(2);
         }
