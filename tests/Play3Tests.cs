@@ -181,6 +181,26 @@ public class Play3Tests : System.IDisposable
     }
 
     [Fact]
+    public void EachStrokeKeepsToItsOwnPieces()
+    {
+        Player player = Open(2);
+        Draw(player, new Vector2(600, 700), new Vector2(900, 700));
+        // A tap on the stroke's end joins nothing; the next stroke, from right to left elsewhere, is not joined to it.
+        player.Do("press " + Xy(Orb.allOrbitalAdsorbPoint[3]));
+        player.Do("release");
+        Draw(player, new Vector2(1400, 300), new Vector2(1000, 400));
+        Assert.All(Strokes().Last().Cast<Transform>(), t => Assert.True(t.position.y < 450, t.name));
+
+        // In the editor (its switch on, as Start then draws into the preset list) a stroke leaves only the pieces it keeps.
+        Gm.isEditor = true;
+        Orb.previewOrbitalListGb = Orb.presetOrbitalListGb;
+        int before = Orb.presetOrbitalListGb.childCount;
+        Draw(player, new Vector2(600, 200), new Vector2(800, 200));
+        Assert.Equal(200, Orb.presetOrbitalListGb.Cast<Transform>().Skip(before).Sum(t => ((RectTransform)t).rect.width), 1);
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
     public void GoRunsTheCarAlongTheTrackForTheStarsAndStopPutsItBack()
     {
         Player player = Open(2);

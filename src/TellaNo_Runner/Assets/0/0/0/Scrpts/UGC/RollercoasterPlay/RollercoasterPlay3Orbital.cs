@@ -149,11 +149,14 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
     {
         if (previewOrbitalList.Count > 3)
         {
+            Destroy(previewOrbitalList[1]);
+            Destroy(previewOrbitalList[2]);
             previewOrbitalList.RemoveRange(1, 2);
             SetPreviewOrbitalTransform(previewOrbitalList[0].transform.position, previewOrbitalList[1].transform.position, previewOrbitalList[0]);
 
             if (previewOrbitalList.Count > 3)
             {
+                Destroy(previewOrbitalList[2]);
                 previewOrbitalList.RemoveAt(2);
                 SetPreviewOrbitalTransform(previewOrbitalList[1].transform.position, previewOrbitalList[2].transform.position, previewOrbitalList[1]);
             }
@@ -390,6 +393,8 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
 
                 currentPreviewOrbital = null;
                 previewOrbitalList.Clear();
+                orbitalConnect = null;
+                endOrbitalConnect = null;
 
                 
             }
