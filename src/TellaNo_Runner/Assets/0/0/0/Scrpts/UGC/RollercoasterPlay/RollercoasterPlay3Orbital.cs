@@ -886,7 +886,12 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
                     {
                         i++;
                     }
-                    bracketList.Add(CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent));
+                    GameObject verticalBracket = CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent);
+                    if (verticalBracket == null)
+                    {
+                        continue;
+                    }
+                    bracketList.Add(verticalBracket);
                     rule = 2;
                 }
                 else
@@ -898,7 +903,12 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
                         float nextPointPositionX = currentRealOrbitalList[i + 1].transform.position.x;
                         if (nextPointPositionX - lastBracketPositionX > bracketStandardDistance || nextPointPositionX < currentPositionX)
                         {
-                            bracketList.Add(CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent));
+                            GameObject verticalBracket = CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent);
+                            if (verticalBracket == null)
+                            {
+                                continue;
+                            }
+                            bracketList.Add(verticalBracket);
                             if (rule == 2)
                             {
                                 CreateObliquelBracket(bracketList[bracketList.Count - 1], bracketList[bracketList.Count - 2], parent);
