@@ -149,11 +149,14 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
     {
         if (previewOrbitalList.Count > 3)
         {
+            Destroy(previewOrbitalList[1]);
+            Destroy(previewOrbitalList[2]);
             previewOrbitalList.RemoveRange(1, 2);
             SetPreviewOrbitalTransform(previewOrbitalList[0].transform.position, previewOrbitalList[1].transform.position, previewOrbitalList[0]);
 
             if (previewOrbitalList.Count > 3)
             {
+                Destroy(previewOrbitalList[2]);
                 previewOrbitalList.RemoveAt(2);
                 SetPreviewOrbitalTransform(previewOrbitalList[1].transform.position, previewOrbitalList[2].transform.position, previewOrbitalList[1]);
             }
@@ -390,6 +393,8 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
 
                 currentPreviewOrbital = null;
                 previewOrbitalList.Clear();
+                orbitalConnect = null;
+                endOrbitalConnect = null;
 
                 
             }
@@ -881,7 +886,12 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
                     {
                         i++;
                     }
-                    bracketList.Add(CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent));
+                    GameObject verticalBracket = CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent);
+                    if (verticalBracket == null)
+                    {
+                        continue;
+                    }
+                    bracketList.Add(verticalBracket);
                     rule = 2;
                 }
                 else
@@ -893,7 +903,12 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
                         float nextPointPositionX = currentRealOrbitalList[i + 1].transform.position.x;
                         if (nextPointPositionX - lastBracketPositionX > bracketStandardDistance || nextPointPositionX < currentPositionX)
                         {
-                            bracketList.Add(CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent));
+                            GameObject verticalBracket = CreateVerticalBracket(currentRealOrbitalList[i].transform.position.x, parent);
+                            if (verticalBracket == null)
+                            {
+                                continue;
+                            }
+                            bracketList.Add(verticalBracket);
                             if (rule == 2)
                             {
                                 CreateObliquelBracket(bracketList[bracketList.Count - 1], bracketList[bracketList.Count - 2], parent);
