@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using LitJson;
@@ -173,8 +175,12 @@ public class ExploreTests
         Assert.Contains("Build some rails first", Tips(player));
         player.Do("click ExploreRunningNode/Stop");
         Build(player, "Straight", "Straight", "Run");
-        player.Wait(0.3f);
         Transform car = ExploreManager.Instance.CarMotion.Player.transform;
+        for (int i = 0; i < 15; i++)
+        {
+            player.Frames(1);
+            Assert.True(Mathf.Abs(car.position.x - 15f) < 0.001f && Mathf.Abs(car.position.y - 5f) < 0.001f, car.position.ToString());
+        }
         Transform rig = Camera.main.transform.parent;
         Assert.Equal(ExploreManager.ExploreStatus.Running, ExploreManager.Instance.m_Status);
         Assert.True(car.position.z > 5f && Mathf.Abs(car.position.x - 15f) < 0.01f);
@@ -189,6 +195,97 @@ public class ExploreTests
         Assert.Equal(ExploreManager.ExploreStatus.Building, ExploreManager.Instance.m_Status);
         Assert.Equal(Vector3.zero, car.position);
         Assert.Contains(Controls + "Straight", player.Show("ExploreBuildingNode"));
+        GameRun.NoExceptions();
+    }
+
+    // Free mode rides: lifts raise the car, big hills speed it up, and it flies off the curve after them.
+    // Gives the types of the pieces the car finished and its longest move in one frame.
+    static float Ride(List<ExploreComponent.ComponentType> finished, params string[] buttons)
+    {
+        Player player = Enter(true);
+        SaveDataUtils.GetSaveData<ExploreData>().FreeComponentNumber = "8020008;4|8020003;1|";
+        player.Do("click ExploreMainNode/ModeFree");
+        Build(player, buttons);
+        ExploreCarMotion motion = ExploreManager.Instance.CarMotion;
+        motion.m_CallBack += (type, speed, height) => finished.Add(type);
+        Build(player, "Run");
+        Vector3 last = motion.Player.transform.position;
+        float longest = 0;
+        for (int i = 0; i < 800; i++)
+        {
+            player.Frames(1);
+            longest = Mathf.Max(longest, (motion.Player.transform.position - last).magnitude);
+            last = motion.Player.transform.position;
+        }
+        GameRun.NoExceptions();
+        return longest;
+    }
+
+    [Fact]
+    public void DerailedCarFliesOnAndRerailsAsThePieceItLandsOn()
+    {
+        string lift = "ExplorePage/ExploreBuildingNode/Scroll View/Viewport/Content/Small_Power_Up_Hill";
+        string helix = "ExplorePage/ExploreBuildingNode/Scroll View/Viewport/Content/Small_Horizontal_Helix";
+        List<ExploreComponent.ComponentType> finished = new List<ExploreComponent.ComponentType>();
+        Ride(finished, lift, lift, lift, "ChangeRadius", "GoDown", "GoUp", "ChangeRadius", "Straight", helix, "Straight", "Straight", "Straight");
+        Assert.DoesNotContain(ExploreComponent.ComponentType.Small_Horizontal_Helix, finished);
+        Assert.Equal(ExploreComponent.ComponentType.Straight_Line, finished[finished.Count - 1]);
+        Assert.True(Ride(finished, lift, lift, lift, lift, "ChangeRadius", "GoDown", "GoUp", "GoDown", "GoUp", "ChangeRadius", "TurnRight", "Straight", "Straight") < 2f);
+    }
+
+    [Fact]
+    public void ChallengeCountsNoStarsForALevelWithoutStars()
+    {
+        Player player = Enter(true);
+        ConfigUtils.GetConfig<ExploreConfig>().Get(1).m_Stars = null;
+        player.Do("click ExploreMainNode/ModeChallenge");
+        Assert.Contains("\"0/0\"", player.Show("ExploreTipNode/Stars/StarNumber"));
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void ConfigsReadDecimalPointsAndTrailingPipesInACommaCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            string row = "{\"1\": {\"areas\": \"0\", \"start\": \"15.5;5;5;0\", \"end\": \"15;5;25;0\", \"mission\": \"1\", \"components\": \"8020009;2|\", \"camera\": \"15;5;15|0;0;0;1|0.33|40\"}}";
+            ExploreConfig config = new ExploreConfig();
+            config.Fill(row);
+            ExploreHelperConfig helper = new ExploreHelperConfig();
+            helper.Fill(row);
+            Assert.Equal(15.5f, config.Get(1).m_StartPos.x);
+            Assert.Equal(0.33f, config.Get(1).m_CameraPitchAngle);
+            Assert.Equal(2, config.Get(1).m_UseableComponents["8020009"]);
+            Assert.Equal(15.5f, helper.Get(1).m_StartPos.x);
+            Assert.Equal(2, helper.Get(1).m_UseableComponents["8020009"]);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void ShareBackClosesTheShareScreenAndShowsBackAgain()
+    {
+        Player player = Enter();
+        player.Do("click ExploreMainNode/ModeTeach");
+        ((ExplorePage)PageManager.Instance.CurrentPage).ShowShare();
+        player.Do("click ExploreShareNode/Back");
+        Assert.StartsWith("inactive", player.Show("ExploreShareNode"));
+        Assert.Contains("ExploreBackNode/Back", player.Show("ExploreBackNode"));
+        GameRun.NoExceptions();
+    }
+
+    [Fact]
+    public void RewardButtonWithoutACallbackCloses()
+    {
+        Player player = GameRun.Start();
+        ReceiveRewardNode.CreateReceiveRewardNode(PageManager.Instance.CurrentPage, null, ReceiveRewardNode.RewardType.ExploreGift);
+        player.Do("click ReceiveRewardNode/BtnReward");
+        Assert.Null(PageManager.Instance.CurrentPage.GetNode<ReceiveRewardNode>());
         GameRun.NoExceptions();
     }
 

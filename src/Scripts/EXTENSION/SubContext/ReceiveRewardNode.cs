@@ -30,7 +30,7 @@ public class ReceiveRewardNode : Node, IExtraAsset
 
         UIUtils.RegisterButton("BtnReward", () =>
         {
-            if (args.Length > 0 && args[0].GetType() == typeof(Action<Action>))
+            if (args.Length > 0 && args[0] is Action<Action>)
             {
                 if ((Action<Action>)args[0] != null)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
@@ -39,12 +40,12 @@ public class ExploreConfig : Miroza.Config.IConfig
 				_item.m_LevelID = int.Parse(key);
 				_item.m_Areas = _areaid;
 				string[] _pos = data.TryGetString("start",string.Empty).Split(';');
-				_item.m_StartPos = new Vector3(float.Parse(_pos[0]), float.Parse(_pos[1]), float.Parse(_pos[2]));
-				_item.m_StartPosEulerY = float.Parse(_pos[3]);
+				_item.m_StartPos = new Vector3(float.Parse(_pos[0], CultureInfo.InvariantCulture), float.Parse(_pos[1], CultureInfo.InvariantCulture), float.Parse(_pos[2], CultureInfo.InvariantCulture));
+				_item.m_StartPosEulerY = float.Parse(_pos[3], CultureInfo.InvariantCulture);
 
 				_pos = data.TryGetString("end", string.Empty).Split(';');
-				_item.m_EndPos = new Vector3(float.Parse(_pos[0]), float.Parse(_pos[1]), float.Parse(_pos[2]));
-				_item.m_EndPosEulerY = float.Parse(_pos[3]);
+				_item.m_EndPos = new Vector3(float.Parse(_pos[0], CultureInfo.InvariantCulture), float.Parse(_pos[1], CultureInfo.InvariantCulture), float.Parse(_pos[2], CultureInfo.InvariantCulture));
+				_item.m_EndPosEulerY = float.Parse(_pos[3], CultureInfo.InvariantCulture);
 
 
 				_item.m_TargetStarNumber = int.Parse(data.TryGetString("mission", string.Empty));
@@ -58,7 +59,7 @@ public class ExploreConfig : Miroza.Config.IConfig
 						if(!string.IsNullOrEmpty(item))
 						{
 							string[] _starpos = item.Split(';');
-							_stars.Add(new Vector3(float.Parse(_starpos[0]), float.Parse(_starpos[1]), float.Parse(_starpos[2])));
+							_stars.Add(new Vector3(float.Parse(_starpos[0], CultureInfo.InvariantCulture), float.Parse(_starpos[1], CultureInfo.InvariantCulture), float.Parse(_starpos[2], CultureInfo.InvariantCulture)));
 						}
 					}
 
@@ -72,7 +73,7 @@ public class ExploreConfig : Miroza.Config.IConfig
                 Dictionary<string, int> _useablecomponents = new Dictionary<string, int>();
                 if (!string.IsNullOrEmpty(data.TryGetString("components", string.Empty)))
                 {
-                    string[] components = data.TryGetString("components", string.Empty).Split('|');
+                    string[] components = data.TryGetString("components", string.Empty).Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string str in components)
                     {
                         string[] split = str.Split(';');
@@ -113,7 +114,7 @@ public class ExploreConfig : Miroza.Config.IConfig
                             string[] _temp = _camConfig[0].Split(';');
 							if(_temp.Length == 3)
 							{
-								_item.m_CameraParentPos = new Vector3(float.Parse(_temp[0]), float.Parse(_temp[1]), float.Parse(_temp[2]));
+								_item.m_CameraParentPos = new Vector3(float.Parse(_temp[0], CultureInfo.InvariantCulture), float.Parse(_temp[1], CultureInfo.InvariantCulture), float.Parse(_temp[2], CultureInfo.InvariantCulture));
 							}
 							else
 							{
@@ -131,7 +132,7 @@ public class ExploreConfig : Miroza.Config.IConfig
                             string[] _temp = _camConfig[1].Split(';');
 							if(_temp.Length == 4)
 							{
-								_item.m_CameraParentRot = new Quaternion(float.Parse(_temp[0]), float.Parse(_temp[1]), float.Parse(_temp[2]), float.Parse(_temp[3]));
+								_item.m_CameraParentRot = new Quaternion(float.Parse(_temp[0], CultureInfo.InvariantCulture), float.Parse(_temp[1], CultureInfo.InvariantCulture), float.Parse(_temp[2], CultureInfo.InvariantCulture), float.Parse(_temp[3], CultureInfo.InvariantCulture));
 							}
 							else
 							{
@@ -146,7 +147,7 @@ public class ExploreConfig : Miroza.Config.IConfig
 
 						if (!String.IsNullOrEmpty(_camConfig[2]))
 						{
-							_item.m_CameraPitchAngle = float.Parse(_camConfig[2]);
+							_item.m_CameraPitchAngle = float.Parse(_camConfig[2], CultureInfo.InvariantCulture);
 						}
 						else
 						{
@@ -155,7 +156,7 @@ public class ExploreConfig : Miroza.Config.IConfig
 
 						if (!String.IsNullOrEmpty(_camConfig[3]))
 						{
-							_item.m_CameraRadius = float.Parse(_camConfig[3]);
+							_item.m_CameraRadius = float.Parse(_camConfig[3], CultureInfo.InvariantCulture);
 						}
 						else
 						{

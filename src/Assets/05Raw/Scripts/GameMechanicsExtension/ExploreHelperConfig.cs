@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
@@ -38,19 +39,19 @@ public class ExploreHelperConfig : Miroza.Config.IConfig
 				_item.m_LevelID = int.Parse(key);
 				_item.m_Areas = _areaid;
 				string[] _pos = data.TryGetString("start",string.Empty).Split(';');
-				_item.m_StartPos = new Vector3(float.Parse(_pos[0]), float.Parse(_pos[1]), float.Parse(_pos[2]));
-				_item.m_StartPosEulerY = float.Parse(_pos[3]);
+				_item.m_StartPos = new Vector3(float.Parse(_pos[0], CultureInfo.InvariantCulture), float.Parse(_pos[1], CultureInfo.InvariantCulture), float.Parse(_pos[2], CultureInfo.InvariantCulture));
+				_item.m_StartPosEulerY = float.Parse(_pos[3], CultureInfo.InvariantCulture);
 
 				_pos = data.TryGetString("end",string.Empty).Split(';');
-				_item.m_EndPos = new Vector3(float.Parse(_pos[0]), float.Parse(_pos[1]), float.Parse(_pos[2]));
-				_item.m_EndPosEulerY = float.Parse(_pos[3]);
+				_item.m_EndPos = new Vector3(float.Parse(_pos[0], CultureInfo.InvariantCulture), float.Parse(_pos[1], CultureInfo.InvariantCulture), float.Parse(_pos[2], CultureInfo.InvariantCulture));
+				_item.m_EndPosEulerY = float.Parse(_pos[3], CultureInfo.InvariantCulture);
 
 
 			
 				Dictionary<string,int> _useablecomponents = new Dictionary<string, int>();
                 if(!string.IsNullOrEmpty(data.TryGetString("components",string.Empty)))
 				{
-                    string[] components = data.TryGetString("components",string.Empty).Split('|');
+                    string[] components = data.TryGetString("components",string.Empty).Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 					foreach(string str in components)
 					{
 						string[] split = str.Split(';');
@@ -91,7 +92,7 @@ public class ExploreHelperConfig : Miroza.Config.IConfig
                             string[] _temp = _camConfig[0].Split(';');
                             if (_temp.Length == 3)
                             {
-                                _item.m_CameraParentPos = new Vector3(float.Parse(_temp[0]), float.Parse(_temp[1]), float.Parse(_temp[2]));
+                                _item.m_CameraParentPos = new Vector3(float.Parse(_temp[0], CultureInfo.InvariantCulture), float.Parse(_temp[1], CultureInfo.InvariantCulture), float.Parse(_temp[2], CultureInfo.InvariantCulture));
                             }
                             else
                             {
@@ -109,7 +110,7 @@ public class ExploreHelperConfig : Miroza.Config.IConfig
                             string[] _temp = _camConfig[1].Split(';');
                             if (_temp.Length == 4)
                             {
-                                _item.m_CameraParentRot = new Quaternion(float.Parse(_temp[0]), float.Parse(_temp[1]), float.Parse(_temp[2]), float.Parse(_temp[3]));
+                                _item.m_CameraParentRot = new Quaternion(float.Parse(_temp[0], CultureInfo.InvariantCulture), float.Parse(_temp[1], CultureInfo.InvariantCulture), float.Parse(_temp[2], CultureInfo.InvariantCulture), float.Parse(_temp[3], CultureInfo.InvariantCulture));
                             }
                             else
                             {
@@ -124,7 +125,7 @@ public class ExploreHelperConfig : Miroza.Config.IConfig
 
                         if (!String.IsNullOrEmpty(_camConfig[2]))
                         {
-                            _item.m_CameraPitchAngle = float.Parse(_camConfig[2]);
+                            _item.m_CameraPitchAngle = float.Parse(_camConfig[2], CultureInfo.InvariantCulture);
                         }
                         else
                         {
@@ -133,7 +134,7 @@ public class ExploreHelperConfig : Miroza.Config.IConfig
 
                         if (!String.IsNullOrEmpty(_camConfig[3]))
                         {
-                            _item.m_CameraRadius = float.Parse(_camConfig[3]);
+                            _item.m_CameraRadius = float.Parse(_camConfig[3], CultureInfo.InvariantCulture);
                         }
                         else
                         {

@@ -236,7 +236,7 @@ public class ExploreCarMotion : MonoBehaviour
     private void Flying(float deltaTime)
     {
         //derail时的运动
-        m_FlyingVelocity = new Vector3(m_FlyingVelocity.x, m_FlyingVelocity.y - G * Time.deltaTime, m_FlyingVelocity.z);
+        m_FlyingVelocity = new Vector3(m_FlyingVelocity.x, m_FlyingVelocity.y - G * deltaTime, m_FlyingVelocity.z);
 
 
         m_Player.transform.Translate(m_FlyingVelocity * deltaTime, Space.World);
@@ -284,7 +284,7 @@ public class ExploreCarMotion : MonoBehaviour
         {
             tmp = m_CurrentProcess / m_CurrentDistance;
         }
-        m_Player.transform.position = Vector3.Slerp(m_LastPos, m_NextPos, tmp);
+        m_Player.transform.position = Vector3.Lerp(m_LastPos, m_NextPos, tmp);
         m_Player.transform.rotation = Quaternion.Slerp(m_LastQuaternion, m_NextQuaternion, tmp);
         if (tmp >= 1)
         {
@@ -333,23 +333,22 @@ public class ExploreCarMotion : MonoBehaviour
             if (CheckIfDerail(newSpeed))
             {
                 Debug.Log("the speed while derailed:" + m_Speed);
-                float rateOfProcess = Mathf.Abs(m_DerailDeltaHeight / (m_Player.transform.position.y - m_CarPosition.y));
+                float rateOfProcess = Mathf.Clamp01(Mathf.Abs(m_DerailDeltaHeight / (m_Player.transform.position.y - m_CarPosition.y)));
                 float process = m_CurrentProcess - Time.deltaTime * m_Speed * (1 - rateOfProcess);
-                Vector3 pos = Vector3.Slerp(m_LastPos, m_NextPos, process);
-                Quaternion quaternion = Quaternion.Slerp(m_LastQuaternion, m_NextQuaternion, process);
+                Vector3 pos = Vector3.Lerp(m_LastPos, m_NextPos, process / m_CurrentDistance);
+                Quaternion quaternion = Quaternion.Slerp(m_LastQuaternion, m_NextQuaternion, process / m_CurrentDistance);
                 float deltaTime = Time.deltaTime * rateOfProcess;
 
                 EK = 0.5f * m_Speed * m_Speed - G * m_DerailDeltaHeight;
-                newSpeed = Mathf.Sqrt(EK * 2);
+                newSpeed = Mathf.Sqrt(Mathf.Max(EK, 0) * 2);
 
                 m_Player.transform.position = pos;
                 m_Player.transform.rotation = quaternion;
 
-                m_FlyingVelocity = m_Player.transform.forward * newSpeed;
+                ChangeCarToDerailStatus();
+                m_FlyingVelocity = m_FlyingVelocity.normalized * newSpeed;
                 m_FlyingLastPos = pos;
                 Flying(deltaTime);
-
-                ChangeCarToDerailStatus();
             }
         }
     }
@@ -687,6 +686,8 @@ public class ExploreCarMotion : MonoBehaviour
         m_CurrentDistance = (m_NextPos - m_LastPos).magnitude;
         m_CurrentProcess = 0;
         m_CurrentPathNodeIndex = pathNodeIndex;
+        m_CurrentPathNodeList = m_CurrentComponentList[m_CurrentComponentIndex].PathNodeList;
+        m_CurrentComponentType = m_CurrentComponentList[m_CurrentComponentIndex].Type;
 
         m_CarPosition = m_Player.transform.position;
     }
@@ -894,6 +895,7 @@ public class ExploreCarMotion : MonoBehaviour
                         }
                         break;
                     case ExploreComponent.FCentripetalDirection.Down:
+                        GetDerailHeightDelta(DerailType.G_DifferentWith_Circle);
                         ifDerail = true;
                         break;
                 }
@@ -904,7 +906,7 @@ public class ExploreCarMotion : MonoBehaviour
         else
         {
             upDirCheck = Vector3.Dot(-Vector3.up, m_Player.transform.up);
-            if (upDirCheck > 0 && G * cosWithG > UpMaxForce)
+            if (upDirCheck > 0 && G * upDirCheck > UpMaxForce)
             {
                 ifDerail = true;
             }
@@ -945,7 +947,7 @@ public class ExploreCarMotion : MonoBehaviour
                 }
                 break;
             case DerailType.G_DifferentWith_Circle:
-                deltaForce = SideMaxForce - Mathf.Abs(G * cosWithG);
+                deltaForce = (m_CurrentComponentList[m_CurrentComponentIndex].FCentripetal == ExploreComponent.FCentripetalDirection.Down ? UpMaxForce : SideMaxForce) - Mathf.Abs(G * cosWithG);
                 break;
         }
 

@@ -241,7 +241,11 @@ public class ExploreChallengeManager : ExploreManager
         int AllStarNumber = 0;
         for (int i = 1; i <= m_CompletedHighestLevel; i++)
         {
-            AllStarNumber += ConfigUtils.GetConfig<ExploreConfig>()._items[i].m_Stars.Length;
+            ExploreConfigItem item = ConfigUtils.GetConfig<ExploreConfig>().Get(i);
+            if (item != null && item.m_Stars != null)
+            {
+                AllStarNumber += item.m_Stars.Length;
+            }
         }
 
         return AllStarNumber;

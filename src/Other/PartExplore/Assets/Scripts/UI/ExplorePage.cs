@@ -151,6 +151,9 @@ public class ExplorePage : Page
             GetNode<ExploreTipNode>().Close(false);
         }
 
+        GetNode<ExploreBackNode>().Open();
+        GetNode<ExploreShareNode>().Close(false);
+
         ExploreManager.Instance.CarMotion.Recover();
     }
 
