@@ -241,7 +241,7 @@ public class Play2Tests
         }
         finally
         {
-            Resources.root = Resources.root;
+            Resources.root = Resources.root; // setting the root clears the resource cache
         }
     }
 
