@@ -13,8 +13,8 @@ public class BaiKeEntryConfig : IConfig
     public void Fill(string jsonstr)
     {
         JsonData jd = JsonMapper.ToObject(jsonstr);
-        Dictionary<string, BaiKeEntryConfigItem> tempI = new Dictionary<string, BaiKeEntryConfigItem>();
-        List<int> tempKey = new List<int>();
+        Dictionary<string, BaiKeEntryConfigItem> itemsByKey = new Dictionary<string, BaiKeEntryConfigItem>();
+        List<int> sortedKeys = new List<int>();
         foreach (var key in jd.Keys)
         {
             var item = jd[key];
@@ -32,15 +32,15 @@ public class BaiKeEntryConfig : IConfig
                 if (string.IsNullOrEmpty(s)) continue;
                 eItem._entryRelaEntries.Add(int.Parse(s));
             }
-            tempKey.Add(int.Parse(key));
-            tempI.Add(key, eItem);
+            sortedKeys.Add(int.Parse(key));
+            itemsByKey.Add(key, eItem);
         }
 
-        tempKey.Sort();
+        sortedKeys.Sort();
 
-        foreach (var i in tempKey)
+        foreach (var i in sortedKeys)
         {
-            _items[i.ToString()] = tempI[i.ToString()];
+            _items[i.ToString()] = itemsByKey[i.ToString()];
         }
         RefreshEntryQuestionRela();
     }

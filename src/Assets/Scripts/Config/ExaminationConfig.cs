@@ -20,8 +20,8 @@ public class ExaminationConfig : IConfig
     public void Fill(string jsonstr)
     {
         JsonData jd = JsonMapper.ToObject(jsonstr);
-        Dictionary<string, ExaminationConfigItem> tempI = new Dictionary<string, ExaminationConfigItem>();
-        List<int> tempKey = new List<int>();
+        Dictionary<string, ExaminationConfigItem> itemsByKey = new Dictionary<string, ExaminationConfigItem>();
+        List<int> sortedKeys = new List<int>();
         foreach (var key in jd.Keys)
         {
             var item = jd[key];
@@ -39,24 +39,24 @@ public class ExaminationConfig : IConfig
 
             //关联词条
             string tryStr = item.TryGetString("relaEntries", string.Empty);
-            string[] tryTemp = tryStr.Split('|');
-            List<int> _tempEntries = new List<int>();
-            for (int i = 0; i < tryTemp.Length; i++)
+            string[] entryIds = tryStr.Split('|');
+            List<int> relaEntries = new List<int>();
+            for (int i = 0; i < entryIds.Length; i++)
             {
-                if(string.IsNullOrEmpty(tryTemp[i]))continue;
-                _tempEntries.Add(int.Parse(tryTemp[i]));
+                if(string.IsNullOrEmpty(entryIds[i]))continue;
+                relaEntries.Add(int.Parse(entryIds[i]));
             }
-            eItem._relaEntries = _tempEntries;
-            tempKey.Add(int.Parse(key));
+            eItem._relaEntries = relaEntries;
+            sortedKeys.Add(int.Parse(key));
             
-            tempI.Add(key, eItem);
+            itemsByKey.Add(key, eItem);
         }
 
-        tempKey.Sort();
+        sortedKeys.Sort();
 
-        foreach (var i in tempKey)
+        foreach (var i in sortedKeys)
         {
-            _items[i.ToString()] = tempI[i.ToString()];
+            _items[i.ToString()] = itemsByKey[i.ToString()];
         }
     }
 
@@ -95,17 +95,17 @@ public class ExaminationConfig : IConfig
     public bool IsQuestionsComplete(string questionIds)
     {
         string[] arr = questionIds.Split('|');
-        bool iscplt = true;
+        bool isComplete = true;
         foreach (var s in arr)
         {
             if (string.IsNullOrEmpty(s))continue;
             if (Get(s)._questionStatus != ExaminationConfigItemStatus.Completed)
             {
-                iscplt = false;
+                isComplete = false;
                 break;
             }
         }
-        return iscplt;
+        return isComplete;
     }
 
     public int GetActiveCount()
@@ -158,10 +158,10 @@ public class ExaminationConfig : IConfig
         string[] questionStrs = errorStr.Split(',');
         foreach (var s in questionStrs)
         {
-            bool hv = true;
+            bool isNew = true;
             if (string.IsNullOrEmpty(s.Trim()))
             {
-                hv = false;
+                isNew = false;
             }
             else
             {
@@ -169,11 +169,11 @@ public class ExaminationConfig : IConfig
                 {
                     if (item._questionId == int.Parse(s.Trim()))
                     {
-                        hv = false;
+                        isNew = false;
                     }
                 }
             }
-            if(hv)_errorReviewList.Add(Get(s.Trim()));
+            if(isNew)_errorReviewList.Add(Get(s.Trim()));
         }
     }
 
@@ -250,30 +250,30 @@ public class ExaminationConfig : IConfig
 
     public int GetQuestionTestCount()
     {
-        int charCount = 0;
+        int count = 0;
         switch (_questionTestType)
         {
             case ExaminationConfigItemType.Queue:
-                charCount = _queueList.Count;
+                count = _queueList.Count;
                 break;
             case ExaminationConfigItemType.Random:
-                charCount = GetActiveCount();
+                count = GetActiveCount();
                 break;
             case ExaminationConfigItemType.ErrorReview:
-                charCount = _errorReviewList.Count;
+                count = _errorReviewList.Count;
                 break;
             case ExaminationConfigItemType.Today:
-                charCount = CompleteBaiKeExamination.Instance._todayList.Count;
+                count = CompleteBaiKeExamination.Instance._todayList.Count;
                 break;
         }
-        return charCount;
+        return count;
     }
 
     public List<ExaminationConfigItem> GetRelaTestQuestionConfigItemByIds(string ids)
     {
         List<ExaminationConfigItem> ret = new List<ExaminationConfigItem>();
-        string[] tempids = ids.Split('|');
-        foreach (var itemid in tempids)
+        string[] itemIds = ids.Split('|');
+        foreach (var itemid in itemIds)
         {
             if(string.IsNullOrEmpty(itemid.Trim()))continue;
             ret.Add(Get(itemid));
@@ -300,32 +300,32 @@ public class ExaminationConfig : IConfig
     public void AddToErrorList()
     {
         ExaminationConfigItem eItem = GetNearQuestionTest();
-        bool stableToAdd = true;
-        int tempCurNo = -1;
+        bool shouldAdd = true;
+        int curNo = -1;
         if (_questionTestType == ExaminationConfigItemType.ErrorReview)
         {
-            tempCurNo = _lastNo;
-            if (tempCurNo == _errorReviewList.Count - 1)
+            curNo = _lastNo;
+            if (curNo == _errorReviewList.Count - 1)
             {
-                stableToAdd = false;
+                shouldAdd = false;
             }
         }
 
-        if (_errorReviewList.Count - 1 > tempCurNo)
+        if (_errorReviewList.Count - 1 > curNo)
         {
-            tempCurNo++;
-            List<ExaminationConfigItem> tempList = _errorReviewList.GetRange(tempCurNo, _errorReviewList.Count - tempCurNo);
+            curNo++;
+            List<ExaminationConfigItem> tempList = _errorReviewList.GetRange(curNo, _errorReviewList.Count - curNo);
             foreach (var eci in tempList)
             {
                 if (eci._questionId == eItem._questionId)
                 {
-                    stableToAdd = false;
+                    shouldAdd = false;
                     break;
                 }
             }
         }
 
-        if (stableToAdd)
+        if (shouldAdd)
         {
             _errorReviewList.Add(eItem);
             CompleteBaiKeExamination.Instance.AddAndFrontErrorTest(eItem);

@@ -26,7 +26,7 @@ public class BaiKeEntryListNode : Node
         UIUtils.DestroyChildren(_allContentParent);
         foreach (var ei in ConfigUtils.GetConfig<BaiKeEntryConfig>()._items.Values)
         {
-            switch ((int)ei._entryType)
+            switch (ei._entryType)
             {
                 case 0:
                     if (_tfOtherContent == null)

@@ -88,7 +88,7 @@ public class BaiKeExaminationHomePage : Page {
                 _currentStep = item;
                 List<ExaminationConfigItem> list = ConfigUtils.GetConfig<ExaminationConfig>().GetRelaTestQuestionConfigItemByIds(item.param);
                 foreach (ExaminationConfigItem test in list) {
-                    if (test._questionStatus != 2) {
+                    if (test._questionStatus != ExaminationConfigItemStatus.Completed) {
                         _disableNextStep = false;
                         break;
                     }

@@ -122,11 +122,11 @@ public class ExaminationInfoNode : Node
         answerScrollRect.transform.localScale = Vector3.one;
         answerScrollRect.transform.FindChild("Feedback/Correct").gameObject.SetActive(false);
         answerScrollRect.transform.FindChild("Feedback/Wrong").gameObject.SetActive(false);
-        GameObject _agryBtn = answerScrollRect.transform.FindChild("Feedback/Wrong/AgainBtn").gameObject;
-        UIUtils.RegisterButton(_agryBtn.name, delegate
+        GameObject againBtn = answerScrollRect.transform.FindChild("Feedback/Wrong/AgainBtn").gameObject;
+        UIUtils.RegisterButton(againBtn.name, delegate
         {
             HideResult();
-        }, _agryBtn.transform.parent);
+        }, againBtn.transform.parent);
 
         _answerContent = answerScrollRect.GetComponent<ScrollRect>().content.GetComponent<CombineTextAndImgToContent>();
         for (int i = 0; i < ei._questionAllAnswer.Count; i++)
@@ -248,7 +248,7 @@ public class ExaminationInfoNode : Node
             ConfigUtils.GetConfig<ExaminationConfig>().AddToErrorList();
         }
         CompleteBaiKeExamination.Instance.AddCompleteTest(ei);
-        ei._questionStatus = 2;
+        ei._questionStatus = ExaminationConfigItemStatus.Completed;
         ResetAnswerInfo();
     }
 

@@ -95,16 +95,16 @@ public class CompleteBaiKeExamination : ISaveData {
             _activeEntries = string.Empty;
         }
         string[] sArray = _activeEntries.Split(',');
-        foreach (BaiKeEntryConfigItem add in list) {
+        foreach (BaiKeEntryConfigItem item in list) {
             bool isNew = true;
             foreach (string entry in sArray) {
-                if (!string.IsNullOrEmpty(entry.Trim()) && int.Parse(entry) == add._entryId) {
+                if (!string.IsNullOrEmpty(entry.Trim()) && int.Parse(entry) == item._entryId) {
                     isNew = false;
                     break;
                 }
             }
             if (isNew) {
-                result = result + add._entryId + ",";
+                result = result + item._entryId + ",";
             }
         }
         _activeEntries += result;
@@ -118,8 +118,8 @@ public class CompleteBaiKeExamination : ISaveData {
         }
         string[] sArray = _completeTests.Split(',');
         bool isNew = true;
-        foreach (string add in sArray) {
-            if (!string.IsNullOrEmpty(add.Trim()) && int.Parse(add) == test._questionId) {
+        foreach (string id in sArray) {
+            if (!string.IsNullOrEmpty(id.Trim()) && int.Parse(id) == test._questionId) {
                 isNew = false;
                 break;
             }
@@ -179,9 +179,9 @@ public class CompleteBaiKeExamination : ISaveData {
         }
         string result = string.Empty;
         string[] sArray = _errorTests.Split(',');
-        foreach (string add in sArray) {
-            if (!string.IsNullOrEmpty(add.Trim()) && int.Parse(add) != test._questionId) {
-                result = result + add + ",";
+        foreach (string id in sArray) {
+            if (!string.IsNullOrEmpty(id.Trim()) && int.Parse(id) != test._questionId) {
+                result = result + id + ",";
             }
         }
         _errorTests = test._questionId + "," + result;
@@ -194,9 +194,9 @@ public class CompleteBaiKeExamination : ISaveData {
         }
         string result = string.Empty;
         string[] sArray = _errorTests.Split(',');
-        foreach (string add in sArray) {
-            if (!string.IsNullOrEmpty(add.Trim()) && int.Parse(add) != test._questionId) {
-                result = result + add + ",";
+        foreach (string id in sArray) {
+            if (!string.IsNullOrEmpty(id.Trim()) && int.Parse(id) != test._questionId) {
+                result = result + id + ",";
             }
         }
         _errorTests = result;
@@ -220,7 +220,7 @@ public class CompleteBaiKeExamination : ISaveData {
             int totalCount = 10;
             List<ExaminationConfigItem> validList = new List<ExaminationConfigItem>();
             foreach (ExaminationConfigItem item in dic.Values) {
-                if (item._questionStatus != 0) {
+                if (item._questionStatus != ExaminationConfigItemStatus.Hiding) {
                     validList.Add(item);
                 }
             }
@@ -233,8 +233,8 @@ public class CompleteBaiKeExamination : ISaveData {
             result = todayStr + "|" + result;
         } else {
             result = _todayTestInfo;
-            string[] arr2 = arr[1].Split(',');
-            foreach (string s in arr2) {
+            string[] ids = arr[1].Split(',');
+            foreach (string s in ids) {
                 if (!string.IsNullOrEmpty(s.Trim())) {
                     _todayList.Add(dic[s]);
                 }

@@ -93,10 +93,10 @@ public class CombineTextAndImgToContent : MonoBehaviour {
     // 数字转 字母
     private string NunberToChar(int number) {
         if (number >= 1 && number <= 36) {
-            var aa = number + 64;
+            var charCode = number + 64;
             ASCIIEncoding asciiEncoding = new ASCIIEncoding();
             byte[] byteArray = new byte[] {
-                (byte) aa
+                (byte) charCode
             };
             return asciiEncoding.GetString(byteArray);
         }
