@@ -39,27 +39,27 @@ public class ExploreTeachManager : ExploreManager
         ExploreManager.Instance = this;
         Miroza.Config.ConfigUtils.LoadConfig(typeof(ExploreHelperConfig));
 
-        m_GridWidth = (int)args[3];
-        m_GridNumberInARow = (int)args[6];
+        m_GridWidth = (int)args[GridWidth];
+        m_GridNumberInARow = (int)args[GridNumberInRow];
         SetGridWidth(m_GridWidth);
         m_CreateRail = new ExploreCreateRail(m_GridWidth, m_GridNumberInARow);
-        m_CreateRail.SetComponentNumber((string)args[4]);
+        m_CreateRail.SetComponentNumber((string)args[ComNumberString]);
 
         TipNode.SetHighScore(0);
         TipNode.SetCurrentScore(0.0f);
         TipNode.CloseMissionPad();
         m_Status = ExploreStatus.Initializing;
-        if ((int)args[2] < 1)
+        if ((int)args[HighestLevel] < 1)
         {
             m_CompletedHighestLevel = 1;
         }
         else
         {
-            m_CompletedHighestLevel = (int)args[2];
+            m_CompletedHighestLevel = (int)args[HighestLevel];
         }
-        m_TeachingTutorialStatus = (TeachingTutorialStatus)(int)args[5];
+        m_TeachingTutorialStatus = (TeachingTutorialStatus)(int)args[TutorialStatus];
         m_HistoryEndPoint.Clear();
-        ExploreHelperConfigItem firstLevelItem = Miroza.Config.ConfigUtils.GetConfig<ExploreHelperConfig>().Get(1);
+        ExploreHelperConfigItem firstLevelItem = Miroza.Config.ConfigUtils.GetConfig<ExploreHelperConfig>().Get(FirstLevel);
         SetStartPos(firstLevelItem.m_StartPos, firstLevelItem.m_StartPosEulerY);
         m_CreateRail.SetLastPillarPos(firstLevelItem.m_StartPos);
         List<int> keys = new List<int>(Miroza.Config.ConfigUtils.GetConfig<ExploreHelperConfig>()._items.Keys);
@@ -91,17 +91,17 @@ public class ExploreTeachManager : ExploreManager
         }
         #endregion
 
-        m_CurrentLevelID = new Int(1);
+        m_CurrentLevelID = new Int(FirstLevel);
         LevelInfoInit();
         m_CameraControl.Init(m_CreateRail.CurrentRailEndPos.position);
         m_LevelStartComponentID.Clear();
-        m_CreateRail.CreateComponents((string)args[1]);
+        m_CreateRail.CreateComponents((string)args[ComString]);
         m_CreateRail.UpdateComponentButtonDisable();
         m_Status = ExploreStatus.Building;
-        if ((int)m_TeachingTutorialStatus == 0)
+        if (m_TeachingTutorialStatus == TeachingTutorialStatus.Idle)
         {
             AddCurrentLevelPresent();
-            StartTutorial(1, TutorialCallback);
+            StartTutorial((int)TeachingTutorialStatus.Game_Ex_101, TutorialCallback);
         }
     }
 
@@ -120,7 +120,7 @@ public class ExploreTeachManager : ExploreManager
     {
         if (m_Status != ExploreStatus.MainUI && m_TeachingTutorialStatus == TeachingTutorialStatus.Game_Ex_101)
         {
-            StartTutorial(2, TutorialCallback);
+            StartTutorial((int)TeachingTutorialStatus.Game_Ex_102, TutorialCallback);
         }
     }
 
@@ -189,7 +189,7 @@ public class ExploreTeachManager : ExploreManager
 
     protected override void AddCurrentLevelPresent()
     {
-        if ((int)m_TeachingTutorialStatus == 0)
+        if (m_TeachingTutorialStatus == TeachingTutorialStatus.Idle)
         {
             foreach (var item in m_CurrentHelperLevelInfo.m_UseableComponents)
             {

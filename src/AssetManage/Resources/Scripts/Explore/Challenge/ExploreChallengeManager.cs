@@ -79,7 +79,7 @@ public class ExploreChallengeManager : ExploreManager
 
 
         m_HistoryEndPoint.Clear();
-        ExploreConfigItem config = ConfigUtils.GetConfig<ExploreConfig>().Get(1);
+        ExploreConfigItem config = ConfigUtils.GetConfig<ExploreConfig>().Get(FirstLevel);
         SetStartPos(config.m_StartPos, config.m_StartPosEulerY);     
         m_CreateRail.SetLastPillarPos(config.m_StartPos);
 
@@ -110,7 +110,7 @@ public class ExploreChallengeManager : ExploreManager
         }
 
         //设置当前挑战的关卡
-        m_CurrentLevelID = new Int(1);
+        m_CurrentLevelID = new Int(FirstLevel);
         LevelInfoInit();
 
 
