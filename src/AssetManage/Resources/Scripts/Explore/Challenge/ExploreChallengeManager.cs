@@ -29,7 +29,7 @@ public class ExploreChallengeManager : ExploreManager
     const int GridNumberInRow = 6;
     const int TutorialStatus = 7;
 
-    const int AStartPoints = 50;
+    const int PointsPerStar = 50;
 
     ChallengeTutorialStatus m_ChallengeTutorialStatus;
     
@@ -312,7 +312,7 @@ public class ExploreChallengeManager : ExploreManager
                                     false,
                                     GetString(ExploreStrings.GameSucceed),
                                     string.Empty,
-                                    GetString(ExploreStrings.StarsAddTo, m_CollectedStars, m_CollectedStars * AStartPoints),
+                                    GetString(ExploreStrings.StarsAddTo, m_CollectedStars, m_CollectedStars * PointsPerStar),
                                     false,
                                     string.Empty,
                                     true);
@@ -390,7 +390,7 @@ public class ExploreChallengeManager : ExploreManager
                         false,
                         GetString(ExploreStrings.GameSucceed),
                         GetString(ExploreStrings.CongratulationToOpenNewRegion),
-                        GetString(ExploreStrings.StarsAddTo, m_CollectedStars, m_CollectedStars * AStartPoints),
+                        GetString(ExploreStrings.StarsAddTo, m_CollectedStars, m_CollectedStars * PointsPerStar),
                         false,
                         string.Empty,
                         true);
