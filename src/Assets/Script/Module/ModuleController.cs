@@ -232,8 +232,8 @@ public class ModuleController : MonoBehaviour {
     }
 
     void RefreshMark() {
-        if(ExploreDataUtils._hasGotTodayProp != null) {
-            Mark.SetActive(ExploreDataUtils._hasGotTodayProp());
+        if(ExploreDataUtils._canGetTodayProp != null) {
+            Mark.SetActive(ExploreDataUtils._canGetTodayProp());
         }
         else {
             Mark.SetActive(false);

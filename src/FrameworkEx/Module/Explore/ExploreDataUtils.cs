@@ -4,7 +4,7 @@ public class ExploreDataUtils {
     public static GetScore _getScore;
     public static GetScore _getPointExceed;
     public static GetScore _getChallengeScore;
-    public static HasGotTodayProp _hasGotTodayProp;
+    public static CanGetTodayProp _canGetTodayProp;
 
     public static void InitExploreGetDataFunc(GetScore getScore, GetScore getPointExceed, GetScore getChallengeScore) {
         _getScore = getScore;
@@ -12,9 +12,9 @@ public class ExploreDataUtils {
         _getChallengeScore = getChallengeScore;
     }
 
-    public static void InitHasGotTodayPropFunc(HasGotTodayProp hasGotTodayProp) {
-        _hasGotTodayProp = hasGotTodayProp;
+    public static void InitCanGetTodayPropFunc(CanGetTodayProp canGetTodayProp) {
+        _canGetTodayProp = canGetTodayProp;
     }
 
-    public delegate bool HasGotTodayProp();
+    public delegate bool CanGetTodayProp();
 }

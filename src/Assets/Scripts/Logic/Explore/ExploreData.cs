@@ -177,7 +177,7 @@ public class ExploreData : ISaveData
     /// 检测今天是否已经拿过查看教学奖励
     /// </summary>
     /// <returns><c>true</c>, if have get today prop was checked, <c>false</c> otherwise.</returns>
-    public bool CheckHasGetTodayProp()
+    public bool CheckCanGetTodayProp()
     {
         if (SaveDataUtils.GetSaveData<ExploreData>().TeachingTutorialStatus == 2)
         {
@@ -227,7 +227,7 @@ public class ExploreData : ISaveData
                                                 {
                                                     return ExploreData.Instance.GetPointExceed();
                                                 }, () => { return ExploreData.Instance.ChallengeHighScore; });
-        ExploreDataUtils.InitHasGotTodayPropFunc(() => { return ExploreData.Instance.CheckHasGetTodayProp(); });
+        ExploreDataUtils.InitCanGetTodayPropFunc(() => { return ExploreData.Instance.CheckCanGetTodayProp(); });
         AudioManager.Instance.PlaySfx("Enter", false, true);
     }
     
