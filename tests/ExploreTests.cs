@@ -207,7 +207,7 @@ public class ExploreTests
         player.Do("click ExploreMainNode/ModeFree");
         Build(player, buttons);
         ExploreCarMotion motion = ExploreManager.Instance.CarMotion;
-        motion.m_CallBack += (type, speed, height) => finished.Add(type);
+        motion.m_ComponentCompleted += (type, speed, height) => finished.Add(type);
         Build(player, "Run");
         Vector3 last = motion.Player.transform.position;
         float longest = 0;

@@ -327,7 +327,7 @@ public class ExploreManager : MonoBehaviour
         m_CarMotion = gameObject.AddComponent<ExploreCarMotion>();
         m_CarMotion.Init();
 
-        m_CarMotion.m_CallBack += CallBack;
+        m_CarMotion.m_ComponentCompleted += ComponentCompleted;
         m_CarMotion.m_AllCompleted += RunComplete;
 
         m_CameraControl = gameObject.AddComponent<ExploreCameraControl>();
@@ -575,14 +575,14 @@ public class ExploreManager : MonoBehaviour
 
     protected void OnDestroy()
     {
-        m_CarMotion.m_CallBack -= CallBack;
+        m_CarMotion.m_ComponentCompleted -= ComponentCompleted;
         ClearAllTempGameObjects();
         Instance = null;
         ConfigUtils.UnloadConfig(typeof(ExploreConfig));
         ConfigUtils.UnloadConfig(typeof(ExploreHelperConfig));
     }
 
-    protected virtual void CallBack(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
+    protected virtual void ComponentCompleted(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
     {
         //记录贴组件中获得的分数
         int points = 0;

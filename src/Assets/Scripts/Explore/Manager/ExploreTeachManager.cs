@@ -225,7 +225,7 @@ public class ExploreTeachManager : ExploreManager
         Miroza.SaveData.SaveDataUtils.Save<ExploreData>();
     }
 
-    protected override void CallBack(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
+    protected override void ComponentCompleted(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
     {
     }
 

@@ -57,7 +57,7 @@ public class ExploreCarMotion : MonoBehaviour
     private float m_EnterHeight;
 
     public delegate void ComponentCompleteCallBack(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight);
-    public ComponentCompleteCallBack m_CallBack;
+    public ComponentCompleteCallBack m_ComponentCompleted;
     public delegate void AllCompleteCallBack();
     public AllCompleteCallBack m_AllCompleted;
 
@@ -378,7 +378,7 @@ public class ExploreCarMotion : MonoBehaviour
             else
             {
                 completeComponent = true;
-                m_CallBack(m_CurrentComponentType, m_EnterSpeed, m_EnterHeight);
+                m_ComponentCompleted(m_CurrentComponentType, m_EnterSpeed, m_EnterHeight);
                 m_CurrentComponentIndex++;
                 if (m_CurrentComponentIndex < m_CurrentComponentList.Count)
                 {

@@ -402,7 +402,7 @@ public class ExploreChallengeManager : ExploreManager
         });
     }
 
-    protected override void CallBack(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
+    protected override void ComponentCompleted(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
     {
     }
 
