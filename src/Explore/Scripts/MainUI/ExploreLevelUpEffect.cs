@@ -29,14 +29,14 @@ public class ExploreLevelUpEffect
     /// <param name="gridInARow"></param>
     public void CreateLevelUpEffect(List<int> areas, int gridWidth, int gridInARow)
     {
-        Vector3 temp = new Vector3();
+        Vector3 centerPos = new Vector3();
         int row, col;
         foreach (int area in areas)
         {
             row = area / gridInARow;
             col = area % gridInARow;            
-            temp = new Vector3((col + 0.5f) * gridWidth, 0, (row + 0.5f) * gridWidth);
-            CreateEffectFromCenterPos(temp, gridWidth);
+            centerPos = new Vector3((col + 0.5f) * gridWidth, 0, (row + 0.5f) * gridWidth);
+            CreateEffectFromCenterPos(centerPos, gridWidth);
         }
     }
 

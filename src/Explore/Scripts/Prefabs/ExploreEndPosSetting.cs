@@ -29,13 +29,13 @@ public class ExploreEndPosSetting : MonoBehaviour
         transform.position = pos;
         transform.eulerAngles = new Vector3(0, eulerY, 0);
 
-        float zPos = pos.y;
+        float height = pos.y;
 
-        m_Legs.transform.localPosition = new Vector3(m_Legs.transform.localPosition.x, -zPos, m_Legs.transform.localPosition.z);
-        m_Legs.transform.localScale = new Vector3(1, 1, zPos);
-        m_Feet.transform.localPosition = new Vector3(m_Feet.transform.localPosition.x, 1f - zPos, m_Feet.transform.localPosition.z);
+        m_Legs.transform.localPosition = new Vector3(m_Legs.transform.localPosition.x, -height, m_Legs.transform.localPosition.z);
+        m_Legs.transform.localScale = new Vector3(1, 1, height);
+        m_Feet.transform.localPosition = new Vector3(m_Feet.transform.localPosition.x, 1f - height, m_Feet.transform.localPosition.z);
 
-        m_Legs.GetComponent<BoxCollider>().center = m_Legs.GetComponent<BoxCollider>().center + new Vector3(0, 0, -0.3f / Mathf.Abs(zPos));
+        m_Legs.GetComponent<BoxCollider>().center = m_Legs.GetComponent<BoxCollider>().center + new Vector3(0, 0, -0.3f / Mathf.Abs(height));
 
         if (com != null)
         {

@@ -275,18 +275,18 @@ public class ExploreCarMotion : MonoBehaviour
         {
             return;
         }
-        float tmp = 0;
+        float ratio = 0;
         if (m_CurrentDistance == 0)
         {
-            tmp = 1;
+            ratio = 1;
         }
         else
         {
-            tmp = m_CurrentProcess / m_CurrentDistance;
+            ratio = m_CurrentProcess / m_CurrentDistance;
         }
-        m_Player.transform.position = Vector3.Lerp(m_LastPos, m_NextPos, tmp);
-        m_Player.transform.rotation = Quaternion.Slerp(m_LastQuaternion, m_NextQuaternion, tmp);
-        if (tmp >= 1)
+        m_Player.transform.position = Vector3.Lerp(m_LastPos, m_NextPos, ratio);
+        m_Player.transform.rotation = Quaternion.Slerp(m_LastQuaternion, m_NextQuaternion, ratio);
+        if (ratio >= 1)
         {
             if (m_CurrentProcess >= m_CurrentDistance)
             {
@@ -652,7 +652,7 @@ public class ExploreCarMotion : MonoBehaviour
         Vector3 newUpDirection;
         float velocityAngle = 0;
 
-        Vector3 tmp = m_Player.transform.up;
+        Vector3 carUp = m_Player.transform.up;
         if (Vector3.Dot(node.UpDirection, m_FlyingVelocity) > 0)
         {
             velocityAngle = 90 - Vector3.Angle(node.UpDirection, m_FlyingVelocity);
@@ -666,7 +666,7 @@ public class ExploreCarMotion : MonoBehaviour
         }
 
         m_FlyingVelocity = newFlyingVelocity;
-        m_Player.transform.rotation = ExploreUtils.CheckLookRotation(newFlyingVelocity, Vector3.RotateTowards(m_FlyingVelocity, tmp, Mathf.PI / 2, 0), m_Player.transform.rotation);
+        m_Player.transform.rotation = ExploreUtils.CheckLookRotation(newFlyingVelocity, Vector3.RotateTowards(m_FlyingVelocity, carUp, Mathf.PI / 2, 0), m_Player.transform.rotation);
     }
 
     //车回到赛道修正
