@@ -153,19 +153,19 @@ public class ExploreData : ISaveData
     public void AddTodayPropRecord(string todayStr)
     {
         string[] stringArr = TodayPropsData.Split('|');
-        bool hasRecord = true;
+        bool notRecorded = true;
         foreach (string str in stringArr)
         {
             if (!string.IsNullOrEmpty(str.Trim()))
             {
                 if (str.Trim() == todayStr)
                 {
-                    hasRecord = false;
+                    notRecorded = false;
                     break;
                 }
             }
         }
-        if (hasRecord)
+        if (notRecorded)
         {
             TodayPropsData += todayStr + "|";
         }

@@ -123,8 +123,8 @@ public class ExploreFreeManager : ExploreManager
         {
             m_CreateRail.ComponentLeftNumber[kv.Key] += kv.Value;
 
-            string id = m_CreateRail.GetComponentNameByID(kv.Key);
-            Miroza.UI.PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(id, m_CreateRail.ComponentLeftNumber[kv.Key].ToInt());
+            string comName = m_CreateRail.GetComponentNameByID(kv.Key);
+            Miroza.UI.PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, m_CreateRail.ComponentLeftNumber[kv.Key].ToInt());
         }
 
         m_FreeFirstTimePresent++;
