@@ -249,7 +249,7 @@ public class ExploreBuildingNode : Node
             if (item.gameObject.activeSelf)
                 activeItemCount++;
         }
-        float scale = (float)Screen.width / (float)Screen.height;
+        float scale = (float)Screen.width / Screen.height;
         float pageMinItem = Mathf.Lerp(5, 7, (scale - 1.33f) / 0.446f);
         MinItemNumber = (int)pageMinItem;
         if (activeItemCount > MinItemNumber)

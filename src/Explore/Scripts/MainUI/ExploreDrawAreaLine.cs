@@ -75,8 +75,8 @@ public class ExploreDrawAreaLine
             if (temp.Count > 0)
             {
                 cornerPosX = GetXMin(temp);
-                m_CornerList.Add(new Vector3((float)cornerPosX, 0f, (float)((i - 1) * m_GridWidth)));
-                m_CornerList.Add(new Vector3((float)cornerPosX, 0f, (float)(i * m_GridWidth)));
+                m_CornerList.Add(new Vector3(cornerPosX, 0f, (i - 1) * m_GridWidth));
+                m_CornerList.Add(new Vector3(cornerPosX, 0f, i * m_GridWidth));
             }
         }
 
@@ -96,8 +96,8 @@ public class ExploreDrawAreaLine
             if (temp.Count > 0)
             {
                 maxCornerPosX = GetXMax(temp);
-                m_CornerList.Add(new Vector3((float)maxCornerPosX, 0f, (float)(i * m_GridWidth)));
-                m_CornerList.Add(new Vector3((float)maxCornerPosX, 0f, (float)((i - 1) * m_GridWidth)));
+                m_CornerList.Add(new Vector3(maxCornerPosX, 0f, i * m_GridWidth));
+                m_CornerList.Add(new Vector3(maxCornerPosX, 0f, (i - 1) * m_GridWidth));
             }
         }
     }

@@ -76,9 +76,7 @@ public class ExploreMainNode : Node
 
 		transform.FindChild("ModeChallenge/StarNumber").GetComponent<Text>().text = exploreData.ChallengeHighScore.ToString() + "/" + totalStars;
 
-		string str1 = LocalizationConfig.Instance.GetStringById(ExploreStrings.Excceed, ExploreData.Instance.GetPointExceed());
-
-		transform.FindChild("Record/Excceed").GetComponent<Text>().text = str1;
+		transform.FindChild("Record/Excceed").GetComponent<Text>().text = LocalizationConfig.Instance.GetStringById(ExploreStrings.Excceed, ExploreData.Instance.GetPointExceed());
 		transform.FindChild("Record/Excceed").gameObject.SetActive(true);
 	}
 
