@@ -663,7 +663,7 @@ public class ExploreManager : MonoBehaviour
 
         if (points > 0)
         {
-            m_Points += (float)points;
+            m_Points += points;
             TipNode.PlayCollectPointsAnimation();
             TipNode.SetCurrentScore(m_Points.ToFloat());
         }
@@ -860,7 +860,7 @@ public class ExploreManager : MonoBehaviour
         if (string.IsNullOrEmpty(data))
         {
             var sb = new StringBuilder();
-            for (int i = 8020001; i <= 8020009; i++)
+            for (int i = ExploreCreateRail.FirstSpecialComponentID; i <= ExploreCreateRail.LastSpecialComponentID; i++)
             {
                 sb.Append(i.ToString() + ";0|");
             }

@@ -31,8 +31,8 @@ public class ExploreCreateRail
     /// <summary>
     /// 第一个特殊组件的ID（8020001 = Big_Horizontal_Helix）
     /// </summary>
-    const int FirstSpecialComponentID = 8020001;
-    const int LastSpecialComponentID = 8020009;
+    public const int FirstSpecialComponentID = 8020001;
+    public const int LastSpecialComponentID = 8020009;
 
     int m_GridWidth;
     int m_GridNumberInARow;
