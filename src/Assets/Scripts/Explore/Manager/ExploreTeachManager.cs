@@ -86,8 +86,8 @@ public class ExploreTeachManager : ExploreManager
             setting.Init(item.m_EndPos, item.m_EndPosEulerY, null);
             setting.SetTextMeshString(key.ToString());
 
-            Transform Node = Obj.transform.Find("EndInterfacePoint");
-            m_HistoryEndPoint.Add(key, Node);
+            Transform interfacePoint = Obj.transform.Find("EndInterfacePoint");
+            m_HistoryEndPoint.Add(key, interfacePoint);
         }
         #endregion
 

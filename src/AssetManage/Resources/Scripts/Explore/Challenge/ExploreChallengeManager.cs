@@ -95,7 +95,7 @@ public class ExploreChallengeManager : ExploreManager
         {
             int index = configKeys[i];
 
-            ExploreConfigItem temp = ConfigUtils.GetConfig<ExploreConfig>().Get(index);
+            ExploreConfigItem levelInfo = ConfigUtils.GetConfig<ExploreConfig>().Get(index);
 
             GameObject newEnd = GameObject.Instantiate(ResourceLoadUtils.Load<GameObject>("Explore/EndPos"));
             newEnd.transform.SetParent(m_EndGroup.transform);
@@ -103,10 +103,10 @@ public class ExploreChallengeManager : ExploreManager
             newEnd.transform.FindChild("Legs").GetComponent<BoxCollider>().enabled = false;
             newEnd.transform.FindChild("Pad").gameObject.SetActive(true);
             ExploreEndPosSetting endPosSetting = newEnd.GetComponent<ExploreEndPosSetting>();
-            endPosSetting.Init(temp.m_EndPos, temp.m_EndPosEulerY, null);
+            endPosSetting.Init(levelInfo.m_EndPos, levelInfo.m_EndPosEulerY, null);
             endPosSetting.SetTextMeshString(index.ToString());
-            Transform t = newEnd.transform.Find("EndInterfacePoint");
-            m_HistoryEndPoint.Add(index, t);
+            Transform interfacePoint = newEnd.transform.Find("EndInterfacePoint");
+            m_HistoryEndPoint.Add(index, interfacePoint);
         }
 
         //设置当前挑战的关卡
@@ -176,10 +176,10 @@ public class ExploreChallengeManager : ExploreManager
             int index = configKeys[i];
             if (index <= m_CompletedHighestLevel)
             {
-                List<int> temp = ConfigUtils.GetConfig<ExploreConfig>().Get(index).m_Areas;
-                foreach (int areaTemp in temp)
+                List<int> areas = ConfigUtils.GetConfig<ExploreConfig>().Get(index).m_Areas;
+                foreach (int area in areas)
                 {
-                    newArea.Add(areaTemp);
+                    newArea.Add(area);
                 }
             }
         }
@@ -206,8 +206,8 @@ public class ExploreChallengeManager : ExploreManager
             int index = configKeys[i];
             if (index <= m_CompletedHighestLevel)
             {
-                ExploreConfigItem temp = ConfigUtils.GetConfig<ExploreConfig>().Get(index);
-                if (temp.m_Stars != null)
+                ExploreConfigItem levelInfo = ConfigUtils.GetConfig<ExploreConfig>().Get(index);
+                if (levelInfo.m_Stars != null)
                 {
                     GameObject starRoot = GameObject.Find("StarParent" + index.ToString());
                     if (starRoot == null)
@@ -217,11 +217,11 @@ public class ExploreChallengeManager : ExploreManager
                         starRoot.transform.SetParent(m_TempGameObjectRoot.transform);
                     }
 
-                    for (int j = 0; j < temp.m_Stars.Length; j++)
+                    for (int j = 0; j < levelInfo.m_Stars.Length; j++)
                     {
                         GameObject star = GameObject.Instantiate(ResourceLoadUtils.Load<GameObject>("Explore/Star"));
                         star.name = "Star";
-                        star.transform.position = temp.m_Stars[j];
+                        star.transform.position = levelInfo.m_Stars[j];
                         m_Stars.Add(star);
 
                         star.transform.SetParent(starRoot.transform, true);
@@ -252,11 +252,11 @@ public class ExploreChallengeManager : ExploreManager
     }
     protected override void AddCurrentLevelPresent()
     {
-        foreach (KeyValuePair<string, int> temp in m_CurrentChallengeLevelInfo.m_UseableComponents)
+        foreach (KeyValuePair<string, int> present in m_CurrentChallengeLevelInfo.m_UseableComponents)
         {
-            m_CreateRail.ComponentLeftNumber[temp.Key] += temp.Value;
-            string comName = m_CreateRail.GetComponentNameByID(temp.Key);
-            PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, m_CreateRail.ComponentLeftNumber[temp.Key].ToInt());
+            m_CreateRail.ComponentLeftNumber[present.Key] += present.Value;
+            string comName = m_CreateRail.GetComponentNameByID(present.Key);
+            PageManager.Instance.CurrentPage.GetNode<ExploreBuildingNode>().SetComponentLeftNumber(comName, m_CreateRail.ComponentLeftNumber[present.Key].ToInt());
         }
     }
 
