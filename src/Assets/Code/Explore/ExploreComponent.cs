@@ -270,14 +270,14 @@ public class ExploreComponent : MonoBehaviour
 	private void SetPosition(Transform comPosition,bool reverse = false)
 	{
 		if (reverse) {
-			GameObject tempP = new GameObject ();
-            tempP.name = transform.name;
-			GameObject EP = transform.FindChild ("EndPoint").gameObject;
-			tempP.transform.position = EP.transform.position;
-            tempP.transform.rotation = EP.transform.rotation;
-            transform.SetParent (tempP.transform);
-			tempP.transform.position = comPosition.position;
-			tempP.transform.rotation = ExploreUtils.CheckLookRotation(-comPosition.forward,comPosition.up,tempP.transform.rotation);
+			GameObject tempParent = new GameObject ();
+            tempParent.name = transform.name;
+			GameObject endPoint = transform.FindChild ("EndPoint").gameObject;
+			tempParent.transform.position = endPoint.transform.position;
+            tempParent.transform.rotation = endPoint.transform.rotation;
+            transform.SetParent (tempParent.transform);
+			tempParent.transform.position = comPosition.position;
+			tempParent.transform.rotation = ExploreUtils.CheckLookRotation(-comPosition.forward,comPosition.up,tempParent.transform.rotation);
 		} else
         {
             transform.position = comPosition.position;

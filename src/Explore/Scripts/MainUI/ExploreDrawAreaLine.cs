@@ -59,22 +59,22 @@ public class ExploreDrawAreaLine
     void CreateCornerFromArea(List<int> areaList)
     {
         m_CornerList.Clear();
-        List<int> temp = new List<int>();
+        List<int> rowAreas = new List<int>();
         int cornerPosX = 0;
         for (int i = 1; i <= m_GridNumberInARow; i++)
         {
-            temp.Clear();
+            rowAreas.Clear();
             foreach (int current in areaList)
             {
                 if (current < (i * m_GridNumberInARow) && current >= ((i - 1) * m_GridNumberInARow))
                 {
-                    temp.Add(current);
+                    rowAreas.Add(current);
                 }
             }
 
-            if (temp.Count > 0)
+            if (rowAreas.Count > 0)
             {
-                cornerPosX = GetXMin(temp);
+                cornerPosX = GetXMin(rowAreas);
                 m_CornerList.Add(new Vector3(cornerPosX, 0f, (i - 1) * m_GridWidth));
                 m_CornerList.Add(new Vector3(cornerPosX, 0f, i * m_GridWidth));
             }
@@ -84,18 +84,18 @@ public class ExploreDrawAreaLine
         //倒序添加
         for (int i = m_GridNumberInARow; i >= 1; i--)
         {
-            temp.Clear();
+            rowAreas.Clear();
             foreach (int current in areaList)
             {
                 if (current < (i * m_GridNumberInARow) && current >= ((i - 1) * m_GridNumberInARow))
                 {
-                    temp.Add(current);
+                    rowAreas.Add(current);
                 }
             }
 
-            if (temp.Count > 0)
+            if (rowAreas.Count > 0)
             {
-                maxCornerPosX = GetXMax(temp);
+                maxCornerPosX = GetXMax(rowAreas);
                 m_CornerList.Add(new Vector3(maxCornerPosX, 0f, i * m_GridWidth));
                 m_CornerList.Add(new Vector3(maxCornerPosX, 0f, (i - 1) * m_GridWidth));
             }
