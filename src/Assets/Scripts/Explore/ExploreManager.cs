@@ -39,7 +39,7 @@ public class ExploreManager : MonoBehaviour
     /// EXPLOREガゲーム状況的Getter
     /// </summary>
     /// <value>EXPLOREガゲーム状況</value>
-    public ExploreManager.ExploreStatus GetStatus
+    public ExploreManager.ExploreStatus Status
     {
         get
         {

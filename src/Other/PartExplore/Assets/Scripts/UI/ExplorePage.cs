@@ -172,7 +172,7 @@ public class ExplorePage : Page
         GetNode<ExploreBonusNode>().Close(false);
         GetNode<ExploreMaskNode>().Close(false);
 
-        ExploreManager.Instance.GetStatus = ExploreManager.ExploreStatus.MainUI;
+        ExploreManager.Instance.Status = ExploreManager.ExploreStatus.MainUI;
     }
 
     public void CloseAllNode()
