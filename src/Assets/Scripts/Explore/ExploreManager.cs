@@ -39,7 +39,7 @@ public class ExploreManager : MonoBehaviour
     /// EXPLOREガゲーム状況的Getter
     /// </summary>
     /// <value>EXPLOREガゲーム状況</value>
-    public ExploreManager.ExploreStatus GetStatus
+    public ExploreManager.ExploreStatus Status
     {
         get
         {
@@ -327,7 +327,7 @@ public class ExploreManager : MonoBehaviour
         m_CarMotion = gameObject.AddComponent<ExploreCarMotion>();
         m_CarMotion.Init();
 
-        m_CarMotion.m_CallBack += CallBack;
+        m_CarMotion.m_ComponentCompleted += ComponentCompleted;
         m_CarMotion.m_AllCompleted += RunComplete;
 
         m_CameraControl = gameObject.AddComponent<ExploreCameraControl>();
@@ -575,14 +575,14 @@ public class ExploreManager : MonoBehaviour
 
     protected void OnDestroy()
     {
-        m_CarMotion.m_CallBack -= CallBack;
+        m_CarMotion.m_ComponentCompleted -= ComponentCompleted;
         ClearAllTempGameObjects();
         Instance = null;
         ConfigUtils.UnloadConfig(typeof(ExploreConfig));
         ConfigUtils.UnloadConfig(typeof(ExploreHelperConfig));
     }
 
-    protected virtual void CallBack(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
+    protected virtual void ComponentCompleted(ExploreComponent.ComponentType type, float enterSpeed, float enterHeight)
     {
         //记录贴组件中获得的分数
         int points = 0;
@@ -663,7 +663,7 @@ public class ExploreManager : MonoBehaviour
 
         if (points > 0)
         {
-            m_Points += (float)points;
+            m_Points += points;
             TipNode.PlayCollectPointsAnimation();
             TipNode.SetCurrentScore(m_Points.ToFloat());
         }
@@ -860,7 +860,7 @@ public class ExploreManager : MonoBehaviour
         if (string.IsNullOrEmpty(data))
         {
             var sb = new StringBuilder();
-            for (int i = 8020001; i <= 8020009; i++)
+            for (int i = ExploreCreateRail.FirstSpecialComponentID; i <= ExploreCreateRail.LastSpecialComponentID; i++)
             {
                 sb.Append(i.ToString() + ";0|");
             }
