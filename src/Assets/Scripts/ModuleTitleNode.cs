@@ -27,7 +27,7 @@ public class ModuleTitleNode : Node
     public bool _hasExamActive = false;
     private Text totalLikeCount;
 
-    private Vector3 FenlatixScoreAnimationSpeed = new Vector3(0.1f, 0.1f, 0);
+    private Vector3 PlaynovateScoreAnimationSpeed = new Vector3(0.1f, 0.1f, 0);
 
     public override void Init(params object[] args)
     {
@@ -252,21 +252,21 @@ public class ModuleTitleNode : Node
             refreshEnegyNumber.Invoke();
         }
 
-        StartCoroutine(FenlatixScoreAnimation());
+        StartCoroutine(PlaynovateScoreAnimation());
     }
 
-    IEnumerator FenlatixScoreAnimation()
+    IEnumerator PlaynovateScoreAnimation()
     {
         Vector3 maxScale = new Vector3(2, 2, 1);
         while (energyNumber.transform.localScale.x < maxScale.x)
         {
-            energyNumber.transform.localScale += FenlatixScoreAnimationSpeed;
+            energyNumber.transform.localScale += PlaynovateScoreAnimationSpeed;
             yield return null;
         }
 
         while (energyNumber.transform.localScale.x > 1)
         {
-            energyNumber.transform.localScale -= FenlatixScoreAnimationSpeed;
+            energyNumber.transform.localScale -= PlaynovateScoreAnimationSpeed;
             yield return null;
         }
 
