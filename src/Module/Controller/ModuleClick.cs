@@ -39,7 +39,7 @@ public class ModuleClick : MonoBehaviour
                     RaycastHit hit;
                     if (Physics.Raycast(ray, out hit))
                     {
-                        FocuslLen(hit.collider.gameObject);
+                        OnClickObject(hit.collider.gameObject);
 
                         if (m_ClickObjCallback != null)
                         {
@@ -52,7 +52,7 @@ public class ModuleClick : MonoBehaviour
     }
 
     #region 摄像机拉近
-    private void FocuslLen(GameObject obj)
+    private void OnClickObject(GameObject obj)
     {
 
         string objName = obj.transform.parent.name;
