@@ -9,7 +9,7 @@ public class ModuleOtherNode : Node
     private Transform buttons;
     private GameObject goButton;
     private GameObject enterButton;
-    private GameObject assessmentButton;
+    private GameObject achievementButton;
 
     private Vector3 HideButtonPosition;
     private Vector3 ShowButtonPosition;
@@ -39,7 +39,7 @@ public class ModuleOtherNode : Node
         anim = buttons.GetComponent<Animation>();
         goButton = buttons.FindChild("Go").gameObject;
         enterButton = buttons.FindChild("Enter").gameObject;
-        assessmentButton = buttons.FindChild("Achievement").gameObject;
+        achievementButton = buttons.FindChild("Achievement").gameObject;
         lightEffect = buttons.FindChild("Effect/light");
 
         UIUtils.RegisterButton("Button/Go/Button", () =>
@@ -71,7 +71,7 @@ public class ModuleOtherNode : Node
         {
             goButton.SetActive(true);
             enterButton.SetActive(false);
-            assessmentButton.SetActive(false);
+            achievementButton.SetActive(false);
             PlayButtonEffect();
         }
         else
@@ -104,7 +104,7 @@ public class ModuleOtherNode : Node
         base.Open();
         RefreshHet(goButton.transform.FindChild("icon"));
         RefreshHet(enterButton.transform.FindChild("icon"));
-        RefreshHet(assessmentButton.transform.FindChild("icon"));
+        RefreshHet(achievementButton.transform.FindChild("icon"));
     }
 
     public void RefreshState(StepPointState state)
@@ -120,7 +120,7 @@ public class ModuleOtherNode : Node
 
         RefreshHet(goButton.transform.FindChild("icon"));
         RefreshHet(enterButton.transform.FindChild("icon"));
-        RefreshHet(assessmentButton.transform.FindChild("icon"));
+        RefreshHet(achievementButton.transform.FindChild("icon"));
     }
 
     public void OnGoClick()
