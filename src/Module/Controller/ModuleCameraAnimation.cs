@@ -211,7 +211,7 @@ public class ModuleCameraAnimation : MonoBehaviour
     {
         _callback = callback;
         ModulePage.Instance.ModuleOtherNode.EnterScreen();
-        StartCoroutine(MoveToFocusUnTipBall());
+        StartCoroutine(MoveBackFromTipBall());
     }
 
     private IEnumerator MoveToFocusTipBall(Vector3 target)
@@ -234,7 +234,7 @@ public class ModuleCameraAnimation : MonoBehaviour
             _callback = null;
         }
     }
-    private IEnumerator MoveToFocusUnTipBall()
+    private IEnumerator MoveBackFromTipBall()
     {
         yield return new WaitForEndOfFrame();
         float tempSize = focusTipBallOutlineSize;
