@@ -122,13 +122,13 @@ public class ModuleTitleNode : Node
     public override void Refresh()
     {
         base.Refresh();
-        int temp = ModuleLocalData.Instance.GetPlaynovateScore();
-        if (temp > ModuleInfo.OldPlaynovateScore)
+        int score = ModuleLocalData.Instance.GetPlaynovateScore();
+        if (score > ModuleInfo.OldPlaynovateScore)
         {
-            ModuleInfo.OldPlaynovateScore = temp;
+            ModuleInfo.OldPlaynovateScore = score;
             StartCoroutine(FlyStarAnimation(() =>
             {
-                energyNumber.text = temp.ToString();
+                energyNumber.text = score.ToString();
             }));
 
         }
