@@ -53,13 +53,13 @@ public class AnimationControl : MonoBehaviour {
 		float maxRatio = 16.0f/9.0f;
 		float ratio = Screen.width*1.0f/(Screen.height*1.0f);
 
-		float ratio_3 = (ratio-minRatio)/(maxRatio-minRatio);
+		float ratioProgress = (ratio-minRatio)/(maxRatio-minRatio);
 
 		
-		float xValue = Mathf.Lerp(_cameraXLerp.x,_cameraXLerp.y,ratio_3);
-		float yValue = Mathf.Lerp(_cameraYLerp.x,_cameraYLerp.y,ratio_3);
+		float xValue = Mathf.Lerp(_cameraXLerp.x,_cameraXLerp.y,ratioProgress);
+		float yValue = Mathf.Lerp(_cameraYLerp.x,_cameraYLerp.y,ratioProgress);
 
-		float zValue = Mathf.Lerp(_cameraZLerp.x,_cameraZLerp.y,ratio_3);
+		float zValue = Mathf.Lerp(_cameraZLerp.x,_cameraZLerp.y,ratioProgress);
 		
 		_camera.transform.localPosition = new Vector3(xValue,yValue,zValue);
 		
