@@ -53,14 +53,14 @@ public class StepPointConfig : Miroza.Config.IConfig
 
     public delegate bool GetScoreDelegate(StepPointConfigItem item);
 
-    public int GetScore(GetScoreDelegate gsd)
+    public int GetScore(GetScoreDelegate isCounted)
     {
         int score = 0;
-        if (gsd != null)
+        if (isCounted != null)
         {
             foreach (StepPointConfigItem item in _items.Values)
             {
-                if (gsd(item)) score += item.score;
+                if (isCounted(item)) score += item.score;
             }
         }
         return score;
