@@ -289,16 +289,16 @@ public class ModuleController : MonoBehaviour {
             effectTrans.localScale = Vector3.zero;
         }
 
-        StepPointConfigItem lastStepPointItems = new StepPointConfigItem();
+        StepPointConfigItem lastStepPointItem = new StepPointConfigItem();
 
         int targetPointIndex = targetPoints.Count - 2;
         if(targetPointIndex >= 0) {
             ModuleLocalData.Instance.MoveStep(targetPointIndex + 1);
-            lastStepPointItems = ModuleLocalData.Instance.GetCurrentItem();
+            lastStepPointItem = ModuleLocalData.Instance.GetCurrentItem();
 
             tipBallTarget = targetPoints[targetPointIndex];
             tipBallTarget.y = tipBall.transform.position.y;
-            if(lastStepPointItems.isTerminal) {
+            if(lastStepPointItem.isTerminal) {
                 tipBallTarget = ModuleConstantData.Instance.TipballPositionInExplore;
             }
 
@@ -307,7 +307,7 @@ public class ModuleController : MonoBehaviour {
 
             Vector3 middlePoint = nextPoint - tipBallTarget;
 
-            if(lastStepPointItems.isTerminal) {
+            if(lastStepPointItem.isTerminal) {
                 middlePoint = new Vector3(ModuleConstantData.Instance.TipballInExploreLookAtTarget.x - tipBallTarget.x, 0f, ModuleConstantData.Instance.TipballInExploreLookAtTarget.z - tipBallTarget.z);
             }
 
@@ -336,7 +336,7 @@ public class ModuleController : MonoBehaviour {
                 }
             }
 
-            if(lastStepPointItems.isTerminal) {
+            if(lastStepPointItem.isTerminal) {
                 tipBall.transform.LookAt(ModuleConstantData.Instance.TipballInExploreLookAtTarget);
             }
             else {
@@ -344,13 +344,13 @@ public class ModuleController : MonoBehaviour {
             }
         }
 
-        if(!lastStepPointItems.stepPointType.Equals(StepPointType.Empty)) {
-            ReadyStep(lastStepPointItems);
+        if(!lastStepPointItem.stepPointType.Equals(StepPointType.Empty)) {
+            ReadyStep(lastStepPointItem);
         }
 
-        RefreshStepPointArtPresent(lastStepPointItems);
+        RefreshStepPointArtPresent(lastStepPointItem);
 
-        if(lastStepPointItems.stepPointType.Equals(StepPointType.Empty)) {
+        if(lastStepPointItem.stepPointType.Equals(StepPointType.Empty)) {
             TipBallMoveDone();
         }
         else {
