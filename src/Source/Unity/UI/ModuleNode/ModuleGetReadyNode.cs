@@ -21,7 +21,7 @@ public class ModuleGetReadyNode : Node
 
     public delegate void OnGoClickDelegate(StepPointConfigItem item);
 
-    public delegate void ExecutePlay(Text record,Text beyond,GameObject[] starts, StepPointConfigItem item);
+    public delegate void ExecutePlay(Text record,Text beyond,GameObject[] stars, StepPointConfigItem item);
 
     public static ExecutePlay ExecutePlayCallback;
 
