@@ -439,27 +439,27 @@ public class ModuleLocalData : ISaveData
     {
         Dictionary<int, Dictionary<string, PlayLevelData>> result = new Dictionary<int, Dictionary<string, PlayLevelData>>();
 
-        string[] dt = data.Split(new string[] { "&&" }, StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0; i < dt.Length; i++)
+        string[] plays = data.Split(new string[] { "&&" }, StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0; i < plays.Length; i++)
         {
-            string[] dt2 = dt[i].Split('$');
+            string[] playParts = plays[i].Split('$');
 
             Dictionary<string, PlayLevelData> dic = new Dictionary<string, PlayLevelData>();
-            string[] dt3 = dt2[1].Split(new char[] {'*'}, StringSplitOptions.RemoveEmptyEntries);
-            for (int j = 0; j < dt3.Length; j++)
+            string[] levels = playParts[1].Split(new char[] {'*'}, StringSplitOptions.RemoveEmptyEntries);
+            for (int j = 0; j < levels.Length; j++)
             {
                 PlayLevelData play = new PlayLevelData();
 
-                string[] dt4 = dt3[j].Split(new char[]{ ','},StringSplitOptions.None);
-                play.Id = dt4[0];
-                play.IsFinish = bool.Parse(dt4[1]);
-                play.Rank = int.Parse(dt4[2]);
-                play.RecordData = dt4[3];
-                play.IsFinishTutorial = int.Parse(dt4[4]);
+                string[] fields = levels[j].Split(new char[]{ ','},StringSplitOptions.None);
+                play.Id = fields[0];
+                play.IsFinish = bool.Parse(fields[1]);
+                play.Rank = int.Parse(fields[2]);
+                play.RecordData = fields[3];
+                play.IsFinishTutorial = int.Parse(fields[4]);
                 dic.Add(play.Id, play);
             }
 
-            result.Add(int.Parse(dt2[0]), dic);
+            result.Add(int.Parse(playParts[0]), dic);
 
         }
         return result;
