@@ -106,14 +106,13 @@ public class StepPointArtProcess : MonoBehaviour
 
     public void RefreshPassUnfinishStar(int step,bool isShow,float scale = 1)
     {
-        GameObject t = ModuleDataBase.Instance.PassUnfinishStar;
         if(isShow)
         {
             if(!ModuleController.Instance.GetStarGameObjects.ContainsKey(step))
             {
-                GameObject GO = GameObject.Instantiate(t, ModuleController.Instance.GetStepTrans[step].position, Quaternion.identity);
-                GO.transform.position += new Vector3(0, 0.8f, 0);
-                ModuleController.Instance.GetStarGameObjects.Add(step, GO);
+                GameObject star = GameObject.Instantiate(ModuleDataBase.Instance.PassUnfinishStar, ModuleController.Instance.GetStepTrans[step].position, Quaternion.identity);
+                star.transform.position += new Vector3(0, 0.8f, 0);
+                ModuleController.Instance.GetStarGameObjects.Add(step, star);
             }
         }
         else
