@@ -71,7 +71,7 @@ public class ModuleController : MonoBehaviour {
     }
 
     void InitGameObject() {
-        tipBall = (GameObject)Instantiate(ModuleDataBase.Instance.TipBall, Vector3.one, Quaternion.identity);
+        tipBall = Instantiate(ModuleDataBase.Instance.TipBall, Vector3.one, Quaternion.identity);
         tipBall.transform.SetParent(transform.parent);
         boxTransform.gameObject.SetActive(false);
     }
