@@ -122,7 +122,7 @@ public class GameSuccessNode : Node, IExtraAsset
         this.tipText.text = tipText;
         if (starNum > 0)
         {
-            Sprite isMeetGoal = starList.transform.Find("1").GetComponent<Image>().sprite;
+            Sprite metStarSprite = starList.transform.Find("1").GetComponent<Image>().sprite;
             Image star2Get = starList.transform.Find("2").GetComponent<Image>();
             Image star3Get = starList.transform.Find("3").GetComponent<Image>();
             if (starNum < 3)
@@ -131,7 +131,7 @@ public class GameSuccessNode : Node, IExtraAsset
             }
             else
             {
-                star3Get.sprite = isMeetGoal;
+                star3Get.sprite = metStarSprite;
             }
 
             if (starNum < 2)
@@ -140,7 +140,7 @@ public class GameSuccessNode : Node, IExtraAsset
             }
             else
             {
-                star2Get.sprite = isMeetGoal;
+                star2Get.sprite = metStarSprite;
             }
         }
         else
