@@ -86,13 +86,13 @@ public class OptionNode : Node
     public override void Refresh()
     {
         base.Refresh();
-        bool sfxVolume = AudioManager.Instance.Sfx;
-        bool musicVolume = AudioManager.Instance.Music;
+        bool sfxOn = AudioManager.Instance.Sfx;
+        bool musicOn = AudioManager.Instance.Music;
 
-        _sfxBtn.transform.FindChild("Yes").gameObject.SetActive(sfxVolume);
-        _sfxBtn.transform.FindChild("No").gameObject.SetActive(!sfxVolume);
-        _bgmBtn.transform.FindChild("Yes").gameObject.SetActive(musicVolume);
-        _bgmBtn.transform.FindChild("No").gameObject.SetActive(!musicVolume);
+        _sfxBtn.transform.FindChild("Yes").gameObject.SetActive(sfxOn);
+        _sfxBtn.transform.FindChild("No").gameObject.SetActive(!sfxOn);
+        _bgmBtn.transform.FindChild("Yes").gameObject.SetActive(musicOn);
+        _bgmBtn.transform.FindChild("No").gameObject.SetActive(!musicOn);
 
         _nickNameInput.text = PlayerInfo.Instance.Nickname;
     }
