@@ -56,10 +56,10 @@ public class ModuleClick : MonoBehaviour
     {
 
         string objName = obj.transform.parent.name;
-        int index = 0;
-        if (int.TryParse(objName, out index))
+        int stepId = 0;
+        if (int.TryParse(objName, out stepId))
         {
-            StepPointConfigItem item = ConfigUtils.GetConfig<StepPointConfig>().Get(index);
+            StepPointConfigItem item = ConfigUtils.GetConfig<StepPointConfig>().Get(stepId);
             if (ModuleCameraAnimation.cameraState == ModuleCameraAnimation.CameraState.FocusingSpecialObj
                 && ModuleCameraAnimation.CurrentCameraAnimationIndex != item.belong)
             {
