@@ -173,8 +173,7 @@ public class ModuleController : MonoBehaviour {
             stepStatus = ModuleLocalData.Instance.GetStepPointState(item.id);
         }
         if(SetExtraArtCallback != null) {
-            Transform thisStepTrans = stepTransforms[item.id];
-            SetExtraArtCallback(item, stepStatus, thisStepTrans);
+            SetExtraArtCallback(item, stepStatus, stepTransforms[item.id]);
         }
     }
 
