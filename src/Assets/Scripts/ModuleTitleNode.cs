@@ -27,7 +27,7 @@ public class ModuleTitleNode : Node
     public bool _hasExamActive = false;
     private Text totalLikeCount;
 
-    private Vector3 FenlatixScoreAnimationSpeed = new Vector3(0.1f, 0.1f, 0);
+    private Vector3 PlaynovateScoreAnimationSpeed = new Vector3(0.1f, 0.1f, 0);
 
     public override void Init(params object[] args)
     {
@@ -122,13 +122,13 @@ public class ModuleTitleNode : Node
     public override void Refresh()
     {
         base.Refresh();
-        int temp = ModuleLocalData.Instance.GetPlaynovateScore();
-        if (temp > ModuleInfo.OldPlaynovateScore)
+        int score = ModuleLocalData.Instance.GetPlaynovateScore();
+        if (score > ModuleInfo.OldPlaynovateScore)
         {
-            ModuleInfo.OldPlaynovateScore = temp;
+            ModuleInfo.OldPlaynovateScore = score;
             StartCoroutine(FlyStarAnimation(() =>
             {
-                energyNumber.text = temp.ToString();
+                energyNumber.text = score.ToString();
             }));
 
         }
@@ -252,21 +252,21 @@ public class ModuleTitleNode : Node
             refreshEnegyNumber.Invoke();
         }
 
-        StartCoroutine(FenlatixScoreAnimation());
+        StartCoroutine(PlaynovateScoreAnimation());
     }
 
-    IEnumerator FenlatixScoreAnimation()
+    IEnumerator PlaynovateScoreAnimation()
     {
         Vector3 maxScale = new Vector3(2, 2, 1);
         while (energyNumber.transform.localScale.x < maxScale.x)
         {
-            energyNumber.transform.localScale += FenlatixScoreAnimationSpeed;
+            energyNumber.transform.localScale += PlaynovateScoreAnimationSpeed;
             yield return null;
         }
 
         while (energyNumber.transform.localScale.x > 1)
         {
-            energyNumber.transform.localScale -= FenlatixScoreAnimationSpeed;
+            energyNumber.transform.localScale -= PlaynovateScoreAnimationSpeed;
             yield return null;
         }
 

@@ -39,7 +39,7 @@ public class ModuleClick : MonoBehaviour
                     RaycastHit hit;
                     if (Physics.Raycast(ray, out hit))
                     {
-                        FocuslLen(hit.collider.gameObject);
+                        OnClickObject(hit.collider.gameObject);
 
                         if (m_ClickObjCallback != null)
                         {
@@ -52,14 +52,14 @@ public class ModuleClick : MonoBehaviour
     }
 
     #region 摄像机拉近
-    private void FocuslLen(GameObject obj)
+    private void OnClickObject(GameObject obj)
     {
 
         string objName = obj.transform.parent.name;
-        int index = 0;
-        if (int.TryParse(objName, out index))
+        int stepId = 0;
+        if (int.TryParse(objName, out stepId))
         {
-            StepPointConfigItem item = ConfigUtils.GetConfig<StepPointConfig>().Get(index);
+            StepPointConfigItem item = ConfigUtils.GetConfig<StepPointConfig>().Get(stepId);
             if (ModuleCameraAnimation.cameraState == ModuleCameraAnimation.CameraState.FocusingSpecialObj
                 && ModuleCameraAnimation.CurrentCameraAnimationIndex != item.belong)
             {

@@ -71,7 +71,7 @@ public class ModuleController : MonoBehaviour {
     }
 
     void InitGameObject() {
-        tipBall = (GameObject)Instantiate(ModuleDataBase.Instance.TipBall, Vector3.one, Quaternion.identity);
+        tipBall = Instantiate(ModuleDataBase.Instance.TipBall, Vector3.one, Quaternion.identity);
         tipBall.transform.SetParent(transform.parent);
         boxTransform.gameObject.SetActive(false);
     }
@@ -173,8 +173,7 @@ public class ModuleController : MonoBehaviour {
             stepStatus = ModuleLocalData.Instance.GetStepPointState(item.id);
         }
         if(SetExtraArtCallback != null) {
-            Transform thisStepTrans = stepTransforms[item.id];
-            SetExtraArtCallback(item, stepStatus, thisStepTrans);
+            SetExtraArtCallback(item, stepStatus, stepTransforms[item.id]);
         }
     }
 
@@ -289,16 +288,16 @@ public class ModuleController : MonoBehaviour {
             effectTrans.localScale = Vector3.zero;
         }
 
-        StepPointConfigItem lastStepPointItems = new StepPointConfigItem();
+        StepPointConfigItem lastStepPointItem = new StepPointConfigItem();
 
         int targetPointIndex = targetPoints.Count - 2;
         if(targetPointIndex >= 0) {
             ModuleLocalData.Instance.MoveStep(targetPointIndex + 1);
-            lastStepPointItems = ModuleLocalData.Instance.GetCurrentItem();
+            lastStepPointItem = ModuleLocalData.Instance.GetCurrentItem();
 
             tipBallTarget = targetPoints[targetPointIndex];
             tipBallTarget.y = tipBall.transform.position.y;
-            if(lastStepPointItems.isTerminal) {
+            if(lastStepPointItem.isTerminal) {
                 tipBallTarget = ModuleConstantData.Instance.TipballPositionInExplore;
             }
 
@@ -307,7 +306,7 @@ public class ModuleController : MonoBehaviour {
 
             Vector3 middlePoint = nextPoint - tipBallTarget;
 
-            if(lastStepPointItems.isTerminal) {
+            if(lastStepPointItem.isTerminal) {
                 middlePoint = new Vector3(ModuleConstantData.Instance.TipballInExploreLookAtTarget.x - tipBallTarget.x, 0f, ModuleConstantData.Instance.TipballInExploreLookAtTarget.z - tipBallTarget.z);
             }
 
@@ -336,7 +335,7 @@ public class ModuleController : MonoBehaviour {
                 }
             }
 
-            if(lastStepPointItems.isTerminal) {
+            if(lastStepPointItem.isTerminal) {
                 tipBall.transform.LookAt(ModuleConstantData.Instance.TipballInExploreLookAtTarget);
             }
             else {
@@ -344,13 +343,13 @@ public class ModuleController : MonoBehaviour {
             }
         }
 
-        if(!lastStepPointItems.stepPointType.Equals(StepPointType.Empty)) {
-            ReadyStep(lastStepPointItems);
+        if(!lastStepPointItem.stepPointType.Equals(StepPointType.Empty)) {
+            ReadyStep(lastStepPointItem);
         }
 
-        RefreshStepPointArtPresent(lastStepPointItems);
+        RefreshStepPointArtPresent(lastStepPointItem);
 
-        if(lastStepPointItems.stepPointType.Equals(StepPointType.Empty)) {
+        if(lastStepPointItem.stepPointType.Equals(StepPointType.Empty)) {
             TipBallMoveDone();
         }
         else {
