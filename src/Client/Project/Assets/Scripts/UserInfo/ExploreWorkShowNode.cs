@@ -954,8 +954,8 @@ public class ExploreWorkShowNode : Node, IExtraAsset
             {
                 string suffix = data.TryGetString("thumbnail_suffix");
                 string staticHost = data.TryGetString("static_server");
-                string uploadF = data.TryGetString("upload_folder");
-                string ssF = data.TryGetString("screenshot_folder");
+                string uploadFolder = data.TryGetString("upload_folder");
+                string screenshotFolder = data.TryGetString("screenshot_folder");
                 var otherDatas = data["other_data"];
                 if (otherDatas.IsArray)
                 {
@@ -968,9 +968,9 @@ public class ExploreWorkShowNode : Node, IExtraAsset
                         userData.Ranking = int.Parse(otherDatas[i].TryGetString("r"));
                         userData.UserLikeCount = int.Parse(otherDatas[i].TryGetString("d"));
                         userData.IsLikedUser = int.Parse(otherDatas[i].TryGetString("l")) == 0 ? false : true;
-                        string path = string.Format("{0}/{1}/{2}/{3}/{4}", uploadF,
+                        string path = string.Format("{0}/{1}/{2}/{3}/{4}", uploadFolder,
                             userData.UUID.Substring(userData.UUID.Length - 2), userData.UUID.Substring(userData.UUID.Length - 7, 3),
-                            userData.UUID, ssF);
+                            userData.UUID, screenshotFolder);
 
                         var screenshots = otherDatas[i]["s"];
                         if (screenshots.IsArray)
