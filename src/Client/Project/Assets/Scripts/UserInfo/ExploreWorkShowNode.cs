@@ -264,7 +264,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
                 string localPath = _myUserData_WS.WorkDatas[i].SmallTextureUrl;
                 _workBtns[i].Find("Mask/Texture").GetComponent<Image>().sprite = ExploreLikeUtils.LoadTextureFromLocal<Sprite>(localPath);
                 _workBtns[i].Find("Name").GetComponent<Text>().text = _myUserData_WS.WorkDatas[i].SmallTextureUrl.Split('@')[0];
-                this.RefreshWellCount(i);
+                this.RefreshWorkLikeCount(i);
             }
             else
             {
@@ -301,14 +301,14 @@ public class ExploreWorkShowNode : Node, IExtraAsset
         if (_loadMyLarge)
         {
             _loadMyLarge = false;
-            var ws = _myUserData_WS.WorkDatas.Count;
+            var workCount = _myUserData_WS.WorkDatas.Count;
             if (left)
             {
-                _currentWorkBtnIndex = ((--_currentWorkBtnIndex) < 0) ? Mathf.Max(0, ws - 1) : _currentWorkBtnIndex;
+                _currentWorkBtnIndex = ((--_currentWorkBtnIndex) < 0) ? Mathf.Max(0, workCount - 1) : _currentWorkBtnIndex;
             }
             else
             {
-                _currentWorkBtnIndex = ((++_currentWorkBtnIndex) > ws - 1) ? 0 : _currentWorkBtnIndex;
+                _currentWorkBtnIndex = ((++_currentWorkBtnIndex) > workCount - 1) ? 0 : _currentWorkBtnIndex;
             }
             this.StartCoroutine(this.OpenMyWork());
         }
@@ -326,8 +326,8 @@ public class ExploreWorkShowNode : Node, IExtraAsset
                 if (result == PromptManager.Result.OK)
                 {
                     ParentPage.GetNode<ExploreLikeNode>().DeleteWorkData(_myUserData_WS.WorkDatas[_currentWorkBtnIndex].Symbol, true);
-                    var ws = _myUserData_WS.WorkDatas.Count;
-                    _currentWorkBtnIndex = ((_currentWorkBtnIndex > ws - 1)) ? 0 : _currentWorkBtnIndex;
+                    var workCount = _myUserData_WS.WorkDatas.Count;
+                    _currentWorkBtnIndex = ((_currentWorkBtnIndex > workCount - 1)) ? 0 : _currentWorkBtnIndex;
                     this.StartCoroutine(this.OpenMyWork());
                     PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(5003));
                 }
@@ -358,10 +358,10 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void GetAllLikeData()
     {
-        this.RequestGetAllLike(RefreshWellCount);
+        this.RequestGetAllLike(RefreshWorkLikeCount);
     }
 
-    private void RefreshWellCount(int index)
+    private void RefreshWorkLikeCount(int index)
     {
         if (index < _workBtns.Count)
         {
