@@ -21,7 +21,7 @@ public class ExploreLikeNode : Node, IExtraAsset {
     public readonly int _defaultIndex = 0;
 
     public readonly string _defaultName = "游戏小伙伴";
-    private readonly string _defaultWellCount = "99";
+    private readonly string _defaultLikeCount = "99";
 
     private bool _dragState;
     private bool _begin;
@@ -135,16 +135,16 @@ public class ExploreLikeNode : Node, IExtraAsset {
         };
 
         _maskList.Clear();
-        var par = _otherShow.Find("Mask");
-        for (int i = 0; i < par.childCount; i++) {
-            _maskList.Add(par.GetChild(i));
+        var maskParent = _otherShow.Find("Mask");
+        for (int i = 0; i < maskParent.childCount; i++) {
+            _maskList.Add(maskParent.GetChild(i));
         }
         _maskList.Reverse();
 
         _pointList.Clear();
-        var par2 = _otherShow.Find("Point");
-        for (int i = 0; i < par2.childCount; i++) {
-            _pointList.Add(par2.GetChild(i).GetComponent<Image>());
+        var pointParent = _otherShow.Find("Point");
+        for (int i = 0; i < pointParent.childCount; i++) {
+            _pointList.Add(pointParent.GetChild(i).GetComponent<Image>());
         }
         _pointList.Reverse();
 
@@ -161,7 +161,7 @@ public class ExploreLikeNode : Node, IExtraAsset {
             }
         } else {
             _otherShow.Find("Name").GetComponent<Text>().text = _defaultName;
-            _otherShow.Find("Count").GetComponent<Text>().text = _defaultWellCount;
+            _otherShow.Find("Count").GetComponent<Text>().text = _defaultLikeCount;
         }
     }
 
@@ -172,9 +172,9 @@ public class ExploreLikeNode : Node, IExtraAsset {
             _autoTime = _autoTimeSpan;
 
             if (_endPosition != Vector2.zero) {
-                Vector2 dragDiv = _endPosition - _beginPosition;
-                if (Mathf.Abs(dragDiv.x) > _dragDistane) {
-                    if (dragDiv.x > 0) {
+                Vector2 dragDelta = _endPosition - _beginPosition;
+                if (Mathf.Abs(dragDelta.x) > _dragDistane) {
+                    if (dragDelta.x > 0) {
                         _currentMaskIndex++;
                         _currentMaskIndex = _currentMaskIndex == _maskList.Count ? 0 : _currentMaskIndex;
                         ParentPage.StartCoroutine(UpdateMaskAnimation(_pointList, _maskList, _currentMaskIndex, _changeSpeed));
