@@ -59,12 +59,12 @@ public class ExploreWorkShowNode : Node, IExtraAsset
         get { return ParentPage.GetNode<ExploreLikeNode>()._defaultIndex; }
     }
 
-    private UserData _myUserData_WS
+    private UserData _myUserData
     {
         get { return ParentPage.GetNode<ExploreLikeNode>().MyUserData; }
         set { ParentPage.GetNode<ExploreLikeNode>().MyUserData = value; }
     }
-    private List<UserData> _userDatasList_WS
+    private List<UserData> _userDatasList
     {
         get { return _isSearchState ? _searchDataList : ParentPage.GetNode<ExploreLikeNode>().UserDatasList; }
         set { if (_isSearchState) _searchDataList = value; else ParentPage.GetNode<ExploreLikeNode>().UserDatasList = value; }
@@ -253,17 +253,17 @@ public class ExploreWorkShowNode : Node, IExtraAsset
         this._workBtnView.vertical = false;
         this.SetTipText(string.Empty);
 
-        if (_myUserData_WS.WorkDatas.Count == 0)
+        if (_myUserData.WorkDatas.Count == 0)
             PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(40055));
 
         for (int i = 0; i < _workBtns.Count; i++)
         {
-            if (i < _myUserData_WS.WorkDatas.Count)
+            if (i < _myUserData.WorkDatas.Count)
             {
                 _workBtns[i].gameObject.SetActive(true);
-                string localPath = _myUserData_WS.WorkDatas[i].SmallTextureUrl;
+                string localPath = _myUserData.WorkDatas[i].SmallTextureUrl;
                 _workBtns[i].Find("Mask/Texture").GetComponent<Image>().sprite = ExploreLikeUtils.LoadTextureFromLocal<Sprite>(localPath);
-                _workBtns[i].Find("Name").GetComponent<Text>().text = _myUserData_WS.WorkDatas[i].SmallTextureUrl.Split('@')[0];
+                _workBtns[i].Find("Name").GetComponent<Text>().text = _myUserData.WorkDatas[i].SmallTextureUrl.Split('@')[0];
                 this.RefreshWorkLikeCount(i);
             }
             else
@@ -278,12 +278,12 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private IEnumerator OpenMyWork()
     {
-        if (_myUserData_WS.WorkDatas.Count > 0 && _currentWorkBtnIndex < _myUserData_WS.WorkDatas.Count)
+        if (_myUserData.WorkDatas.Count > 0 && _currentWorkBtnIndex < _myUserData.WorkDatas.Count)
         {
             _workOpen = true;
             _workBtnView.gameObject.SetActive(false);
-            _myPanel.Find("Count").GetComponent<Text>().text = _myUserData_WS.WorkDatas[_currentWorkBtnIndex].LikeCount.ToString();
-            string localPath = _myUserData_WS.WorkDatas[_currentWorkBtnIndex].LargeTextureUrl;
+            _myPanel.Find("Count").GetComponent<Text>().text = _myUserData.WorkDatas[_currentWorkBtnIndex].LikeCount.ToString();
+            string localPath = _myUserData.WorkDatas[_currentWorkBtnIndex].LargeTextureUrl;
             _myPanel.Find("Mask/Texture").GetComponent<Image>().sprite = ExploreLikeUtils.LoadTextureFromLocal<Sprite>(localPath);
             _myPanel.gameObject.SetActive(true);
         }
@@ -301,7 +301,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
         if (_loadMyLarge)
         {
             _loadMyLarge = false;
-            var workCount = _myUserData_WS.WorkDatas.Count;
+            var workCount = _myUserData.WorkDatas.Count;
             if (left)
             {
                 _currentWorkBtnIndex = ((--_currentWorkBtnIndex) < 0) ? Mathf.Max(0, workCount - 1) : _currentWorkBtnIndex;
@@ -325,8 +325,8 @@ public class ExploreWorkShowNode : Node, IExtraAsset
             {
                 if (result == PromptManager.Result.OK)
                 {
-                    ParentPage.GetNode<ExploreLikeNode>().DeleteWorkData(_myUserData_WS.WorkDatas[_currentWorkBtnIndex].Symbol, true);
-                    var workCount = _myUserData_WS.WorkDatas.Count;
+                    ParentPage.GetNode<ExploreLikeNode>().DeleteWorkData(_myUserData.WorkDatas[_currentWorkBtnIndex].Symbol, true);
+                    var workCount = _myUserData.WorkDatas.Count;
                     _currentWorkBtnIndex = ((_currentWorkBtnIndex > workCount - 1)) ? 0 : _currentWorkBtnIndex;
                     this.StartCoroutine(this.OpenMyWork());
                     PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(5003));
@@ -336,9 +336,9 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void ShareMyWork()
     {
-        string localTextPath = _myUserData_WS.WorkDatas[_currentWorkBtnIndex].SmallTextureUrl;
+        string localTextPath = _myUserData.WorkDatas[_currentWorkBtnIndex].SmallTextureUrl;
         var thumbTex = ExploreLikeUtils.LoadTextureFromLocal<Texture2D>(localTextPath);
-        localTextPath = _myUserData_WS.WorkDatas[_currentWorkBtnIndex].LargeTextureUrl;
+        localTextPath = _myUserData.WorkDatas[_currentWorkBtnIndex].LargeTextureUrl;
         var contentTex = ExploreLikeUtils.LoadTextureFromLocal<Texture2D>(localTextPath);
 
         var shareNode = (ShareNode)ParentPage.AddNode<ShareNode>(true, false);
@@ -365,10 +365,10 @@ public class ExploreWorkShowNode : Node, IExtraAsset
     {
         if (index < _workBtns.Count)
         {
-            _workBtns[index].Find("Count").GetComponent<Text>().text = _myUserData_WS.WorkDatas[index].LikeCount.ToString();
+            _workBtns[index].Find("Count").GetComponent<Text>().text = _myUserData.WorkDatas[index].LikeCount.ToString();
             if (_workOpen && index == _currentWorkBtnIndex)
             {
-                _myPanel.Find("Count").GetComponent<Text>().text = _myUserData_WS.WorkDatas[_currentWorkBtnIndex].LikeCount.ToString();
+                _myPanel.Find("Count").GetComponent<Text>().text = _myUserData.WorkDatas[_currentWorkBtnIndex].LikeCount.ToString();
             }
         }
     }
@@ -386,17 +386,17 @@ public class ExploreWorkShowNode : Node, IExtraAsset
                     for (int i = 0; i < infos.Count; i++)
                     {
                         var idx = int.Parse(infos[i].TryGetString("idx"));
-                        int workIndex = ParentPage.GetNode<ExploreLikeNode>().FindIndexInUserDate(_myUserData_WS.WorkDatas, idx);
+                        int workIndex = ParentPage.GetNode<ExploreLikeNode>().FindIndexInUserDate(_myUserData.WorkDatas, idx);
                         if (workIndex != -1)
                         {
-                            _myUserData_WS.WorkDatas[workIndex].LikeCount = int.Parse(infos[i].TryGetString("cnt"));
+                            _myUserData.WorkDatas[workIndex].LikeCount = int.Parse(infos[i].TryGetString("cnt"));
                             var nicks = infos[i]["nick"];
                             if (nicks.IsArray)
                             {
-                                _myUserData_WS.WorkDatas[workIndex].LikeNames.Clear();
+                                _myUserData.WorkDatas[workIndex].LikeNames.Clear();
                                 for (int j = 0; j < nicks.Count; j++)
                                 {
-                                    _myUserData_WS.WorkDatas[workIndex].LikeNames.Add(nicks[j].ToString());
+                                    _myUserData.WorkDatas[workIndex].LikeNames.Add(nicks[j].ToString());
                                 }
                             }
 
@@ -426,15 +426,15 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
         for (int i = 0; i < _workBtns.Count; i++)
         {
-            if (i < _userDatasList_WS.Count)
+            if (i < _userDatasList.Count)
             {
-                if (_defaultIndex < _userDatasList_WS[i].WorkDatas.Count)
+                if (_defaultIndex < _userDatasList[i].WorkDatas.Count)
                 {
                     _workBtns[i].gameObject.SetActive(true);
                     this.LoadWorkBtnTexture(i, _defaultIndex);
-                    _workBtns[i].Find("Count").GetComponent<Text>().text = _userDatasList_WS[i].WorkDatas[_defaultIndex].LikeCount.ToString();
+                    _workBtns[i].Find("Count").GetComponent<Text>().text = _userDatasList[i].WorkDatas[_defaultIndex].LikeCount.ToString();
 
-                    _workBtns[i].Find("Name").GetComponent<Text>().text = _userDatasList_WS[i].Name;
+                    _workBtns[i].Find("Name").GetComponent<Text>().text = _userDatasList[i].Name;
                     continue;
                 }
                 else
@@ -452,7 +452,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void OpenOtherWork()
     {
-        if (_currentWorkBtnIndex < _userDatasList_WS.Count && _userDatasList_WS[_currentWorkBtnIndex].WorkDatas.Count > 0)
+        if (_currentWorkBtnIndex < _userDatasList.Count && _userDatasList[_currentWorkBtnIndex].WorkDatas.Count > 0)
         {
             _workOpen = true;
             _workBtnView.gameObject.SetActive(false);
@@ -462,10 +462,10 @@ public class ExploreWorkShowNode : Node, IExtraAsset
             this.LoadOtherAllSmallTexture();
             this.RefreshLikeCount();
 
-            _otherPanel.Find("User/Name").GetComponent<Text>().text = _userDatasList_WS[_currentWorkBtnIndex].Name;
-            _otherPanel.Find("Right/Count").GetComponent<Text>().text = _userDatasList_WS[_currentWorkBtnIndex].UserLikeCount.ToString();
+            _otherPanel.Find("User/Name").GetComponent<Text>().text = _userDatasList[_currentWorkBtnIndex].Name;
+            _otherPanel.Find("Right/Count").GetComponent<Text>().text = _userDatasList[_currentWorkBtnIndex].UserLikeCount.ToString();
             var layout = _otherBtnView.content.GetComponent<GridLayoutGroup>();
-            var counts = _userDatasList_WS[_currentWorkBtnIndex].WorkDatas.Count;
+            var counts = _userDatasList[_currentWorkBtnIndex].WorkDatas.Count;
             _otherBtnView.content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, (layout.cellSize.y + layout.spacing.y) * counts);
             _otherPanel.gameObject.SetActive(true);
             _otherBtnView.transform.Find("Scrollbar Vertical").GetComponent<Scrollbar>().value = 1f;
@@ -499,11 +499,11 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void RefreshLikeCount()
     {
-        if (_currentOtherBtnIndex < _userDatasList_WS[_currentWorkBtnIndex].WorkDatas.Count)
+        if (_currentOtherBtnIndex < _userDatasList[_currentWorkBtnIndex].WorkDatas.Count)
         {
-            string count = _userDatasList_WS[_currentWorkBtnIndex].WorkDatas[_currentOtherBtnIndex].LikeCount.ToString();
+            string count = _userDatasList[_currentWorkBtnIndex].WorkDatas[_currentOtherBtnIndex].LikeCount.ToString();
             _otherPanel.Find("LargeTexture/Count").GetComponent<Text>().text = count;
-            if (_userDatasList_WS[_currentWorkBtnIndex].WorkDatas[_currentOtherBtnIndex].IsLiked)
+            if (_userDatasList[_currentWorkBtnIndex].WorkDatas[_currentOtherBtnIndex].IsLiked)
             {
                 _otherPanel.Find("LargeTexture/BtnLike/Xin").GetComponent<Image>().color = _likedColor;
             }
@@ -511,7 +511,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
             {
                 _otherPanel.Find("LargeTexture/BtnLike/Xin").GetComponent<Image>().color = _normalColor;
             }
-            int totalLikes = _userDatasList_WS[_currentWorkBtnIndex].TotalLikes;
+            int totalLikes = _userDatasList[_currentWorkBtnIndex].TotalLikes;
             _otherPanel.Find("User/Like/Count").GetComponent<Text>().text = totalLikes.ToString();
         }
     }
@@ -528,9 +528,9 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
             if (success)
             {
-                _userDatasList_WS[index0].WorkDatas[index1].LikeCount += 1;
-                _userDatasList_WS[index0].WorkDatas[index1].IsLiked = true;
-                _userDatasList_WS[index0].TotalLikes += 1;
+                _userDatasList[index0].WorkDatas[index1].LikeCount += 1;
+                _userDatasList[index0].WorkDatas[index1].IsLiked = true;
+                _userDatasList[index0].TotalLikes += 1;
                 LikeSaveData.SaveList();
                 PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(5008));
                 if (refresh != null)
@@ -556,14 +556,14 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
         });
 
-        var uuid = _userDatasList_WS[index0].UUID;
-        var texId = _userDatasList_WS[index0].WorkDatas[index1].TextureIndex.ToString();
+        var uuid = _userDatasList[index0].UUID;
+        var texId = _userDatasList[index0].WorkDatas[index1].TextureIndex.ToString();
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_LikeScreenshot, response, uuid, texId);
     }
 
     public Color LikeUserColor()
     {
-        if (_userDatasList_WS[_currentWorkBtnIndex].IsLikedUser)
+        if (_userDatasList[_currentWorkBtnIndex].IsLikedUser)
         {
             return _likedColor;
         }
@@ -587,9 +587,9 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
             if (success)
             {
-                _userDatasList_WS[index].UserLikeCount += 1;
-                _userDatasList_WS[index].IsLikedUser = true;
-                _userDatasList_WS[index].TotalLikes += 1;
+                _userDatasList[index].UserLikeCount += 1;
+                _userDatasList[index].IsLikedUser = true;
+                _userDatasList[index].TotalLikes += 1;
                 LikeSaveData.SaveList();
                 PromptManager.Instance.MessageBox(PromptManager.Type.FloatingTip, LocalizationConfig.Instance.GetStringById(5008));
                 if (refresh != null)
@@ -611,14 +611,14 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
         });
 
-        var uuid = _userDatasList_WS[index].UUID;
+        var uuid = _userDatasList[index].UUID;
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_LikeData, response, uuid);
     }
 
     private void LearnOtherWork()
     {
         _learnOtherState = true;
-        string recordData = _userDatasList_WS[_currentWorkBtnIndex].RecordData;
+        string recordData = _userDatasList[_currentWorkBtnIndex].RecordData;
         if (string.IsNullOrEmpty(recordData))
         {
             this.RequestGetPlayerData(_currentWorkBtnIndex, RefreshPlayerData);
@@ -633,7 +633,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
     {
         if (index == _currentWorkBtnIndex)
         {
-            string recordData = _userDatasList_WS[index].RecordData;
+            string recordData = _userDatasList[index].RecordData;
             if (_showOtherExplore != null)
             {
                 _showOtherExplore(recordData);
@@ -659,7 +659,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
             if (success)
             {
-                _userDatasList_WS[index].RecordData = data.TryGetString("data");
+                _userDatasList[index].RecordData = data.TryGetString("data");
                 LikeSaveData.SaveList();
                 if (refresh != null)
                 {
@@ -674,22 +674,22 @@ public class ExploreWorkShowNode : Node, IExtraAsset
             _isRequestingPlayerData = false;
         });
 
-        var uuid = _userDatasList_WS[index].UUID;
+        var uuid = _userDatasList[index].UUID;
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_GetPlayerData, response, uuid);
     }
 
     public UserData GetCurrentUserData()
     {
-        if (_currentWorkBtnIndex < _userDatasList_WS.Count)
+        if (_currentWorkBtnIndex < _userDatasList.Count)
         {
-            return _userDatasList_WS[_currentWorkBtnIndex];
+            return _userDatasList[_currentWorkBtnIndex];
         }
         return null;
     }
 
     private void LoadOtherLargeTexture(int index)
     {
-        if (index < _userDatasList_WS[_currentWorkBtnIndex].WorkDatas.Count)
+        if (index < _userDatasList[_currentWorkBtnIndex].WorkDatas.Count)
         {
             //load
             _otherPanel.Find("LargeTexture/Mask/Texture").GetComponent<Image>().sprite = _defaultTexture;
@@ -698,7 +698,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
             _otherPrompt.SetParent(_otherBtns[_currentOtherBtnIndex]);
             _otherPrompt.localPosition = _promptPosition;
 
-            string localPath = _userDatasList_WS[_currentWorkBtnIndex].WorkDatas[_currentOtherBtnIndex].LargeTextureUrl;
+            string localPath = _userDatasList[_currentWorkBtnIndex].WorkDatas[_currentOtherBtnIndex].LargeTextureUrl;
             if (!ExploreLikeUtils.HaveLocalTexture(localPath))
             {
                 var name = ExploreLikeUtils.HttpTexture2DName(_currentWorkBtnIndex, _currentOtherBtnIndex, ExploreLikeUtils.TextureType.Large);
@@ -716,9 +716,9 @@ public class ExploreWorkShowNode : Node, IExtraAsset
         if (index0 == _currentWorkBtnIndex && index1 == _currentOtherBtnIndex)
         {
             var path = ExploreLikeUtils.HttpTexture2DName(index0, index1, ExploreLikeUtils.TextureType.Large);
-            if (!ExploreLikeUtils.HaveLocalTexture(_userDatasList_WS[index0].WorkDatas[index1].LargeTextureUrl))
+            if (!ExploreLikeUtils.HaveLocalTexture(_userDatasList[index0].WorkDatas[index1].LargeTextureUrl))
             {
-                _userDatasList_WS[index0].WorkDatas[index1].LargeTextureUrl = path;
+                _userDatasList[index0].WorkDatas[index1].LargeTextureUrl = path;
                 LikeSaveData.SaveList();
             }
             _otherPanel.Find("LargeTexture/Mask/Texture").GetComponent<Image>().sprite = ExploreLikeUtils.LoadTextureFromLocal<Sprite>(path);
@@ -731,14 +731,14 @@ public class ExploreWorkShowNode : Node, IExtraAsset
         for (int i = 0; i < _otherBtns.Count; i++)
         {
             _otherBtns[i].Find("Mask/Texture").GetComponent<Image>().sprite = _defaultTexture;
-            if (i < _userDatasList_WS[_currentWorkBtnIndex].WorkDatas.Count)
+            if (i < _userDatasList[_currentWorkBtnIndex].WorkDatas.Count)
             {
                 if (!_otherBtns[i].gameObject.activeSelf)
                 {
                     _otherBtns[i].gameObject.SetActive(true);
                 }
                 //load
-                string localPath = _userDatasList_WS[_currentWorkBtnIndex].WorkDatas[i].SmallTextureUrl;
+                string localPath = _userDatasList[_currentWorkBtnIndex].WorkDatas[i].SmallTextureUrl;
                 if (!ExploreLikeUtils.HaveLocalTexture(localPath))
                 {
                     var name = ExploreLikeUtils.HttpTexture2DName(_currentWorkBtnIndex, i, ExploreLikeUtils.TextureType.Small);
@@ -761,9 +761,9 @@ public class ExploreWorkShowNode : Node, IExtraAsset
         if (index0 == _currentWorkBtnIndex)
         {
             var path = ExploreLikeUtils.HttpTexture2DName(index0, index1, ExploreLikeUtils.TextureType.Small);
-            if (!ExploreLikeUtils.HaveLocalTexture(_userDatasList_WS[index0].WorkDatas[index1].SmallTextureUrl))
+            if (!ExploreLikeUtils.HaveLocalTexture(_userDatasList[index0].WorkDatas[index1].SmallTextureUrl))
             {
-                _userDatasList_WS[index0].WorkDatas[index1].SmallTextureUrl = path;
+                _userDatasList[index0].WorkDatas[index1].SmallTextureUrl = path;
                 LikeSaveData.SaveList();
             }
             _otherBtns[index1].Find("Mask/Texture").GetComponent<Image>().sprite = ExploreLikeUtils.LoadTextureFromLocal<Sprite>(path);
@@ -772,7 +772,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void LoadWorkBtnTexture(int index0, int index1)
     {
-        string localPath = _userDatasList_WS[index0].WorkDatas[index1].SmallTextureUrl;
+        string localPath = _userDatasList[index0].WorkDatas[index1].SmallTextureUrl;
         if (!ExploreLikeUtils.HaveLocalTexture(localPath))
         {
             var name = ExploreLikeUtils.HttpTexture2DName(index0, index1, ExploreLikeUtils.TextureType.Small);
@@ -786,12 +786,12 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void RefreshWorkBtnTexture(int index0, int index1)
     {
-        if (index1 < _userDatasList_WS[index0].WorkDatas.Count)
+        if (index1 < _userDatasList[index0].WorkDatas.Count)
         {
             var path = ExploreLikeUtils.HttpTexture2DName(index0, index1, ExploreLikeUtils.TextureType.Small);
-            if (!ExploreLikeUtils.HaveLocalTexture(_userDatasList_WS[index0].WorkDatas[index1].SmallTextureUrl))
+            if (!ExploreLikeUtils.HaveLocalTexture(_userDatasList[index0].WorkDatas[index1].SmallTextureUrl))
             {
-                _userDatasList_WS[index0].WorkDatas[index1].SmallTextureUrl = path;
+                _userDatasList[index0].WorkDatas[index1].SmallTextureUrl = path;
                 LikeSaveData.SaveList();
             }
             _workBtns[index0].Find("Mask/Texture").GetComponent<Image>().sprite = ExploreLikeUtils.LoadTextureFromLocal<Sprite>(path);
