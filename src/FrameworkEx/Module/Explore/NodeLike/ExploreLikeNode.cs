@@ -242,7 +242,7 @@ public class ExploreLikeNode : Node, IExtraAsset {
             _userDatasList = LikeSaveData.LoadList(_maxMinute);
         }
         if (_userDatasList.Count == 0) {
-            RequestHttpData(Refresh);
+            RequestOtherUserData(Refresh);
         } else {
             Refresh();
             if (_delayCoroutine != null) { ParentPage.StopCoroutine(_delayCoroutine); }
@@ -318,7 +318,7 @@ public class ExploreLikeNode : Node, IExtraAsset {
         }
     }
 
-    public void RequestHttpData(Action refresh = null) {
+    public void RequestOtherUserData(Action refresh = null) {
         HttpResponse response = delegate (bool done, bool success, JsonData data, JsonData parameters) {
             if (success) {
                 // 开始填充数据

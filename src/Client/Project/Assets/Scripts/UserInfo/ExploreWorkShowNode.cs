@@ -864,7 +864,7 @@ public class ExploreWorkShowNode : Node, IExtraAsset
 
     private void RefreshUserList()
     {
-        ParentPage.GetNode<ExploreLikeNode>().RequestHttpData(ParentPage.GetNode<ExploreLikeNode>().Refresh);
+        ParentPage.GetNode<ExploreLikeNode>().RequestOtherUserData(ParentPage.GetNode<ExploreLikeNode>().Refresh);
     }
 
 
