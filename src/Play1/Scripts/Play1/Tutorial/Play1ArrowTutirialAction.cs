@@ -19,28 +19,28 @@ public class Play1ArrowTutirialAction : TutorialAction
     [Json("agl", "", "箭头角度")]
     public float _angle;
     //存储箭头对象
-    private List<GameObject> lgo = new List<GameObject>();
+    private List<GameObject> arrows = new List<GameObject>();
     
     protected override void Init()
     {
         //如果当前无页面对象，则返回
         if (PageManager.Instance.CurrentPage == null)
             return;
-        foreach (Transform go in Play1PlayerManager.Instance.Cars)
+        foreach (Transform car in Play1PlayerManager.Instance.Cars)
             TutorialUIManager.Instance.ArrowAnimation(
-                go,
+                car,
                 PageManager.Instance.GetComponent<Canvas>(),
                 _moveRange,
                 _angle,
-                lgo
+                arrows
                 );
     }
 
     protected override void Cancel()
     {
-        foreach (GameObject go in lgo)
+        foreach (GameObject go in arrows)
             GameObject.Destroy(go);
-        lgo.Clear();
+        arrows.Clear();
     }
 }
 /// <summary>
@@ -59,9 +59,9 @@ public class Play1ArrowTutorialEvent : TutorialEvent
     [Json("agl", "", "箭头角度")]
     public float _angle;
     //用于存储箭头动画对象
-    private List<GameObject> lgo = new List<GameObject>();
+    private List<GameObject> arrows = new List<GameObject>();
     //用于关系车对象与箭头对象的字典
-    private Dictionary<GameObject, GameObject> dgg = new Dictionary<GameObject, GameObject>();
+    private Dictionary<GameObject, GameObject> carArrows = new Dictionary<GameObject, GameObject>();
 
     public override void Init(TutorialManager manager, System.Action<TutorialEvent> shootEvent)
     {
@@ -70,19 +70,19 @@ public class Play1ArrowTutorialEvent : TutorialEvent
         //如果当前无页面对象，则返回
         if (PageManager.Instance.CurrentPage == null)
             return;
-        foreach (Transform go in Play1PlayerManager.Instance.Cars)
+        foreach (Transform car in Play1PlayerManager.Instance.Cars)
         {
-            if (!go.GetChild(0).gameObject.activeSelf)
+            if (!car.GetChild(0).gameObject.activeSelf)
             {
                 TutorialUIManager.Instance.ArrowAnimation(
-                    go,
+                    car,
                     PageManager.Instance.GetComponent<Canvas>(),
                     _moveRange,
                     _angle,
-                    lgo
+                    arrows
                     );
-                if (!dgg.ContainsKey(go.gameObject))
-                    dgg.Add(go.gameObject, lgo[lgo.Count - 1]);
+                if (!carArrows.ContainsKey(car.gameObject))
+                    carArrows.Add(car.gameObject, arrows[arrows.Count - 1]);
             }
         }
     }
@@ -90,9 +90,9 @@ public class Play1ArrowTutorialEvent : TutorialEvent
     public override void Cancel()
     {
         Play1PlayerManager.Instance._fullCarEvent -= Shoot;
-        foreach (GameObject go in lgo)
+        foreach (GameObject go in arrows)
             GameObject.Destroy(go);
-        lgo.Clear();
+        arrows.Clear();
     }
 }
 /// <summary>
