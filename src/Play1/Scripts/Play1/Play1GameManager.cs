@@ -103,7 +103,7 @@ public class Play1GameManager : MonoBehaviour
 
 		if (level.Equals(1))
 		{
-			if (ModuleLocalData.Instance.GetPlayData[1][level.ToString()].IsFinishTutorial.Equals(0))
+			if (ModuleLocalData.Instance.GetPlayData[Play1Index][level.ToString()].IsFinishTutorial.Equals(0))
 			{
 				if (!TutorialUIManager.Instance.SwitchTransform.gameObject.activeSelf)
 				{
@@ -157,7 +157,7 @@ public class Play1GameManager : MonoBehaviour
 	public void RefreshLocalData()
 	{
 		int index = (int)Play1DataBase.Instance.Mode;
-		PlayLevelData data = ModuleLocalData.Instance.GetPlayData[1][index.ToString()];
+		PlayLevelData data = ModuleLocalData.Instance.GetPlayData[Play1Index][index.ToString()];
 		data.Id = index.ToString();
 		if(Play1DataBase.Instance.IsCompleteTask && !data.IsFinish)
 		{
@@ -174,7 +174,7 @@ public class Play1GameManager : MonoBehaviour
 			data.RecordData = Play1DataBase.Instance.Record.ToString();
 		}
 
-		ModuleLocalData.Instance.GetPlayData[1][index.ToString()] = data;
+		ModuleLocalData.Instance.GetPlayData[Play1Index][index.ToString()] = data;
 		ModuleLocalData.Instance.Save();
 	}
 
