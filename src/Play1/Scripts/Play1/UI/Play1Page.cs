@@ -147,26 +147,26 @@ public class Play1Page : Miroza.UI.Page
 			if(TutorialManager.Instance.GetCurrentScript() != null)
 				TutorialManager.Instance.StopTutorial();
 			Miroza.UI.PageManager.Instance.CurrentPage.AddNode<GameFailureNode>(true, new object[0]);
-			GameFailureNode gsn = Miroza.UI.PageManager.Instance.CurrentPage.GetNode<GameFailureNode>();
+			GameFailureNode gfn = Miroza.UI.PageManager.Instance.CurrentPage.GetNode<GameFailureNode>();
 
 			string result1 = LocalizationConfig.Instance.GetStringById(2001, (int)Play1DataBase.Instance.TotalScore.ToFloat());
 			string result2 = LocalizationConfig.Instance.GetStringById(2002, Play1DataBase.Instance.Record);
 			
 
-			gsn.SetAttribute((string.IsNullOrEmpty(ModuleInfo.GetLevelItem().name) ? string.Empty : LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name))) +"-"+
+			gfn.SetAttribute((string.IsNullOrEmpty(ModuleInfo.GetLevelItem().name) ? string.Empty : LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name))) +"-"+
 			                 ModuleInfo.GetLevelItem().param, 
 			                 result1,
 			                 result2,
 			                 LocalizationConfig.Instance.GetStringById(10010),
 			                 true);
 			
-			gsn.SetAction("BtnReset",()=>{
+			gfn.SetAction("BtnReset",()=>{
 				Play1GameManager.Instance.GameRetry();
-				gsn.Close(false);
+				gfn.Close(false);
 			});
-			gsn.SetAction("BtnBack",()=>{
+			gfn.SetAction("BtnBack",()=>{
 				Play1GameManager.Instance.GameReturn();
-				gsn.Close(false);
+				gfn.Close(false);
 			});
 		}
 	}
