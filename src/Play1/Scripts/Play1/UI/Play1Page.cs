@@ -92,8 +92,7 @@ public class Play1Page : Miroza.UI.Page
 			GameSuccessNode gsn = Miroza.UI.PageManager.Instance.CurrentPage.GetNode<GameSuccessNode>();
 
 			var score = Play1DataBase.Instance.TotalScore.ToFloat()/ModuleInfo.GetLevelItem().highestScore;
-			var ret = (int)(score*100);
-			score = ret;
+			score = (int)(score*100);
 
 			if((int)Play1DataBase.Instance.TotalScore.ToFloat()==0.0f || ModuleInfo.GetLevelItem().highestScore == 0)
 			{
@@ -263,8 +262,7 @@ public class Play1Page : Miroza.UI.Page
 		if( _timeLeft <= 0.0 )  
 		{  
 			float fps = _accum/_frames;  
-			string format = System.String.Format("FPS: {0:F2}",fps);
-			_fps.text = format;
+			_fps.text = System.String.Format("FPS: {0:F2}",fps);
 		
 			_timeLeft = _updateInterval;  
 			_accum = 0f;  
