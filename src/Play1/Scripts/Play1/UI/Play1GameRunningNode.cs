@@ -293,8 +293,7 @@ public class Play1GameRunningNode : Node
     private void HitScoreAnim()
     {
         hitScore.localPosition += new Vector3(0, hitScoreMoveSpeed * Time.deltaTime, 0);
-        Text tex = hitScoreText;
-        tex.color -= new Color(0, 0, 0, hitScoreHideSpeed * Time.deltaTime);
+        hitScoreText.color -= new Color(0, 0, 0, hitScoreHideSpeed * Time.deltaTime);
         if (hitScoreText.color.a < 0.1f)
         {
             hitScoreAnim = false;
@@ -323,8 +322,7 @@ public class Play1GameRunningNode : Node
     private void RimFullAddLifeAnim()
     {
         rimFullAddLife.localPosition += new Vector3(0, rimFullScoreMoveSpeed * Time.unscaledDeltaTime, 0);
-        Text tex = rimFullScoreText;
-        tex.color -= new Color(0, 0, 0, rimFullScoreHideSpeed * Time.unscaledDeltaTime);
+        rimFullScoreText.color -= new Color(0, 0, 0, rimFullScoreHideSpeed * Time.unscaledDeltaTime);
         if (rimFullScoreText.color.a < 0.1f)
         {
             rimFullScoreAnim = false;
