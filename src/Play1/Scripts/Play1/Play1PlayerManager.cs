@@ -306,7 +306,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		
 	void OnCollisionEnter2D(Collision2D other)
 	{
-		if (Equals (PlayerState.Firing)) {
+		if (IsPlayerState (PlayerState.Firing)) {
 			switch (other.collider.name) {
 			case "Ground":
 				AudioManager.Instance.PlaySfx("Hit",false,true);
@@ -330,7 +330,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		
 	void OnCollisionStay2D(Collision2D other)
 	{
-		if (Equals (PlayerState.Hit)) {
+		if (IsPlayerState (PlayerState.Hit)) {
 			switch (other.collider.name) {
 			case "BasketBottom":
 				CheckJump ();
@@ -356,7 +356,7 @@ public class Play1PlayerManager : MonoBehaviour {
 	{
 		bool triggerRim = other.transform.parent.gameObject.Equals (rim);
 		if (triggerRim) {
-			if (!Equals (PlayerState.Ready)) {
+			if (!IsPlayerState (PlayerState.Ready)) {
 				SetPlayerState (PlayerState.Firing);
 			}
 		}
@@ -366,7 +366,7 @@ public class Play1PlayerManager : MonoBehaviour {
     #region SetPlayerState
     public void SetPlayerState (PlayerState _state)
 	{
-		if (Equals (_state)) {
+		if (IsPlayerState (_state)) {
 			return;
 		}
 		switch (_state) {
@@ -386,7 +386,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		playerState = _state;
 	}
 
-	bool Equals(PlayerState _state)
+	bool IsPlayerState(PlayerState _state)
 	{
 		return this.playerState.Equals (_state);
 	}
@@ -415,7 +415,7 @@ public class Play1PlayerManager : MonoBehaviour {
 				MousePress ();
 			}
 			
-			if (isMouseStartMove && Equals (PlayerState.Firing)) {
+			if (isMouseStartMove && IsPlayerState (PlayerState.Firing)) {
 				SetPlayerState (PlayerState.Ready);
 				isMouseStartMove = false;
 			}
@@ -430,7 +430,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		mouseDownPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		mouseLastPosition = mouseDownPosition;
 		isMouseOutOfScreen = false;
-		if (Equals (PlayerState.Firing))
+		if (IsPlayerState (PlayerState.Firing))
 			SetPlayerState (PlayerState.Ready);
 	}
 		
@@ -578,7 +578,7 @@ public class Play1PlayerManager : MonoBehaviour {
 	{
 		hasHit = false;
 		NotHitRim ();
-		if (!Equals (PlayerState.Death)) {
+		if (!IsPlayerState (PlayerState.Death)) {
 			SetPlayerState (PlayerState.Ready);
 		}
 	}
