@@ -55,7 +55,7 @@ public class Play1PlayerManager : MonoBehaviour {
 
 	public List<Transform> Cars = new List<Transform>();
 	public List<Transform> TipBalls = new List<Transform>();
-	List<Transform> AddTipBalls  = new List<Transform>();
+	List<Transform> loadedTipBalls  = new List<Transform>();
 	List<Transform> beHitTipBalls = new List<Transform>();
 	#region 事件注册
 	//踢球操作完成
@@ -603,11 +603,11 @@ public class Play1PlayerManager : MonoBehaviour {
 				TipBalls [index].gameObject.SetActive (true);
 			}
 		}
-		if (!AddTipBalls.Contains (parent.GetChild(0))) {
-			AddTipBalls.Add (parent.GetChild(0));
+		if (!loadedTipBalls.Contains (parent.GetChild(0))) {
+			loadedTipBalls.Add (parent.GetChild(0));
 		}
 		TipBallSpeak ();
-		if (AddTipBalls.Count.Equals (Play1ConstantData.Instance.TipBallCount)) {
+		if (loadedTipBalls.Count.Equals (Play1ConstantData.Instance.TipBallCount)) {
 			AudioManager.Instance.PlaySfx("Voice_SetOff",false,true);
 			isRimOutAnim = true;
 			if (_fullCarEvent != null) {
@@ -616,7 +616,7 @@ public class Play1PlayerManager : MonoBehaviour {
 			}
 		}
 	}
-	//AddTipBalls 满 两个
+	//loadedTipBalls 满 两个
 	void RimOutAnim()
 	{
 		rim.transform.position += new Vector3 (Play1ConstantData.Instance.RimSpeed * IncreaseOrDecrease * Time.deltaTime, 0, 0);
@@ -647,7 +647,7 @@ public class Play1PlayerManager : MonoBehaviour {
 			return;
 		}
 		int randomRange = 0;
-		switch (AddTipBalls.Count) {
+		switch (loadedTipBalls.Count) {
 		case 1:
 			randomRange = Random.Range (0, Play1ConstantData.Instance.OneTipBallSpeakRange);
 			break;
@@ -686,7 +686,7 @@ public class Play1PlayerManager : MonoBehaviour {
 
 	void UnLoadTipBall()
 	{
-		AddTipBalls.Clear ();
+		loadedTipBalls.Clear ();
 		for (int index = 0; index < TipBalls.Count; index++) {
 			TipBalls[index].gameObject.SetActive (false);
 		}
