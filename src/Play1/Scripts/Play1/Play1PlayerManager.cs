@@ -495,7 +495,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		if (!isMouseOutOfScreen) 
 		{
 			ShowGuideLine ();
-			transform.position = playerOrginPosition + (Vector2)(MouseDelta / 5) * Play1ConstantData.Instance.offsetRange;
+			transform.position = playerOrginPosition + MouseDelta / 5 * Play1ConstantData.Instance.offsetRange;
 			SetPlayerBgTriangle ();
 		}
 	}
