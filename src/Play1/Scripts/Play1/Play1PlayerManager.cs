@@ -55,7 +55,7 @@ public class Play1PlayerManager : MonoBehaviour {
 
 	public List<Transform> Cars = new List<Transform>();
 	public List<Transform> TipBalls = new List<Transform>();
-	List<Transform> AddTipBalls  = new List<Transform>();
+	List<Transform> loadedTipBalls  = new List<Transform>();
 	List<Transform> beHitTipBalls = new List<Transform>();
 	#region 事件注册
 	//踢球操作完成
@@ -306,7 +306,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		
 	void OnCollisionEnter2D(Collision2D other)
 	{
-		if (Equals (PlayerState.Firing)) {
+		if (IsPlayerState (PlayerState.Firing)) {
 			switch (other.collider.name) {
 			case "Ground":
 				AudioManager.Instance.PlaySfx("Hit",false,true);
@@ -330,7 +330,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		
 	void OnCollisionStay2D(Collision2D other)
 	{
-		if (Equals (PlayerState.Hit)) {
+		if (IsPlayerState (PlayerState.Hit)) {
 			switch (other.collider.name) {
 			case "BasketBottom":
 				CheckJump ();
@@ -356,7 +356,7 @@ public class Play1PlayerManager : MonoBehaviour {
 	{
 		bool triggerRim = other.transform.parent.gameObject.Equals (rim);
 		if (triggerRim) {
-			if (!Equals (PlayerState.Ready)) {
+			if (!IsPlayerState (PlayerState.Ready)) {
 				SetPlayerState (PlayerState.Firing);
 			}
 		}
@@ -366,7 +366,7 @@ public class Play1PlayerManager : MonoBehaviour {
     #region SetPlayerState
     public void SetPlayerState (PlayerState _state)
 	{
-		if (Equals (_state)) {
+		if (IsPlayerState (_state)) {
 			return;
 		}
 		switch (_state) {
@@ -386,7 +386,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		playerState = _state;
 	}
 
-	bool Equals(PlayerState _state)
+	bool IsPlayerState(PlayerState _state)
 	{
 		return this.playerState.Equals (_state);
 	}
@@ -415,7 +415,7 @@ public class Play1PlayerManager : MonoBehaviour {
 				MousePress ();
 			}
 			
-			if (isMouseStartMove && Equals (PlayerState.Firing)) {
+			if (isMouseStartMove && IsPlayerState (PlayerState.Firing)) {
 				SetPlayerState (PlayerState.Ready);
 				isMouseStartMove = false;
 			}
@@ -430,7 +430,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		mouseDownPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		mouseLastPosition = mouseDownPosition;
 		isMouseOutOfScreen = false;
-		if (Equals (PlayerState.Firing))
+		if (IsPlayerState (PlayerState.Firing))
 			SetPlayerState (PlayerState.Ready);
 	}
 		
@@ -495,7 +495,7 @@ public class Play1PlayerManager : MonoBehaviour {
 		if (!isMouseOutOfScreen) 
 		{
 			ShowGuideLine ();
-			transform.position = playerOrginPosition + (Vector2)(MouseDelta / 5) * Play1ConstantData.Instance.offsetRange;
+			transform.position = playerOrginPosition + MouseDelta / 5 * Play1ConstantData.Instance.offsetRange;
 			SetPlayerBgTriangle ();
 		}
 	}
@@ -578,7 +578,7 @@ public class Play1PlayerManager : MonoBehaviour {
 	{
 		hasHit = false;
 		NotHitRim ();
-		if (!Equals (PlayerState.Death)) {
+		if (!IsPlayerState (PlayerState.Death)) {
 			SetPlayerState (PlayerState.Ready);
 		}
 	}
@@ -603,11 +603,11 @@ public class Play1PlayerManager : MonoBehaviour {
 				TipBalls [index].gameObject.SetActive (true);
 			}
 		}
-		if (!AddTipBalls.Contains (parent.GetChild(0))) {
-			AddTipBalls.Add (parent.GetChild(0));
+		if (!loadedTipBalls.Contains (parent.GetChild(0))) {
+			loadedTipBalls.Add (parent.GetChild(0));
 		}
 		TipBallSpeak ();
-		if (AddTipBalls.Count.Equals (Play1ConstantData.Instance.TipBallCount)) {
+		if (loadedTipBalls.Count.Equals (Play1ConstantData.Instance.TipBallCount)) {
 			AudioManager.Instance.PlaySfx("Voice_SetOff",false,true);
 			isRimOutAnim = true;
 			if (_fullCarEvent != null) {
@@ -616,7 +616,7 @@ public class Play1PlayerManager : MonoBehaviour {
 			}
 		}
 	}
-	//AddTipBalls 满 两个
+	//loadedTipBalls 满 两个
 	void RimOutAnim()
 	{
 		rim.transform.position += new Vector3 (Play1ConstantData.Instance.RimSpeed * IncreaseOrDecrease * Time.deltaTime, 0, 0);
@@ -647,7 +647,7 @@ public class Play1PlayerManager : MonoBehaviour {
 			return;
 		}
 		int randomRange = 0;
-		switch (AddTipBalls.Count) {
+		switch (loadedTipBalls.Count) {
 		case 1:
 			randomRange = Random.Range (0, Play1ConstantData.Instance.OneTipBallSpeakRange);
 			break;
@@ -686,7 +686,7 @@ public class Play1PlayerManager : MonoBehaviour {
 
 	void UnLoadTipBall()
 	{
-		AddTipBalls.Clear ();
+		loadedTipBalls.Clear ();
 		for (int index = 0; index < TipBalls.Count; index++) {
 			TipBalls[index].gameObject.SetActive (false);
 		}
