@@ -76,7 +76,7 @@ public class RollercoasterPlay3GameManagerNode : Node
             StartCoroutine(StartTutorial());
         }
         #region 开始按钮
-        UGUIEventListener.Get(btnGo).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnGo).onClick = (a) =>
         {
             if (playingStatu != 3)//开始
             {
@@ -95,10 +95,10 @@ public class RollercoasterPlay3GameManagerNode : Node
             {
                 ResetGameData();
             }
-        });
+        };
         #endregion
         #region 暂停按钮
-        UGUIEventListener.Get(btnPause).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnPause).onClick = (a) =>
         {
             PageManager.Instance.CurrentPage.AddNode<GamePauseNode>(true,
                 (UnityAction)(() =>
@@ -134,22 +134,22 @@ public class RollercoasterPlay3GameManagerNode : Node
             {
                 TutorialUIManager.Instance.Hide();
             }
-        });
+        };
         #endregion
         #region 画笔按钮
-        UGUIEventListener.Get(btnPaintBrush).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnPaintBrush).onClick = (a) =>
         {
             playingStatu = 1;
-        });
+        };
         #endregion
         #region 橡皮擦按钮
-        UGUIEventListener.Get(btnEraser).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnEraser).onClick = (a) =>
         {
             playingStatu = 2;
-        });
+        };
         #endregion
         #region 隐藏道具栏按钮
-        UGUIEventListener.Get(btnHidePropBar).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnHidePropBar).onClick = (a) =>
         {
             btnHidePropBar.transform.localEulerAngles += Vector3.forward * 180;
             RectTransform rtf = propBar.GetComponent<RectTransform>();
@@ -161,10 +161,10 @@ public class RollercoasterPlay3GameManagerNode : Node
             {
                 StartCoroutine(MovePropBar(rtf, rtf.anchoredPosition3D,new Vector3(propBarX, rtf.anchoredPosition.y, 0)));
             }
-        });
+        };
         #endregion
         #region 显示预设按钮
-        UGUIEventListener.Get(btnDisplayPreset).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnDisplayPreset).onClick = (a) =>
         {
             btnGo.SetActive(false);
             playingStatu = 5;
@@ -175,22 +175,22 @@ public class RollercoasterPlay3GameManagerNode : Node
             RollercoasterPlay3Orbital.instance.realOrbitalListGb.gameObject.SetActive(false);
             presetOrbitalList.GetComponent<CanvasGroup>().alpha = 1;
             StartCoroutine(PresetOrbitalAnimation(presetOrbitalAnimationSpeed));
-        });
+        };
         #endregion
         #region 删除按钮
-        UGUIEventListener.Get(btnBackspace).onDown = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnBackspace).onDown = (a) =>
         {
             backStatu = playingStatu;
             playingStatu = 7;
-        });
-        UGUIEventListener.Get(btnBackspace).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        };
+        UGUIEventListener.Get(btnBackspace).onClick = (a) =>
         {
             RollercoasterPlay3Orbital.instance.OrbitalBackspace();
-        });
-        UGUIEventListener.Get(btnBackspace).onUp = (UGUIEventListener.VoidDelegate)((a) =>
+        };
+        UGUIEventListener.Get(btnBackspace).onUp = (a) =>
         {
             playingStatu = backStatu;
-        });
+        };
         #endregion
     }
     private IEnumerator StartTutorial()
@@ -548,12 +548,12 @@ public class RollercoasterPlay3GameManagerNode : Node
                 {
                     sn.SetShareData(ShareType.Play3, "");
                 }
-                sn.SetAction("BtnGroup/BtnReset", (UnityAction)(() =>
+                sn.SetAction("BtnGroup/BtnReset", () =>
                 {
                     Reset();
                     RollercoasterPlay3GameManagerNode.isOpenTutorial = true;
-                }));
-                sn.SetAction("BtnGroup/BtnContinue", (UnityAction)(Back));
+                });
+                sn.SetAction("BtnGroup/BtnContinue", Back);
                 //保存数据
                 int record = Mathf.Max(starNum, int.Parse(ModuleLocalData.Instance.GetPlayData[Play3Index][currentCheckpointId.ToString()].RecordData));//记录只在被打破时更新
                 if(currentCheckpointId==1)
@@ -608,7 +608,7 @@ public class RollercoasterPlay3GameManagerNode : Node
                             gfn.SetAttribute(LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name)) + "-" +ModuleInfo.GetLevelItem().param, LocalizationConfig.Instance.GetStringById(30011));
                             break;
                     }
-                    gfn.SetAction("BtnBack", (UnityAction)(() =>
+                    gfn.SetAction("BtnBack", () =>
                     {
                         if (enableTutorial)
                         {
@@ -616,8 +616,8 @@ public class RollercoasterPlay3GameManagerNode : Node
                         }
 
                         Back();
-                    }));
-                    gfn.SetAction("BtnReset", (UnityAction)(() =>
+                    });
+                    gfn.SetAction("BtnReset", () =>
                     {
                         if (enableTutorial)
                         {
@@ -626,7 +626,7 @@ public class RollercoasterPlay3GameManagerNode : Node
 
                         gfn.Close(false);
                         instance.ResetGameData();
-                    }));
+                    });
                 }
                 break;
         }
