@@ -359,24 +359,24 @@ public class RollercoasterPlay3GameManagerNode : Node
 
         playingStatu = 1;//初始状态设为![1.编辑]
         //读取关卡配置
-        RollerCoasterPlay3CheckpointItem rcpci = ConfigUtils.GetConfig<RollerCoasterPlay3CheckpointConfig>().GetById(currentCheckpointId);
+        RollerCoasterPlay3CheckpointItem checkpoint = ConfigUtils.GetConfig<RollerCoasterPlay3CheckpointConfig>().GetById(currentCheckpointId);
         //起点终点的位置/添加吸附点
-        gameStartPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, rcpci.startHeight);
-        gameEndPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, rcpci.endHeight);
+        gameStartPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, checkpoint.startHeight);
+        gameEndPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, checkpoint.endHeight);
         RollercoasterPlay3Orbital.instance.allOrbitalAdsorbPoint.Add(gameStartPoint.transform.GetChild(0).position);
         RollercoasterPlay3Orbital.instance.allOrbitalAdsorbPoint.Add(gameEndPoint.transform.GetChild(0).position-Vector3.right* gameEndPoint.transform.GetChild(0).GetComponent<RectTransform>().rect.width*pageCanvasScale);
         //小车
         int rollercoasterCarRelativeHeight = 108;//小车图片大小140，碰撞器Y轴偏移为32
-        rollercoasterCar.GetComponent<RectTransform>().anchoredPosition = new Vector2(rollercoasterCar.GetComponent<RectTransform>().anchoredPosition.x, rcpci.startHeight - rollercoasterCarRelativeHeight);
+        rollercoasterCar.GetComponent<RectTransform>().anchoredPosition = new Vector2(rollercoasterCar.GetComponent<RectTransform>().anchoredPosition.x, checkpoint.startHeight - rollercoasterCarRelativeHeight);
         lastFrameCarPosition = rollercoasterCar.transform.position;
         carStartPosition = rollercoasterCar.transform.position;
         carImage.transform.position = carStartPosition;
         //起点的力
-        startForce = rcpci.startForce;
+        startForce = checkpoint.startForce;
 
         //星
-        SetStarProgressBar(rcpci.grading);
-        foreach (Vector2 item in rcpci.starInfo)
+        SetStarProgressBar(checkpoint.grading);
+        foreach (Vector2 item in checkpoint.starInfo)
         {
             GameObject star = Instantiate(starPrefab);
             star.transform.SetParent(starList);
@@ -386,62 +386,62 @@ public class RollercoasterPlay3GameManagerNode : Node
 
         //道具栏
         GridLayoutGroup propGlg = propBar.GetComponent<GridLayoutGroup>();
-        propBar.GetComponent<RectTransform>().sizeDelta = new Vector2(rcpci.props.Count * (propGlg.cellSize.x + propGlg.spacing.x) + propGlg.spacing.x, 350);//调整道具栏宽度
+        propBar.GetComponent<RectTransform>().sizeDelta = new Vector2(checkpoint.props.Count * (propGlg.cellSize.x + propGlg.spacing.x) + propGlg.spacing.x, 350);//调整道具栏宽度
 
         propBarX = propBar.GetComponent<RectTransform>().anchoredPosition.x;
         SetOperationMenuPosition();
-        if(rcpci.props.Count==0)
+        if(checkpoint.props.Count==0)
         {
             btnHidePropBar.SetActive(false);
         }
-        foreach (string[] item in rcpci.props)
+        foreach (string[] item in checkpoint.props)
         {
-            Transform temp = propBar.Find(item[0]);
-            temp.gameObject.SetActive(true);//打开对应道具
-            temp.GetComponent<RollercoasterPlay3Prop>().number.text=item[1];
-            temp.localScale = Vector3.one;
-            temp.GetChild(0).localEulerAngles = Vector3.forward * float.Parse(item[3]);
+            Transform propItem = propBar.Find(item[0]);
+            propItem.gameObject.SetActive(true);//打开对应道具
+            propItem.GetComponent<RollercoasterPlay3Prop>().number.text=item[1];
+            propItem.localScale = Vector3.one;
+            propItem.GetChild(0).localEulerAngles = Vector3.forward * float.Parse(item[3]);
 
             //创建道具轨道数量
-            Transform obirtalTemp = orbitalPrefabList.Find(temp.name).GetChild(0);
-            GameObject obirtalTempTwo = Instantiate(obirtalTemp.gameObject);
-            int propNumber = int.Parse(item[2]);
-            if (propNumber > 1)
+            Transform firstSegment = orbitalPrefabList.Find(propItem.name).GetChild(0);
+            GameObject segmentCopy = Instantiate(firstSegment.gameObject);
+            int segmentCount = int.Parse(item[2]);
+            if (segmentCount > 1)
             {
-                for (int j = 1; j < propNumber; j++)
+                for (int j = 1; j < segmentCount; j++)
                 {
-                    GameObject orbitalObj = Instantiate(obirtalTempTwo);
-                    orbitalObj.transform.name = obirtalTemp.name;
-                    orbitalObj.transform.SetParent(obirtalTemp.parent);
+                    GameObject orbitalObj = Instantiate(segmentCopy);
+                    orbitalObj.transform.name = firstSegment.name;
+                    orbitalObj.transform.SetParent(firstSegment.parent);
                     orbitalObj.transform.localScale = Vector3.one;
-                    orbitalObj.GetComponent<RectTransform>().sizeDelta = obirtalTemp.GetComponent<RectTransform>().rect.size;
+                    orbitalObj.GetComponent<RectTransform>().sizeDelta = firstSegment.GetComponent<RectTransform>().rect.size;
                 }
             }
-            Destroy(obirtalTempTwo);//删除原数据
+            Destroy(segmentCopy);//删除原数据
 
             //根据道具角度调整创建的轨道
-            obirtalTemp.parent.localEulerAngles = Vector3.forward * float.Parse(item[3]);
-            obirtalTemp.parent.localScale = Vector3.one;
+            firstSegment.parent.localEulerAngles = Vector3.forward * float.Parse(item[3]);
+            firstSegment.parent.localScale = Vector3.one;
 
             //计算轨道的父物体碰撞器
-            if (obirtalTemp.parent.GetComponent<BoxCollider2D>())
+            if (firstSegment.parent.GetComponent<BoxCollider2D>())
             {
                 float offset = 0;
-                if (obirtalTemp.name == "1")//1引力场造成的补偿，原尺寸中心是左下角，并有中心偏移量）
+                if (firstSegment.name == "1")//1引力场造成的补偿，原尺寸中心是左下角，并有中心偏移量）
                 {
-                    offset = obirtalTemp.GetComponent<RectTransform>().rect.height * 0.6f;
-                    obirtalTemp.parent.GetComponent<BoxCollider2D>().offset = new Vector2(offset * 0.5f, 0);
+                    offset = firstSegment.GetComponent<RectTransform>().rect.height * 0.6f;
+                    firstSegment.parent.GetComponent<BoxCollider2D>().offset = new Vector2(offset * 0.5f, 0);
                 }
-                float width = obirtalTemp.parent.childCount * obirtalTemp.GetComponent<RectTransform>().rect.width + offset;
-                float height = obirtalTemp.GetComponent<RectTransform>().rect.height;
-                obirtalTemp.parent.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
+                float width = firstSegment.parent.childCount * firstSegment.GetComponent<RectTransform>().rect.width + offset;
+                float height = firstSegment.GetComponent<RectTransform>().rect.height;
+                firstSegment.parent.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
             }
         }
         //预制道具和轨道（编辑状态不创建预制）
         if (!isEditor)
         {
             //创建预制道具和轨道
-            foreach (string[] item in rcpci.presetProps)
+            foreach (string[] item in checkpoint.presetProps)
             {
                 GameObject orbitalObj = Instantiate(orbitalPrefabList.Find(item[0]).gameObject);
                 if (orbitalObj.tag == "Play3_prop" || orbitalObj.tag == "Play3_roundOrbital")
@@ -487,7 +487,7 @@ public class RollercoasterPlay3GameManagerNode : Node
             }
         }
         //预制障碍物
-        foreach (string[] item in rcpci.presetObstacles)
+        foreach (string[] item in checkpoint.presetObstacles)
         {
             GameObject obstacle = Instantiate(obstaclPrefabeList.Find(item[0]).gameObject);
             obstacle.transform.SetParent(presetObstacleList);
