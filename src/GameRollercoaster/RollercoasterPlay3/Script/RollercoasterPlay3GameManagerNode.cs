@@ -666,8 +666,7 @@ public class RollercoasterPlay3GameManagerNode : Node
     private float GetEraserRangeSqr()
     {
         float range = Screen.width * eraserRange * 0.01f;
-        float result = range * range;
-        return result;
+        return range * range;
     }
     private void FixedUpdate()
     {
