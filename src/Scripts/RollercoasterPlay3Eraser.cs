@@ -8,7 +8,7 @@ public class RollercoasterPlay3Eraser : MonoBehaviour
 	{
         UGUIEventListener.Get(gameObject).onEnter = (go) =>
         {
-            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == (int)RollercoasterPlay3GameStatuType.editor &&
+            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == (int)RollercoasterPlay3GameStatuType.eraser &&
                 transform.parent != RollercoasterPlay3Orbital.instance.presetOrbitalListGb)
             {
                 DeleteAnyTypeOrbital(gameObject);

@@ -2,5 +2,5 @@
 public static class GameState
 {
     public const int edit = 1;
-    public const int pause = 2;
+    public const int erase = 2;
 }

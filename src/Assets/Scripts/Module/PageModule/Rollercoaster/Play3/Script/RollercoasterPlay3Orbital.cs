@@ -1152,7 +1152,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
     /// </summary>
     public void OrbitalBackspace()
     {
-        if (RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.edit || RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.pause)
+        if (RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.edit || RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.erase)
         {
             int tempCount = realOrbitalListGb.childCount;
             if (tempCount > 0)
