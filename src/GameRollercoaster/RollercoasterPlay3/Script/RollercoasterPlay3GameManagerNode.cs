@@ -78,13 +78,13 @@ public class RollercoasterPlay3GameManagerNode : Node
         #region 开始按钮
         UGUIEventListener.Get(btnGo).onClick = (a) =>
         {
-            if (playingStatu != 3)//开始
+            if (playingStatu != (int)RollercoasterPlay3GameStatuType.gaming)//开始
             {
                 AudioManager.Instance.PlaySfx("Voice_Forward", false);
                 Rigidbody2D rb = rollercoasterCar.GetComponent<Rigidbody2D>();
                 rb.isKinematic = false;
                 rb.AddForce(Vector2.right * startForce);
-                playingStatu = 3;
+                playingStatu = (int)RollercoasterPlay3GameStatuType.gaming;
                 operationUI.SetActive(false);
                 testRunUI.SetActive(true);
                 rollercoasterCar.GetComponent<RollercoasterPlay3CollisionHandle>().enabled = true;
@@ -139,13 +139,13 @@ public class RollercoasterPlay3GameManagerNode : Node
         #region 画笔按钮
         UGUIEventListener.Get(btnPaintBrush).onClick = (a) =>
         {
-            playingStatu = 1;
+            playingStatu = GameState.edit;
         };
         #endregion
         #region 橡皮擦按钮
         UGUIEventListener.Get(btnEraser).onClick = (a) =>
         {
-            playingStatu = 2;
+            playingStatu = GameState.erase;
         };
         #endregion
         #region 隐藏道具栏按钮
@@ -278,7 +278,7 @@ public class RollercoasterPlay3GameManagerNode : Node
     {
         starNum = 0;
         //------------------
-        playingStatu = 1;
+        playingStatu = GameState.edit;
         operationUI.SetActive(true);
         testRunUI.SetActive(false);
         btnGo.GetComponent<Toggle>().isOn = false;
@@ -340,7 +340,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         }
         else
         {
-            playingStatu = btnPaintBrush.GetComponent<Toggle>().isOn ? 1 : 2;
+            playingStatu = btnPaintBrush.GetComponent<Toggle>().isOn ? GameState.edit : GameState.erase;
             presetOrbitalList.GetComponent<CanvasGroup>().alpha = 0;
             RollercoasterPlay3Orbital.instance.bracketListGb.gameObject.SetActive(true);
             RollercoasterPlay3Orbital.instance.realOrbitalListGb.gameObject.SetActive(true);
@@ -357,7 +357,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         //等待配置数据创建
         yield return new WaitForEndOfFrame();
 
-        playingStatu = 1;//初始状态设为![1.编辑]
+        playingStatu = GameState.edit;//初始状态设为![1.编辑]
         //读取关卡配置
         RollerCoasterPlay3CheckpointItem checkpoint = ConfigUtils.GetConfig<RollerCoasterPlay3CheckpointConfig>().GetById(currentCheckpointId);
         //起点终点的位置/添加吸附点
@@ -594,7 +594,7 @@ public class RollercoasterPlay3GameManagerNode : Node
                     GameFailureNode gfn = PageManager.Instance.CurrentPage.AddNode<GameFailureNode>(true) as GameFailureNode;
                     switch (type)
                     {
-                        case 1:
+                        case (int)RollercoasterPlay3GameOverResultType.crush:
                             gfn.SetAttribute(LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name)) + "-" +ModuleInfo.GetLevelItem().param, LocalizationConfig.Instance.GetStringById(30008));
                             break;
                         case 2:
@@ -636,7 +636,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         //橡皮擦擦除轨道
         if (Time.timeScale == 1)
         {
-            if (playingStatu == 2)
+            if (playingStatu == GameState.erase)
             {
                 if (InputUtils.OnPressed(0))
                 {
@@ -673,7 +673,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         //游戏结束
         if (Time.timeScale == 1)
         {
-            if (playingStatu == 3)
+            if (playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
             {
                 if (rollercoasterCar.transform.position.y <= 0 || rollercoasterCar.transform.position.x < 0)//失败
                 {
@@ -774,7 +774,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         {
             lowSpeedTime = 0;
         }
-        if (lowSpeedTime >= maxLowSpeedTime && playingStatu == 3)
+        if (lowSpeedTime >= maxLowSpeedTime && playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
         {
             GameOver(2);
         }

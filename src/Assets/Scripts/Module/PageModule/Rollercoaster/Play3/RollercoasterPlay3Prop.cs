@@ -19,13 +19,13 @@ public class RollercoasterPlay3Prop : MonoBehaviour
     {
         UGUIEventListener.Get(gameObject).onDragStart = delegate (GameObject a)
         {
-            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == 2)
+            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.erase)
             {
-                RollercoasterPlay3GameManagerNode.instance.playingStatu = 1;
+                RollercoasterPlay3GameManagerNode.instance.playingStatu = GameState.edit;
                 RollercoasterPlay3GameManagerNode.instance.btnPaintBrush.GetComponent<Toggle>().isOn = true;
                 RollercoasterPlay3GameManagerNode.instance.btnEraser.GetComponent<Toggle>().isOn = false;
             }
-            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == 1 && int.Parse(number.text) > 0)
+            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.edit && int.Parse(number.text) > 0)
             {
                 deletePropUI.SetActive(true);
                 currentProp = Instantiate(orbitalPrefabList.Find(gameObject.name).gameObject);
@@ -45,7 +45,7 @@ public class RollercoasterPlay3Prop : MonoBehaviour
 
         UGUIEventListener.Get(gameObject).onDrag = delegate (GameObject a)
         {
-            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == 1 && currentProp)
+            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.edit && currentProp)
             {
 
                 currentProp.transform.position = (Vector3)InputUtils.GetTouchPosition();
@@ -65,7 +65,7 @@ public class RollercoasterPlay3Prop : MonoBehaviour
 
         UGUIEventListener.Get(gameObject).onDragEnd = delegate (GameObject a)
         {
-            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == 1 && currentProp)
+            if (RollercoasterPlay3GameManagerNode.instance.playingStatu == GameState.edit && currentProp)
             {
                 RollercoasterPlay3GameManagerNode.instance.DisableOrDisplayUI(true);
                 deletePropUI.SetActive(false);

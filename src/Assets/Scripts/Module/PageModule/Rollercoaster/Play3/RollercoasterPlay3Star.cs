@@ -26,7 +26,7 @@ public class RollercoasterPlay3Star : MonoBehaviour
 
     IEnumerator StarMove()
     {
-        if (RollercoasterPlay3GameManagerNode.instance.playingStatu == 3)
+        if (RollercoasterPlay3GameManagerNode.instance.playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
         {
             progress += Time.deltaTime * 2f;
             transform.position = Vector2.Lerp(starCurrentPosition, RollercoasterPlay3GameManagerNode.instance.starProgress.GetChild(0).position, progress);

@@ -11,7 +11,7 @@ public class RollercoasterPlay3RoundOrbital : MonoBehaviour
 
     void Update()
     {
-        if (RollercoasterPlay3GameManagerNode.instance.playingStatu == 3)
+        if (RollercoasterPlay3GameManagerNode.instance.playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
         {
             rollercoasterCar = RollercoasterPlay3GameManagerNode.instance.rollercoasterCar.transform;
             // 左上方

@@ -27,7 +27,7 @@ public class Play3DragPropTutorialEvent : TutorialEvent
             nodeInstance = (RollercoasterPlay3GameManagerNode)PageManager.Instance.CurrentPage.GetNode(System.Type.GetType(_nodeName));
             if (nodeInstance)
             {
-                nodeInstance.playingStatu = 1;
+                nodeInstance.playingStatu = GameState.edit;
                 foreach (Transform item in nodeInstance.propBar)
                 {
                     if (item.tag == RollercoasterPlay3Tool.tag_prop || item.tag == RollercoasterPlay3Tool.tag_roundOrbital)

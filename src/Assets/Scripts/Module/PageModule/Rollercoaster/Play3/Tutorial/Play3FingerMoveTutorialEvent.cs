@@ -22,7 +22,7 @@ public class Play3FingerMoveTutorialEvent : TutorialEvent
             nodeInstance = (RollercoasterPlay3GameManagerNode)PageManager.Instance.CurrentPage.GetNode(System.Type.GetType("RollercoasterPlay3GameManagerNode"));
             if (nodeInstance)
             {
-                nodeInstance.playingStatu = 1;
+                nodeInstance.playingStatu = GameState.edit;
                 RectTransform startPointTf = nodeInstance.gameStartPoint.transform.GetChild(0) as RectTransform;
                 RectTransform endPointTf = nodeInstance.gameEndPoint.transform.GetChild(0) as RectTransform;
                 if (startPointTf && endPointTf)
