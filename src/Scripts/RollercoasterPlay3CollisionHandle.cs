@@ -40,7 +40,7 @@ public class RollercoasterPlay3CollisionHandle : MonoBehaviour {
         if (RollercoasterPlay3GameManagerNode.instance.playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
         {
             ChangeCarAngle(collisionInfo2d);
-            if (GetOrbitalNo(collisionInfo2d.transform.name) == "1" && ColliderPointIsFront(collisionInfo2d))
+            if (GetOrbitalNo(collisionInfo2d.transform.name) == RollercoasterPlay3Tool.orbitalNo_uniform && ColliderPointIsFront(collisionInfo2d))
             {
                 car.transform.localEulerAngles = collisionInfo2d.transform.localEulerAngles;    //将车立刻放在轨道上（设置局部坐标系欧拉角）
             }
@@ -51,19 +51,19 @@ public class RollercoasterPlay3CollisionHandle : MonoBehaviour {
 	{
         if (RollercoasterPlay3GameManagerNode.instance.playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
         {
-            if (GetOrbitalNo(collisionInfo2d.transform.name) == "1" && ColliderPointIsFront(collisionInfo2d))
+            if (GetOrbitalNo(collisionInfo2d.transform.name) == RollercoasterPlay3Tool.orbitalNo_uniform && ColliderPointIsFront(collisionInfo2d))
             {
                 var rg2d = GetComponent<Rigidbody2D>();
                 rg2d.drag = brakingResistance;
                 rg2d.gravityScale = 0;
                 transform.Translate(RollercoasterPlay3Orbital.GetNormalized(car.transform.localEulerAngles.z) * uniformOrbitalSpeed);
             }
-            else if (GetOrbitalNo(collisionInfo2d.transform.name) == "2")
+            else if (GetOrbitalNo(collisionInfo2d.transform.name) == RollercoasterPlay3Tool.orbitalNo_accelerate)
             {
                 Vector2 v2 = RollercoasterPlay3Orbital.GetNormalized(collisionInfo2d.transform.localEulerAngles.z);
                 GetComponent<Rigidbody2D>().AddForce(v2 * forceScale);
             }
-            else if (GetOrbitalNo(collisionInfo2d.transform.name) == "3")
+            else if (GetOrbitalNo(collisionInfo2d.transform.name) == RollercoasterPlay3Tool.orbitalNo_braking)
             {
                 GetComponent<Rigidbody2D>().drag = brakingResistance;
             }
@@ -74,7 +74,7 @@ public class RollercoasterPlay3CollisionHandle : MonoBehaviour {
 	{
         if (RollercoasterPlay3GameManagerNode.instance.playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
         {
-            if (GetOrbitalNo(collisionInfo2d.transform.name) == "1" && ColliderPointIsFront(collisionInfo2d))
+            if (GetOrbitalNo(collisionInfo2d.transform.name) == RollercoasterPlay3Tool.orbitalNo_uniform && ColliderPointIsFront(collisionInfo2d))
             {
                 var rg2d = gameObject.GetComponent<Rigidbody2D>();
                 rg2d.drag = 0;
@@ -82,7 +82,7 @@ public class RollercoasterPlay3CollisionHandle : MonoBehaviour {
                 yield return new WaitForFixedUpdate();
                 StartCoroutine(LastAccelerate(shortExerciseTime));
             }
-            else if (GetOrbitalNo(collisionInfo2d.transform.name) == "3")
+            else if (GetOrbitalNo(collisionInfo2d.transform.name) == RollercoasterPlay3Tool.orbitalNo_braking)
             {
                 GetComponent<Rigidbody2D>().drag = 0;
             }

@@ -427,7 +427,7 @@ public class RollercoasterPlay3GameManagerNode : Node
             if (firstSegment.parent.GetComponent<BoxCollider2D>())
             {
                 float offset = 0;
-                if (firstSegment.name == "1")//1引力场造成的补偿，原尺寸中心是左下角，并有中心偏移量）
+                if (firstSegment.name == RollercoasterPlay3Tool.orbitalNo_uniform)//1引力场造成的补偿，原尺寸中心是左下角，并有中心偏移量）
                 {
                     offset = firstSegment.GetComponent<RectTransform>().rect.height * 0.6f;
                     firstSegment.parent.GetComponent<BoxCollider2D>().offset = new Vector2(offset * 0.5f, 0);

@@ -375,7 +375,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
                         if (RollercoasterPlay3GameManagerNode.instance.isEditor)
                         {
                             //橡皮擦
-                            if (child.name.Substring(0, child.name.IndexOf("_")) == "11")
+                            if (child.name.Substring(0, child.name.IndexOf("_")) == RollercoasterPlay3Tool.orbitalNo_preview)
                             {
                                 child.GetComponent<Image>().color = Color.white;
                                 DestroyImmediate(child.GetChild(0).GetComponent<Image>());
