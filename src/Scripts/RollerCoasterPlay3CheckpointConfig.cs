@@ -22,37 +22,37 @@ public class RollerCoasterPlay3CheckpointConfig : IConfig
             item.endHeight = int.Parse(data.TryGetString("endHeight", string.Empty).Trim());
             item.startForce = int.Parse(data.TryGetString("startForce", string.Empty).Trim());
             item.grading = data.TryGetString("grading", string.Empty).Trim().Split(';');
-            string[] temp1 = (data.TryGetString("starInfo", string.Empty).Trim().Split('|'));
-            item.starInfo = new Vector2[temp1.Length];
-            for (int i = 0; i < temp1.Length; i++)
+            string[] starTexts = data.TryGetString("starInfo", string.Empty).Trim().Split('|');
+            item.starInfo = new Vector2[starTexts.Length];
+            for (int i = 0; i < starTexts.Length; i++)
             {
-                if (!string.IsNullOrEmpty(temp1[i].Trim()))
+                if (!string.IsNullOrEmpty(starTexts[i].Trim()))
                 {
-                    var v = temp1[i].Split(',');
+                    var v = starTexts[i].Split(',');
                     item.starInfo[i] = new Vector2(float.Parse(v[0]), float.Parse(v[1]));
                 }
             }
-            string[] temp2 = (data.TryGetString("props", string.Empty).Trim().Split('|'));
+            string[] propTexts = data.TryGetString("props", string.Empty).Trim().Split('|');
             item.props = new List<string[]>();
-            foreach (var t in temp2)
+            foreach (var t in propTexts)
             {
                 if (!string.IsNullOrEmpty(t))
                 {
                     item.props.Add(t.Split(';'));
                 }
             }
-            string[] temp3 = (data.TryGetString("presetProps", string.Empty).Trim().Split('|'));
+            string[] presetPropTexts = data.TryGetString("presetProps", string.Empty).Trim().Split('|');
             item.presetProps = new List<string[]>();
-            foreach (var t in temp3)
+            foreach (var t in presetPropTexts)
             {
                 if (!string.IsNullOrEmpty(t))
                 {
                     item.presetProps.Add(t.Split(';'));
                 }
             }
-            string[] temp4 = (data.TryGetString("presetObstacle", string.Empty).Trim().Split('|'));
+            string[] presetObstacleTexts = data.TryGetString("presetObstacle", string.Empty).Trim().Split('|');
             item.presetObstacles = new List<string[]>();
-            foreach (var t in temp4)
+            foreach (var t in presetObstacleTexts)
             {
                 if (!string.IsNullOrEmpty(t))
                 {
