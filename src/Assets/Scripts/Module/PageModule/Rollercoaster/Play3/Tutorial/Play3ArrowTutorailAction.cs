@@ -10,7 +10,7 @@ public class Play3ArrowTutorailAction : TutorialAction
     [Json("agl", "", "箭头角度")]
     public float _angle = default(float);
 
-    List<GameObject> lgo = new List<GameObject>();
+    List<GameObject> arrows = new List<GameObject>();
 
     protected override void Init()
     {
@@ -19,17 +19,17 @@ public class Play3ArrowTutorailAction : TutorialAction
             RollercoasterPlay3GameManagerNode nodeInstance = (RollercoasterPlay3GameManagerNode)PageManager.Instance.CurrentPage.GetNode(System.Type.GetType("RollercoasterPlay3GameManagerNode"));
             for (int i = 0; i < nodeInstance.starList.childCount; i++)
             {
-                TutorialUIManager.Instance.ArrowAnimation(nodeInstance.starList.GetChild(i), nodeInstance.RootCanvas, _moveRange, _angle, lgo);
+                TutorialUIManager.Instance.ArrowAnimation(nodeInstance.starList.GetChild(i), nodeInstance.RootCanvas, _moveRange, _angle, arrows);
             }
         }
     }
 
     protected override void Cancel()
     {
-        foreach (var item in lgo)
+        foreach (var item in arrows)
         {
             Destroy(item);
         }
-        lgo.Clear();
+        arrows.Clear();
     }
 }
