@@ -8,7 +8,7 @@ public class Play3FingerMoveTutorialEvent : TutorialEvent
 {
     private Vector2 _startPoint = default(Vector2);
     private Vector2 _targetPoint = default(Vector2);
-    private int disSquare = 15;
+    private int minOrbitalWidth = 15;
     private TutorialMove _tutorialMove;
     private List<GameObject> allOrbitals;
     private RollercoasterPlay3GameManagerNode nodeInstance;
@@ -62,12 +62,12 @@ public class Play3FingerMoveTutorialEvent : TutorialEvent
             if (InputUtils.OnReleased())
             {
                 allOrbitals = nodeInstance.transform.GetChild(0).GetComponent<RollercoasterPlay3Orbital>().allRealOrbitalList;
-                float lastOrbitalWidth = 0f;
+                float totalOrbitalWidth = 0f;
                 foreach (GameObject item in allOrbitals)
                 {
-                    lastOrbitalWidth += item.GetComponent<RectTransform>().rect.width / PageManager.Instance.transform.localScale.x;
+                    totalOrbitalWidth += item.GetComponent<RectTransform>().rect.width / PageManager.Instance.transform.localScale.x;
                 }
-                if (lastOrbitalWidth >= disSquare)
+                if (totalOrbitalWidth >= minOrbitalWidth)
                 {
                     _tutorialMove.canShoot = true;
                     nodeInstance.btnGo.SetActive(true);
