@@ -137,8 +137,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
         GameObject newOrbital = Instantiate(previewOrbitalPrefab);
         newOrbital.name = previewOrbitalPrefab.name + "_" + (++currentPreviewOrbitalIndex);
         newOrbital.transform.localScale = new Vector3(1, 1, 1);
-        Transform currentGb = previewOrbitalListGb;
-        newOrbital.transform.SetParent(currentGb);
+        newOrbital.transform.SetParent(previewOrbitalListGb);
         newOrbital.transform.position = currentPreviewOrbitalStartPoint;
         previewOrbitalList.Add(newOrbital);
         currentPreviewOrbital = newOrbital;
@@ -250,9 +249,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
                 offset = new Vector2(offsetPositionPrecentX, offsetPositionPrecentY);
                 break;
         }
-        Vector2 pos = InputUtils.GetTouchPosition();
-        pos = offset + pos;
-        return pos;
+        return offset + InputUtils.GetTouchPosition();
     }
 
     /// <summary>
