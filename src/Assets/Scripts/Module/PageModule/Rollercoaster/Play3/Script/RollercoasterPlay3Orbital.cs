@@ -702,8 +702,8 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
         //生成预览轨道
         GameObject supplementOrbital;
 
-        float tempCha = nextPreviewOrbiEulerAngles.z - currentPreviewOrbitEulerAngles.z;
-        if ((tempCha > -180 && tempCha < 0) || (tempCha > 180 && tempCha < 360))
+        float angleDifference = nextPreviewOrbiEulerAngles.z - currentPreviewOrbitEulerAngles.z;
+        if ((angleDifference > -180 && angleDifference < 0) || (angleDifference > 180 && angleDifference < 360))
         {
             supplementOriginalPosition -= orbitalVertical * orbitalHeight * 0.5f;
             supplementOrbital = Instantiate(supplementOrbitalDownPrefab);
@@ -717,9 +717,9 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
             supplementOrbital.name = supplementOrbitalUpPrefab.name;
         }
         supplementOrbital.transform.localScale = new Vector3(1, 1, 1);
-        string periodOfValidity = currentPreviewOrbital.name.Substring(currentPreviewOrbital.name.IndexOf("_") + 1);
-        string later = nextPreviewOrbital.name.Substring(nextPreviewOrbital.name.IndexOf("_") + 1);
-        supplementOrbital.name += "_" + periodOfValidity + "_" + later;
+        string currentSuffix = currentPreviewOrbital.name.Substring(currentPreviewOrbital.name.IndexOf("_") + 1);
+        string nextSuffix = nextPreviewOrbital.name.Substring(nextPreviewOrbital.name.IndexOf("_") + 1);
+        supplementOrbital.name += "_" + currentSuffix + "_" + nextSuffix;
         supplementOrbital.transform.position = supplementOriginalPosition;
         supplementOrbital.transform.SetParent(parent);
         supplementOrbital.transform.localEulerAngles = supplementOrbitalRotation;
@@ -777,7 +777,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
             count++;
         }
 
-        Vector3 temp = Vector3.zero;
+        Vector3 nextPosition = Vector3.zero;
 
         for (int i = 0; i < count; i++)
         {
@@ -786,9 +786,9 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
             SetRealOrbitalTransform(currentRealOrbital, newOrbital, parent);
             if (i > 0)
             {
-                newOrbital.transform.position = temp;
+                newOrbital.transform.position = nextPosition;
             }
-            temp = newOrbital.transform.position + orbitalNormal * width / count;
+            nextPosition = newOrbital.transform.position + orbitalNormal * width / count;
             newOrbital.GetComponent<RectTransform>().sizeDelta = new Vector2(width / count, orbitalHeight);
             //设置碰撞体
             SetRealOrbitalBoxCollider(newOrbital);
@@ -943,7 +943,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
         }
 
         //先判断当前点已有的支架数量
-        int hasbracketNum = (int)(positionX / bracketLimitRange);//当前位置处于第几组
+        int rangeIndex = (int)(positionX / bracketLimitRange);//当前位置处于第几组
 
         //计算目前区间内支架的数量
         int sumBracketNum = 0;
@@ -953,7 +953,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
         {
             if (bracket)
             {
-                if (bracket.transform.position.x >= hasbracketNum * bracketLimitRange && bracket.transform.position.x < (hasbracketNum + 1) * bracketLimitRange)
+                if (bracket.transform.position.x >= rangeIndex * bracketLimitRange && bracket.transform.position.x < (rangeIndex + 1) * bracketLimitRange)
                 {
                     ++sumBracketNum;
                 }
@@ -963,7 +963,7 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
         {
             if (bracket)
             {
-                if (bracket.transform.position.x >= hasbracketNum * bracketLimitRange && bracket.transform.position.x < (hasbracketNum + 1) * bracketLimitRange)
+                if (bracket.transform.position.x >= rangeIndex * bracketLimitRange && bracket.transform.position.x < (rangeIndex + 1) * bracketLimitRange)
                 {
                     ++sumBracketNum;
                 }
@@ -1004,11 +1004,11 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
     //生成斜支架
     public void CreateObliquelBracket(GameObject currentBracket, GameObject lastBracket, Transform parent)
     {
-        float sin45 = 1.4143f;
+        float sqrt2 = 1.4143f;
         float offset = 11f;
         float hCurrent = currentBracket.GetComponent<RectTransform>().rect.height * RollercoasterPlay3GameManagerNode.pageCanvasScale;
         float hLast = lastBracket.GetComponent<RectTransform>().rect.height * RollercoasterPlay3GameManagerNode.pageCanvasScale;
-        float wOrizontal = Mathf.Abs(currentBracket.transform.position.x - lastBracket.transform.position.x) - bracketWidth * RollercoasterPlay3GameManagerNode.pageCanvasScale * 0.75f;
+        float horizontalDistance = Mathf.Abs(currentBracket.transform.position.x - lastBracket.transform.position.x) - bracketWidth * RollercoasterPlay3GameManagerNode.pageCanvasScale * 0.75f;
         float rightX = currentBracket.transform.position.x - bracketWidth * RollercoasterPlay3GameManagerNode.pageCanvasScale * 0.25f;
         float leftX = lastBracket.transform.position.x + bracketWidth * RollercoasterPlay3GameManagerNode.pageCanvasScale * 0.5f;
         float currentY;
@@ -1045,8 +1045,8 @@ public class RollercoasterPlay3Orbital : MonoBehaviour
             bracket.transform.SetParent(parent);
             bracket.transform.localScale = Vector3.one;
             bracket.transform.position = new Vector2(currentX, currentY);
-            bracket.GetComponent<RectTransform>().sizeDelta = new Vector2(wOrizontal * sin45 / RollercoasterPlay3GameManagerNode.pageCanvasScale + offset, bracket.GetComponent<RectTransform>().rect.height);
-            currentY -= wOrizontal + offset * 0.5f;
+            bracket.GetComponent<RectTransform>().sizeDelta = new Vector2(horizontalDistance * sqrt2 / RollercoasterPlay3GameManagerNode.pageCanvasScale + offset, bracket.GetComponent<RectTransform>().rect.height);
+            currentY -= horizontalDistance + offset * 0.5f;
             currentX = currentX == rightX ? leftX : rightX;
             isLeft = !isLeft;
         } while (currentY > 0);
