@@ -125,7 +125,7 @@ public class RollercoasterPlay3CollisionHandle : MonoBehaviour {
     {
         if (collisionInfo2d.transform.tag != "Play3_supplementOrbital")
         {
-            var polorAngle = collisionInfo2d.transform.localEulerAngles;
+            var orbitalAngle = collisionInfo2d.transform.localEulerAngles;
             if (collisionInfo2d.contacts[0].point.y > transform.position.y && collisionInfo2d.transform.tag != "Play3_roundOrbital")
             {
                 return;
@@ -139,10 +139,10 @@ public class RollercoasterPlay3CollisionHandle : MonoBehaviour {
                     RollercoasterPlay3GameManagerNode.instance.GameOver((int)RollercoasterPlay3GameOverResultType.crush);
                 }
             }
-            if (targetAngle != polorAngle)
+            if (targetAngle != orbitalAngle)
             {
                 progress = 0;
-                targetAngle = polorAngle;               //设置终值
+                targetAngle = orbitalAngle;               //设置终值
                 currentAngle = car.localEulerAngles;    //当先角度
                 if (!ColliderPointIsFront(collisionInfo2d))
                 {
