@@ -96,7 +96,7 @@ public class RollercoasterPlay3Prop : MonoBehaviour
                     currentProp = null;
                     number.text = (int.Parse(number.text) - 1).ToString();
                 }
-            };
+            }
         };
     }
 
