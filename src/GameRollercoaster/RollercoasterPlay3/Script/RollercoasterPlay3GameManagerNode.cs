@@ -76,15 +76,15 @@ public class RollercoasterPlay3GameManagerNode : Node
             StartCoroutine(StartTutorial());
         }
         #region 开始按钮
-        UGUIEventListener.Get(btnGo).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnGo).onClick = (a) =>
         {
-            if (playingStatu != 3)//开始
+            if (playingStatu != (int)RollercoasterPlay3GameStatuType.gaming)//开始
             {
                 AudioManager.Instance.PlaySfx("Voice_Forward", false);
                 Rigidbody2D rb = rollercoasterCar.GetComponent<Rigidbody2D>();
                 rb.isKinematic = false;
                 rb.AddForce(Vector2.right * startForce);
-                playingStatu = 3;
+                playingStatu = (int)RollercoasterPlay3GameStatuType.gaming;
                 operationUI.SetActive(false);
                 testRunUI.SetActive(true);
                 rollercoasterCar.GetComponent<RollercoasterPlay3CollisionHandle>().enabled = true;
@@ -95,10 +95,10 @@ public class RollercoasterPlay3GameManagerNode : Node
             {
                 ResetGameData();
             }
-        });
+        };
         #endregion
         #region 暂停按钮
-        UGUIEventListener.Get(btnPause).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnPause).onClick = (a) =>
         {
             PageManager.Instance.CurrentPage.AddNode<GamePauseNode>(true,
                 (UnityAction)(() =>
@@ -134,22 +134,22 @@ public class RollercoasterPlay3GameManagerNode : Node
             {
                 TutorialUIManager.Instance.Hide();
             }
-        });
+        };
         #endregion
         #region 画笔按钮
-        UGUIEventListener.Get(btnPaintBrush).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnPaintBrush).onClick = (a) =>
         {
-            playingStatu = 1;
-        });
+            playingStatu = GameState.edit;
+        };
         #endregion
         #region 橡皮擦按钮
-        UGUIEventListener.Get(btnEraser).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnEraser).onClick = (a) =>
         {
-            playingStatu = 2;
-        });
+            playingStatu = GameState.erase;
+        };
         #endregion
         #region 隐藏道具栏按钮
-        UGUIEventListener.Get(btnHidePropBar).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnHidePropBar).onClick = (a) =>
         {
             btnHidePropBar.transform.localEulerAngles += Vector3.forward * 180;
             RectTransform rtf = propBar.GetComponent<RectTransform>();
@@ -161,10 +161,10 @@ public class RollercoasterPlay3GameManagerNode : Node
             {
                 StartCoroutine(MovePropBar(rtf, rtf.anchoredPosition3D,new Vector3(propBarX, rtf.anchoredPosition.y, 0)));
             }
-        });
+        };
         #endregion
         #region 显示预设按钮
-        UGUIEventListener.Get(btnDisplayPreset).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnDisplayPreset).onClick = (a) =>
         {
             btnGo.SetActive(false);
             playingStatu = 5;
@@ -175,22 +175,22 @@ public class RollercoasterPlay3GameManagerNode : Node
             RollercoasterPlay3Orbital.instance.realOrbitalListGb.gameObject.SetActive(false);
             presetOrbitalList.GetComponent<CanvasGroup>().alpha = 1;
             StartCoroutine(PresetOrbitalAnimation(presetOrbitalAnimationSpeed));
-        });
+        };
         #endregion
         #region 删除按钮
-        UGUIEventListener.Get(btnBackspace).onDown = (UGUIEventListener.VoidDelegate)((a) =>
+        UGUIEventListener.Get(btnBackspace).onDown = (a) =>
         {
             backStatu = playingStatu;
             playingStatu = 7;
-        });
-        UGUIEventListener.Get(btnBackspace).onClick = (UGUIEventListener.VoidDelegate)((a) =>
+        };
+        UGUIEventListener.Get(btnBackspace).onClick = (a) =>
         {
             RollercoasterPlay3Orbital.instance.OrbitalBackspace();
-        });
-        UGUIEventListener.Get(btnBackspace).onUp = (UGUIEventListener.VoidDelegate)((a) =>
+        };
+        UGUIEventListener.Get(btnBackspace).onUp = (a) =>
         {
             playingStatu = backStatu;
-        });
+        };
         #endregion
     }
     private IEnumerator StartTutorial()
@@ -278,7 +278,7 @@ public class RollercoasterPlay3GameManagerNode : Node
     {
         starNum = 0;
         //------------------
-        playingStatu = 1;
+        playingStatu = GameState.edit;
         operationUI.SetActive(true);
         testRunUI.SetActive(false);
         btnGo.GetComponent<Toggle>().isOn = false;
@@ -340,7 +340,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         }
         else
         {
-            playingStatu = btnPaintBrush.GetComponent<Toggle>().isOn ? 1 : 2;
+            playingStatu = btnPaintBrush.GetComponent<Toggle>().isOn ? GameState.edit : GameState.erase;
             presetOrbitalList.GetComponent<CanvasGroup>().alpha = 0;
             RollercoasterPlay3Orbital.instance.bracketListGb.gameObject.SetActive(true);
             RollercoasterPlay3Orbital.instance.realOrbitalListGb.gameObject.SetActive(true);
@@ -357,26 +357,26 @@ public class RollercoasterPlay3GameManagerNode : Node
         //等待配置数据创建
         yield return new WaitForEndOfFrame();
 
-        playingStatu = 1;//初始状态设为![1.编辑]
+        playingStatu = GameState.edit;//初始状态设为![1.编辑]
         //读取关卡配置
-        RollerCoasterPlay3CheckpointItem rcpci = ConfigUtils.GetConfig<RollerCoasterPlay3CheckpointConfig>().GetById(currentCheckpointId);
+        RollerCoasterPlay3CheckpointItem checkpoint = ConfigUtils.GetConfig<RollerCoasterPlay3CheckpointConfig>().GetById(currentCheckpointId);
         //起点终点的位置/添加吸附点
-        gameStartPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, rcpci.startHeight);
-        gameEndPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, rcpci.endHeight);
+        gameStartPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, checkpoint.startHeight);
+        gameEndPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, checkpoint.endHeight);
         RollercoasterPlay3Orbital.instance.allOrbitalAdsorbPoint.Add(gameStartPoint.transform.GetChild(0).position);
         RollercoasterPlay3Orbital.instance.allOrbitalAdsorbPoint.Add(gameEndPoint.transform.GetChild(0).position-Vector3.right* gameEndPoint.transform.GetChild(0).GetComponent<RectTransform>().rect.width*pageCanvasScale);
         //小车
         int rollercoasterCarRelativeHeight = 108;//小车图片大小140，碰撞器Y轴偏移为32
-        rollercoasterCar.GetComponent<RectTransform>().anchoredPosition = new Vector2(rollercoasterCar.GetComponent<RectTransform>().anchoredPosition.x, rcpci.startHeight - rollercoasterCarRelativeHeight);
+        rollercoasterCar.GetComponent<RectTransform>().anchoredPosition = new Vector2(rollercoasterCar.GetComponent<RectTransform>().anchoredPosition.x, checkpoint.startHeight - rollercoasterCarRelativeHeight);
         lastFrameCarPosition = rollercoasterCar.transform.position;
         carStartPosition = rollercoasterCar.transform.position;
         carImage.transform.position = carStartPosition;
         //起点的力
-        startForce = rcpci.startForce;
+        startForce = checkpoint.startForce;
 
         //星
-        SetStarProgressBar(rcpci.grading);
-        foreach (Vector2 item in rcpci.starInfo)
+        SetStarProgressBar(checkpoint.grading);
+        foreach (Vector2 item in checkpoint.starInfo)
         {
             GameObject star = Instantiate(starPrefab);
             star.transform.SetParent(starList);
@@ -386,62 +386,62 @@ public class RollercoasterPlay3GameManagerNode : Node
 
         //道具栏
         GridLayoutGroup propGlg = propBar.GetComponent<GridLayoutGroup>();
-        propBar.GetComponent<RectTransform>().sizeDelta = new Vector2(rcpci.props.Count * (propGlg.cellSize.x + propGlg.spacing.x) + propGlg.spacing.x, 350);//调整道具栏宽度
+        propBar.GetComponent<RectTransform>().sizeDelta = new Vector2(checkpoint.props.Count * (propGlg.cellSize.x + propGlg.spacing.x) + propGlg.spacing.x, 350);//调整道具栏宽度
 
         propBarX = propBar.GetComponent<RectTransform>().anchoredPosition.x;
         SetOperationMenuPosition();
-        if(rcpci.props.Count==0)
+        if(checkpoint.props.Count==0)
         {
             btnHidePropBar.SetActive(false);
         }
-        foreach (string[] item in rcpci.props)
+        foreach (string[] item in checkpoint.props)
         {
-            Transform temp = propBar.Find(item[0]);
-            temp.gameObject.SetActive(true);//打开对应道具
-            temp.GetComponent<RollercoasterPlay3Prop>().number.text=item[1];
-            temp.localScale = Vector3.one;
-            temp.GetChild(0).localEulerAngles = Vector3.forward * float.Parse(item[3]);
+            Transform propItem = propBar.Find(item[0]);
+            propItem.gameObject.SetActive(true);//打开对应道具
+            propItem.GetComponent<RollercoasterPlay3Prop>().number.text=item[1];
+            propItem.localScale = Vector3.one;
+            propItem.GetChild(0).localEulerAngles = Vector3.forward * float.Parse(item[3]);
 
             //创建道具轨道数量
-            Transform obirtalTemp = orbitalPrefabList.Find(temp.name).GetChild(0);
-            GameObject obirtalTempTwo = Instantiate(obirtalTemp.gameObject);
-            int propNumber = int.Parse(item[2]);
-            if (propNumber > 1)
+            Transform firstSegment = orbitalPrefabList.Find(propItem.name).GetChild(0);
+            GameObject segmentCopy = Instantiate(firstSegment.gameObject);
+            int segmentCount = int.Parse(item[2]);
+            if (segmentCount > 1)
             {
-                for (int j = 1; j < propNumber; j++)
+                for (int j = 1; j < segmentCount; j++)
                 {
-                    GameObject orbitalObj = Instantiate(obirtalTempTwo);
-                    orbitalObj.transform.name = obirtalTemp.name;
-                    orbitalObj.transform.SetParent(obirtalTemp.parent);
+                    GameObject orbitalObj = Instantiate(segmentCopy);
+                    orbitalObj.transform.name = firstSegment.name;
+                    orbitalObj.transform.SetParent(firstSegment.parent);
                     orbitalObj.transform.localScale = Vector3.one;
-                    orbitalObj.GetComponent<RectTransform>().sizeDelta = obirtalTemp.GetComponent<RectTransform>().rect.size;
+                    orbitalObj.GetComponent<RectTransform>().sizeDelta = firstSegment.GetComponent<RectTransform>().rect.size;
                 }
             }
-            Destroy(obirtalTempTwo);//删除原数据
+            Destroy(segmentCopy);//删除原数据
 
             //根据道具角度调整创建的轨道
-            obirtalTemp.parent.localEulerAngles = Vector3.forward * float.Parse(item[3]);
-            obirtalTemp.parent.localScale = Vector3.one;
+            firstSegment.parent.localEulerAngles = Vector3.forward * float.Parse(item[3]);
+            firstSegment.parent.localScale = Vector3.one;
 
             //计算轨道的父物体碰撞器
-            if (obirtalTemp.parent.GetComponent<BoxCollider2D>())
+            if (firstSegment.parent.GetComponent<BoxCollider2D>())
             {
                 float offset = 0;
-                if (obirtalTemp.name == "1")//1引力场造成的补偿，原尺寸中心是左下角，并有中心偏移量）
+                if (firstSegment.name == RollercoasterPlay3Tool.orbitalNo_uniform)//1引力场造成的补偿，原尺寸中心是左下角，并有中心偏移量）
                 {
-                    offset = obirtalTemp.GetComponent<RectTransform>().rect.height * 0.6f;
-                    obirtalTemp.parent.GetComponent<BoxCollider2D>().offset = new Vector2(offset * 0.5f, 0);
+                    offset = firstSegment.GetComponent<RectTransform>().rect.height * 0.6f;
+                    firstSegment.parent.GetComponent<BoxCollider2D>().offset = new Vector2(offset * 0.5f, 0);
                 }
-                float width = obirtalTemp.parent.childCount * obirtalTemp.GetComponent<RectTransform>().rect.width + offset;
-                float height = obirtalTemp.GetComponent<RectTransform>().rect.height;
-                obirtalTemp.parent.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
+                float width = firstSegment.parent.childCount * firstSegment.GetComponent<RectTransform>().rect.width + offset;
+                float height = firstSegment.GetComponent<RectTransform>().rect.height;
+                firstSegment.parent.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
             }
         }
         //预制道具和轨道（编辑状态不创建预制）
         if (!isEditor)
         {
             //创建预制道具和轨道
-            foreach (string[] item in rcpci.presetProps)
+            foreach (string[] item in checkpoint.presetProps)
             {
                 GameObject orbitalObj = Instantiate(orbitalPrefabList.Find(item[0]).gameObject);
                 if (orbitalObj.tag == "Play3_prop" || orbitalObj.tag == "Play3_roundOrbital")
@@ -487,7 +487,7 @@ public class RollercoasterPlay3GameManagerNode : Node
             }
         }
         //预制障碍物
-        foreach (string[] item in rcpci.presetObstacles)
+        foreach (string[] item in checkpoint.presetObstacles)
         {
             GameObject obstacle = Instantiate(obstaclPrefabeList.Find(item[0]).gameObject);
             obstacle.transform.SetParent(presetObstacleList);
@@ -548,12 +548,12 @@ public class RollercoasterPlay3GameManagerNode : Node
                 {
                     sn.SetShareData(ShareType.Play3, "");
                 }
-                sn.SetAction("BtnGroup/BtnReset", (UnityAction)(() =>
+                sn.SetAction("BtnGroup/BtnReset", () =>
                 {
                     Reset();
                     RollercoasterPlay3GameManagerNode.isOpenTutorial = true;
-                }));
-                sn.SetAction("BtnGroup/BtnContinue", (UnityAction)(Back));
+                });
+                sn.SetAction("BtnGroup/BtnContinue", Back);
                 //保存数据
                 int record = Mathf.Max(starNum, int.Parse(ModuleLocalData.Instance.GetPlayData[Play3Index][currentCheckpointId.ToString()].RecordData));//记录只在被打破时更新
                 if(currentCheckpointId==1)
@@ -594,7 +594,7 @@ public class RollercoasterPlay3GameManagerNode : Node
                     GameFailureNode gfn = PageManager.Instance.CurrentPage.AddNode<GameFailureNode>(true) as GameFailureNode;
                     switch (type)
                     {
-                        case 1:
+                        case (int)RollercoasterPlay3GameOverResultType.crush:
                             gfn.SetAttribute(LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name)) + "-" +ModuleInfo.GetLevelItem().param, LocalizationConfig.Instance.GetStringById(30008));
                             break;
                         case 2:
@@ -608,7 +608,7 @@ public class RollercoasterPlay3GameManagerNode : Node
                             gfn.SetAttribute(LocalizationConfig.Instance.GetStringById(int.Parse(ModuleInfo.GetLevelItem().name)) + "-" +ModuleInfo.GetLevelItem().param, LocalizationConfig.Instance.GetStringById(30011));
                             break;
                     }
-                    gfn.SetAction("BtnBack", (UnityAction)(() =>
+                    gfn.SetAction("BtnBack", () =>
                     {
                         if (enableTutorial)
                         {
@@ -616,8 +616,8 @@ public class RollercoasterPlay3GameManagerNode : Node
                         }
 
                         Back();
-                    }));
-                    gfn.SetAction("BtnReset", (UnityAction)(() =>
+                    });
+                    gfn.SetAction("BtnReset", () =>
                     {
                         if (enableTutorial)
                         {
@@ -626,7 +626,7 @@ public class RollercoasterPlay3GameManagerNode : Node
 
                         gfn.Close(false);
                         instance.ResetGameData();
-                    }));
+                    });
                 }
                 break;
         }
@@ -636,7 +636,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         //橡皮擦擦除轨道
         if (Time.timeScale == 1)
         {
-            if (playingStatu == 2)
+            if (playingStatu == GameState.erase)
             {
                 if (InputUtils.OnPressed(0))
                 {
@@ -666,15 +666,14 @@ public class RollercoasterPlay3GameManagerNode : Node
     private float GetEraserRangeSqr()
     {
         float range = Screen.width * eraserRange * 0.01f;
-        float result = range * range;
-        return result;
+        return range * range;
     }
     private void FixedUpdate()
     {
         //游戏结束
         if (Time.timeScale == 1)
         {
-            if (playingStatu == 3)
+            if (playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
             {
                 if (rollercoasterCar.transform.position.y <= 0 || rollercoasterCar.transform.position.x < 0)//失败
                 {
@@ -775,7 +774,7 @@ public class RollercoasterPlay3GameManagerNode : Node
         {
             lowSpeedTime = 0;
         }
-        if (lowSpeedTime >= maxLowSpeedTime && playingStatu == 3)
+        if (lowSpeedTime >= maxLowSpeedTime && playingStatu == (int)RollercoasterPlay3GameStatuType.gaming)
         {
             GameOver(2);
         }
