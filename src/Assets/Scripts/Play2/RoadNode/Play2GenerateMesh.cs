@@ -161,16 +161,16 @@ public class Play2GenerateMesh : MonoBehaviour
             }
         }
 
-        int num3 = 0;
+        int triIndex = 0;
         for (int x = 0; x < unitTri - 1; x++)
         {
-            triangles[num3] = x;
-            triangles[num3 + 1] = x + 1;
-            triangles[num3 + 2] = x + unitTri;
-            triangles[num3 + 3] = x + 1;
-            triangles[num3 + 4] = x + unitTri + 1;
-            triangles[num3 + 5] = x + unitTri;
-            num3 += 6;
+            triangles[triIndex] = x;
+            triangles[triIndex + 1] = x + 1;
+            triangles[triIndex + 2] = x + unitTri;
+            triangles[triIndex + 3] = x + 1;
+            triangles[triIndex + 4] = x + unitTri + 1;
+            triangles[triIndex + 5] = x + unitTri;
+            triIndex += 6;
         }
 
         mesh.vertices = verticies;
@@ -302,16 +302,16 @@ public class Play2GenerateMesh : MonoBehaviour
             }
         }
 
-        int num3 = 0;
+        int triIndex = 0;
         for (int x = 0; x < num - 1; x++)
         {
-            triangles[num3] = x;
-            triangles[num3 + 1] = x + num;
-            triangles[num3 + 2] = x + 1;
-            triangles[num3 + 3] = x + 1;
-            triangles[num3 + 4] = x + num;
-            triangles[num3 + 5] = x + num + 1;
-            num3 += 6;
+            triangles[triIndex] = x;
+            triangles[triIndex + 1] = x + num;
+            triangles[triIndex + 2] = x + 1;
+            triangles[triIndex + 3] = x + 1;
+            triangles[triIndex + 4] = x + num;
+            triangles[triIndex + 5] = x + num + 1;
+            triIndex += 6;
         }
 
         mesh.vertices = verticies;
@@ -484,16 +484,16 @@ public class Play2GenerateMesh : MonoBehaviour
             }
         }
 
-        int num3 = 0;
+        int triIndex = 0;
         for (int x = 0; x < num - 1; x++)
         {
-            triangles[num3] = x;
-            triangles[num3 + 1] = x + num;
-            triangles[num3 + 2] = x + 1;
-            triangles[num3 + 3] = x + 1;
-            triangles[num3 + 4] = x + num;
-            triangles[num3 + 5] = x + num + 1;
-            num3 += 6;
+            triangles[triIndex] = x;
+            triangles[triIndex + 1] = x + num;
+            triangles[triIndex + 2] = x + 1;
+            triangles[triIndex + 3] = x + 1;
+            triangles[triIndex + 4] = x + num;
+            triangles[triIndex + 5] = x + num + 1;
+            triIndex += 6;
         }
 
         mesh.vertices = verticies;
