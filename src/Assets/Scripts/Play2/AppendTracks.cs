@@ -1188,78 +1188,78 @@ public class AppendTracks : MonoBehaviour
     /// </summary>
     /// <returns>The current distance by position.</returns>
     /// <param name="position">Position.</param>
-    float GetCurDisByPos(Vector3 position, int slibIndex)
+    float GetCurDisByPos(Vector3 position, int sectionIndex)
     {
         //需要封装路面以统一支持3个维度
         float real = 0;
         Vector3 relaPos = Vector3.zero;
-        string roadType = roadSectionList[slibIndex].type.ToString();
+        string roadType = roadSectionList[sectionIndex].type.ToString();
         if (roadType.Contains("Convex"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             relaPos.z = 0;
-            relaPos = relaPos - new Vector3(roadSectionList[slibIndex].conCenter.x, roadSectionList[slibIndex].conCenter.y, 0);
+            relaPos = relaPos - new Vector3(roadSectionList[sectionIndex].conCenter.x, roadSectionList[sectionIndex].conCenter.y, 0);
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("Concave"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             relaPos.z = 0;
-            relaPos -= roadSectionList[slibIndex].conCenter;
+            relaPos -= roadSectionList[sectionIndex].conCenter;
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("CurveLeft"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            relaPos -= roadSectionList[slibIndex].conCenter;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos -= roadSectionList[sectionIndex].conCenter;
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("CurveRight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            relaPos -= roadSectionList[slibIndex].conCenter;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos -= roadSectionList[sectionIndex].conCenter;
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("Straight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = relaPos.x;
         }
         return real;
     }
-    float GetHorizontalDisByPos(Vector3 position, int slibIndex)
+    float GetHorizontalDisByPos(Vector3 position, int sectionIndex)
     {
         //需要封装路面以统一支持3个维度
         float real = 0;
         Vector3 relaPos = Vector3.zero;
-        string roadType = roadSectionList[slibIndex].type.ToString();
+        string roadType = roadSectionList[sectionIndex].type.ToString();
         if (roadType.Contains("Convex"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = -relaPos.z;
         }
         else if (roadType.Contains("Concave"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = -relaPos.z;
         }
         else if (roadType.Contains("CurveLeft"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            real = (relaPos - roadSectionList[slibIndex].conCenter).magnitude - roadSectionList[slibIndex].curveRadius;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            real = (relaPos - roadSectionList[sectionIndex].conCenter).magnitude - roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("CurveRight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            real = roadSectionList[slibIndex].curveRadius - (relaPos - roadSectionList[slibIndex].conCenter).magnitude;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            real = roadSectionList[sectionIndex].curveRadius - (relaPos - roadSectionList[sectionIndex].conCenter).magnitude;
         }
         else if (roadType.Contains("Straight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = -relaPos.z;
         }
         return real;
@@ -1316,9 +1316,9 @@ public class AppendTracks : MonoBehaviour
         return inf;
     }
 
-    PosAndRot GetPosAndRotBySectionDis(float dis, int slibIndex)
+    PosAndRot GetPosAndRotBySectionDis(float dis, int sectionIndex)
     {
-        RoadSection temp = roadSectionList[slibIndex];
+        RoadSection temp = roadSectionList[sectionIndex];
         string roadType = temp.type.ToString();
         float radVal = 0;
         if (roadType.Contains("Convex"))
