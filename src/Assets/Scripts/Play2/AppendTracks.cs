@@ -172,7 +172,7 @@ public class AppendTracks : MonoBehaviour
 
     private int _tutorialStep;
 
-    bool beginBegin;
+    bool movingToStart;
     bool touchRestart;
     bool isDead;
     float deadTime;
@@ -928,7 +928,7 @@ public class AppendTracks : MonoBehaviour
     /// 延迟第一次教学
     /// </summary>
     /// <returns></returns>
-    IEnumerator DelayFirstTempStep()
+    IEnumerator DelayFirstTutorialStep()
     {
         yield return new WaitForSeconds(0.1f);
         _tutorialStep = 1;
@@ -937,7 +937,7 @@ public class AppendTracks : MonoBehaviour
     /// 延迟一些教学步数
     /// </summary>
     /// <returns></returns>
-    IEnumerator DelayTempStep()
+    IEnumerator DelayTutorialStep()
     {
         yield return new WaitForSeconds(1.4f);
         _tutorialStep = 8;
@@ -976,7 +976,7 @@ public class AppendTracks : MonoBehaviour
                 else if (_tutorialStep == 0)
                 {
                     _tutorialStep = 10;
-                    StartCoroutine(DelayFirstTempStep());
+                    StartCoroutine(DelayFirstTutorialStep());
                 }
             }
             if (GetShowDistance() >= 16.5f && GetShowDistance() <= 17f && _tutorialStep == 2)
@@ -1034,7 +1034,7 @@ public class AppendTracks : MonoBehaviour
                     SpecialLeft();
                     _tutorialStep = 10;
                     //1.4秒之后
-                    StartCoroutine(DelayTempStep());
+                    StartCoroutine(DelayTutorialStep());
                 }
                 else
                 {
@@ -1142,7 +1142,7 @@ public class AppendTracks : MonoBehaviour
         AudioManager.Instance.PlaySfx("Voice_Forward",false,true);
         beginRun = false;
         canOp = false;
-        beginBegin = true;
+        movingToStart = true;
         beginTime = 0f;
 
         allDistance = 0;
@@ -1173,7 +1173,7 @@ public class AppendTracks : MonoBehaviour
         FollowMoveObj.instance.SetMoveStdInfo(eulerObj.transform);
         beginRun = true;
         curSpeed = initSpeed;
-        beginBegin = false;
+        movingToStart = false;
     }
     public void Restart()
     {
@@ -1544,13 +1544,13 @@ public class AppendTracks : MonoBehaviour
     }
     void FixedUpdate()
     {
-        if (beginBegin)
+        if (movingToStart)
         {
             beginTime += runTime;
             moveObj.transform.position = Vector3.Slerp(carOrginPos, roadSectionList[1].relaGo.transform.position, beginTime / delaySec);
             if (beginTime > delaySec)
             {
-                beginBegin = false;
+                movingToStart = false;
             }
         }
         else if (isDead)
