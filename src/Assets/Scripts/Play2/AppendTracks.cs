@@ -137,7 +137,7 @@ public class AppendTracks : MonoBehaviour
     public string txtName = "road_simple";
 
     Vector3 carOrginPos = Vector3.zero;
-    GUIStyle bb = new GUIStyle();
+    GUIStyle labelStyle = new GUIStyle();
     public float gravity = 10;
     [HideInInspector]
     public float hoverGravity = 10;
@@ -837,23 +837,23 @@ public class AppendTracks : MonoBehaviour
     private float GetSectionDis(int index)
     {
         float dis = 0;
-        RoadSection fic = roadSectionList[index];
-        if (fic.type == RoadSectionType.Straight)
+        RoadSection section = roadSectionList[index];
+        if (section.type == RoadSectionType.Straight)
         {
-            dis = fic.length;
+            dis = section.length;
         }
         else
         {
-            dis = fic.curveDeg * Mathf.Deg2Rad * fic.curveRadius;
+            dis = section.curveDeg * Mathf.Deg2Rad * section.curveRadius;
         }
         return dis;
     }
 
     void Start()
     {
-        bb.normal.background = null;    //这是设置背景填充的
-        bb.normal.textColor = new Color(0, 0, 0); //设置字体颜色的
-        bb.fontSize = 30;       //字体大小
+        labelStyle.normal.background = null;    //这是设置背景填充的
+        labelStyle.normal.textColor = new Color(0, 0, 0); //设置字体颜色的
+        labelStyle.fontSize = 30;       //字体大小
         carOrginPos = moveObj.transform.position;
     }
 
@@ -1647,8 +1647,8 @@ public class AppendTracks : MonoBehaviour
         string orginRecord = string.Empty;
         if (ModuleLocalData.Instance.GetPlayData[2].ContainsKey(Play2SelectNode._txtName.ToString()))
         {
-            string[] td = ModuleLocalData.Instance.GetPlayData[2][Play2SelectNode._txtName.ToString()].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
-            orginRecord = td[0];
+            string[] recordParts = ModuleLocalData.Instance.GetPlayData[2][Play2SelectNode._txtName.ToString()].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
+            orginRecord = recordParts[0];
         }
         return orginRecord;
     }
