@@ -867,7 +867,7 @@ public class AppendTracks : MonoBehaviour
         InitRoad();
         if (Play2SelectNode._txtName == "1")
         {
-            if (!(ModuleLocalData.Instance.GetPlayData[2].ContainsKey("1")) || ModuleLocalData.Instance.GetPlayData[2]["1"].IsFinishTutorial == 0)
+            if (!(ModuleLocalData.Instance.GetPlayData[Play2Index].ContainsKey("1")) || ModuleLocalData.Instance.GetPlayData[Play2Index]["1"].IsFinishTutorial == 0)
             {
                 isTutorialStep = true;
                 StartCoroutine(DelaySetGuidParam());
@@ -1599,7 +1599,7 @@ public class AppendTracks : MonoBehaviour
         Done(true);
         if (_tutorialStep == 9)
         {
-            ModuleLocalData.Instance.UpdatePlayData(2, "1", 0, ParseTimeToStr(new Float(goTime)) + "||" + GetShowDistance().ToString("F0"), true, 1);
+            ModuleLocalData.Instance.UpdatePlayData(Play2Index, "1", 0, ParseTimeToStr(new Float(goTime)) + "||" + GetShowDistance().ToString("F0"), true, 1);
         }
         FollowMoveObj.instance.SetEndObj(moveObj.transform);
     }
@@ -1645,9 +1645,9 @@ public class AppendTracks : MonoBehaviour
     string GetOrginRecord()
     {
         string orginRecord = string.Empty;
-        if (ModuleLocalData.Instance.GetPlayData[2].ContainsKey(Play2SelectNode._txtName.ToString()))
+        if (ModuleLocalData.Instance.GetPlayData[Play2Index].ContainsKey(Play2SelectNode._txtName))
         {
-            string[] recordParts = ModuleLocalData.Instance.GetPlayData[2][Play2SelectNode._txtName.ToString()].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
+            string[] recordParts = ModuleLocalData.Instance.GetPlayData[Play2Index][Play2SelectNode._txtName].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
             orginRecord = recordParts[0];
         }
         return orginRecord;
