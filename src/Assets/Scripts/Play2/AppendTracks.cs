@@ -1367,10 +1367,8 @@ public class AppendTracks : MonoBehaviour
     /// <param name="t">T.</param>
     Vector3 CalculateFreeRun(Vector3 pos, Vector3 direct, float speed, float t)
     {
-        Vector3 result = Vector3.zero;
         float concreteG = isDead ? gravity * 0.3f : hoverGravity;
-        result = pos + direct.normalized * speed * t + 0.5f * Vector3.down * concreteG * Mathf.Pow(t, 2);
-        return result;
+        return pos + direct.normalized * speed * t + 0.5f * Vector3.down * concreteG * Mathf.Pow(t, 2);
     }
     /// <summary>
     /// 获得特定距离（dis）的所用时间
@@ -1381,9 +1379,7 @@ public class AppendTracks : MonoBehaviour
     /// <param name="useDis">Use dis.</param>
     float GetUseTime(float speed, float a, float useDis)
     {
-        float result = 0f;
-        result = (a == 0) ? (useDis / speed) : (Mathf.Sqrt(2 * a * useDis + speed * speed) - speed) / a;
-        return result;
+        return (a == 0) ? (useDis / speed) : (Mathf.Sqrt(2 * a * useDis + speed * speed) - speed) / a;
     }
     /// <summary>
     /// orginDir,targetDir之间夹角的余弦值
@@ -1671,8 +1667,7 @@ public class AppendTracks : MonoBehaviour
     public string ReadRoadInTxt(string path)
     {
         TextAsset data = ResourceLoadUtils.Load<TextAsset>(path, false);
-        string readData = data.text;
-        return readData;
+        return data.text;
     }
     /// <summary>
     /// 各级失败提示
