@@ -400,13 +400,13 @@ public class AppendTracks : MonoBehaviour
                 else if (horizontalMoveDirect == HorizontalMoveDirect.Left)
                 {
                     int curLimitIndex = ((int)curOpLimit) + 1;
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                 }
                 else if (horizontalMoveDirect == HorizontalMoveDirect.Right)
                 {
                     int curLimitIndex = ((int)curOpLimit) - 1;
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                 }
                 break;
@@ -418,7 +418,7 @@ public class AppendTracks : MonoBehaviour
                     res.nextDirect = HorizontalMoveDirect.Right;
                     int curLimitIndex = ((int)curOpLimit) - 1;
                     //限制更改后的角度值
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                     res.nextMoveType = MoveType.Decelerate;
                 }
@@ -463,7 +463,7 @@ public class AppendTracks : MonoBehaviour
                     //当前角度超出curlimit
                     int curLimitIndex = ((int)curOpLimit) + 1;
                     //限制更改后的角度值
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                     res.nextMoveType = MoveType.Decelerate;
                     res.nextDirect = HorizontalMoveDirect.Left;
