@@ -60,7 +60,7 @@ public class Play2ResultNode : Miroza.UI.Node
         SetLimitedResultVal(isComp, orginRecord, curDis, curTime);
     }
 
-    private void DelayShowResult
+    private void ShowResultNode
         (bool isComp, string orginRecord, string curDis, string curTime)
     {
         if (isComp)
@@ -148,7 +148,7 @@ public class Play2ResultNode : Miroza.UI.Node
 
     private void SetLimitedResultVal(bool isComp, string orginRecord, string curDis, string curTime)
     {
-        DelayShowResult(isComp, orginRecord, curDis, curTime);
+        ShowResultNode(isComp, orginRecord, curDis, curTime);
     }
 
     public void Again()
