@@ -166,11 +166,11 @@ public class Play2HelpToolNode : Node
     /// </summary>
     void AddSection(AppendTracks.RoadSectionType sectionType)
     {
-        PlayHelpToolDic.PlayHelpToolData tj = new PlayHelpToolDic.PlayHelpToolData();
-        tj._type = sectionType;
-        tj._scope = 0;
+        PlayHelpToolDic.PlayHelpToolData data = new PlayHelpToolDic.PlayHelpToolData();
+        data._type = sectionType;
+        data._scope = 0;
 
-        SaveDataUtils.GetSaveData<PlayHelpToolDic>()._dataDic.Add(_curIndex, tj);
+        SaveDataUtils.GetSaveData<PlayHelpToolDic>()._dataDic.Add(_curIndex, data);
         SaveDataUtils.Save<PlayHelpToolDic>();
 
         Reset();
