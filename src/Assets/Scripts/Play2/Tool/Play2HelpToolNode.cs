@@ -43,7 +43,7 @@ public class Play2HelpToolNode : Node
             {
                 LitJson.JsonData temj = new LitJson.JsonData();
                 temj["type"] = temp._type.ToString();
-                temj["scope"] = (double)temp._scope;
+                temj["scope"] = temp._scope;
                 tempStr += temj.ToJson() + "|";
             }
             if (tempStr.Length > 0)
