@@ -615,20 +615,20 @@ public class AppendTracks : MonoBehaviour
 
     public void InitOrginNode()
     {
-        RoadSection orginBuff = new RoadSection();
-        GameObject newBuff = new GameObject();
-        newBuff.transform.SetParent(transform);
-        newBuff.name = "orginRela";
-        newBuff.SetActive(false);
-        orginBuff.relaGo = newBuff;
-        orginBuff.length = 0;
-        orginBuff.scope = 0;
-        orginBuff.pos = Vector3.zero;
-        orginBuff.endPos = Vector3.zero;
-        orginBuff.type = RoadSectionType.Straight;
-        orginBuff.friction = new float[3];
-        orginBuff.roadSurface = new GroundSelType[3];
-        roadSectionList.Add(orginBuff);
+        RoadSection orginSection = new RoadSection();
+        GameObject orginGo = new GameObject();
+        orginGo.transform.SetParent(transform);
+        orginGo.name = "orginRela";
+        orginGo.SetActive(false);
+        orginSection.relaGo = orginGo;
+        orginSection.length = 0;
+        orginSection.scope = 0;
+        orginSection.pos = Vector3.zero;
+        orginSection.endPos = Vector3.zero;
+        orginSection.type = RoadSectionType.Straight;
+        orginSection.friction = new float[3];
+        orginSection.roadSurface = new GroundSelType[3];
+        roadSectionList.Add(orginSection);
     }
 
     [ContextMenu("InitRoad")]
@@ -1318,31 +1318,31 @@ public class AppendTracks : MonoBehaviour
 
     PosAndRot GetPosAndRotBySectionDis(float dis, int sectionIndex)
     {
-        RoadSection temp = roadSectionList[sectionIndex];
-        string roadType = temp.type.ToString();
+        RoadSection section = roadSectionList[sectionIndex];
+        string roadType = section.type.ToString();
         float radVal = 0;
         if (roadType.Contains("Convex"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("Concave"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("CurveLeft"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("CurveRight"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("Straight"))
         {
             radVal = dis;
         }
 
-        return GetPosAndRotBySectionRad(radVal, temp);
+        return GetPosAndRotBySectionRad(radVal, section);
     }
 
     /// <summary>
