@@ -1101,8 +1101,8 @@ public class AppendTracks : MonoBehaviour
             {
                 PointerEventData pData = new PointerEventData(UnityEngine.EventSystems.EventSystem.current);
                 pData.position = InputUtils.GetTouchPosition(0);
-                var gr = Miroza.UI.PageManager.Instance.GetComponent<Canvas>();
-                var raycaster = gr.gameObject.GetComponent<GraphicRaycaster>();
+                var canvas = Miroza.UI.PageManager.Instance.GetComponent<Canvas>();
+                var raycaster = canvas.gameObject.GetComponent<GraphicRaycaster>();
                 List<RaycastResult> result = new List<RaycastResult>();
                 raycaster.Raycast(pData, result);
                 isClkUI = (result.Count > 0);
