@@ -43,7 +43,7 @@ public class Play2HelpToolNode : Node
             {
                 LitJson.JsonData temj = new LitJson.JsonData();
                 temj["type"] = temp._type.ToString();
-                temj["scope"] = (double)temp._scope;
+                temj["scope"] = temp._scope;
                 tempStr += temj.ToJson() + "|";
             }
             if (tempStr.Length > 0)
@@ -166,11 +166,11 @@ public class Play2HelpToolNode : Node
     /// </summary>
     void AddSection(AppendTracks.RoadSectionType sectionType)
     {
-        PlayHelpToolDic.PlayHelpToolData tj = new PlayHelpToolDic.PlayHelpToolData();
-        tj._type = sectionType;
-        tj._scope = 0;
+        PlayHelpToolDic.PlayHelpToolData data = new PlayHelpToolDic.PlayHelpToolData();
+        data._type = sectionType;
+        data._scope = 0;
 
-        SaveDataUtils.GetSaveData<PlayHelpToolDic>()._dataDic.Add(_curIndex, tj);
+        SaveDataUtils.GetSaveData<PlayHelpToolDic>()._dataDic.Add(_curIndex, data);
         SaveDataUtils.Save<PlayHelpToolDic>();
 
         Reset();

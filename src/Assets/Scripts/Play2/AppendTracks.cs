@@ -137,7 +137,7 @@ public class AppendTracks : MonoBehaviour
     public string txtName = "road_simple";
 
     Vector3 carOrginPos = Vector3.zero;
-    GUIStyle bb = new GUIStyle();
+    GUIStyle labelStyle = new GUIStyle();
     public float gravity = 10;
     [HideInInspector]
     public float hoverGravity = 10;
@@ -172,7 +172,7 @@ public class AppendTracks : MonoBehaviour
 
     private int _tutorialStep;
 
-    bool beginBegin;
+    bool movingToStart;
     bool touchRestart;
     bool isDead;
     float deadTime;
@@ -400,13 +400,13 @@ public class AppendTracks : MonoBehaviour
                 else if (horizontalMoveDirect == HorizontalMoveDirect.Left)
                 {
                     int curLimitIndex = ((int)curOpLimit) + 1;
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                 }
                 else if (horizontalMoveDirect == HorizontalMoveDirect.Right)
                 {
                     int curLimitIndex = ((int)curOpLimit) - 1;
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                 }
                 break;
@@ -418,7 +418,7 @@ public class AppendTracks : MonoBehaviour
                     res.nextDirect = HorizontalMoveDirect.Right;
                     int curLimitIndex = ((int)curOpLimit) - 1;
                     //限制更改后的角度值
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                     res.nextMoveType = MoveType.Decelerate;
                 }
@@ -463,7 +463,7 @@ public class AppendTracks : MonoBehaviour
                     //当前角度超出curlimit
                     int curLimitIndex = ((int)curOpLimit) + 1;
                     //限制更改后的角度值
-                    curLimitIndex = Mathf.Clamp(curLimitIndex, 0, 4);
+                    curLimitIndex = Mathf.Clamp(curLimitIndex, (int)HorizontalLimitType.RightMid, (int)HorizontalLimitType.LeftMid);
                     res.nextLimit = (HorizontalLimitType)curLimitIndex;
                     res.nextMoveType = MoveType.Decelerate;
                     res.nextDirect = HorizontalMoveDirect.Left;
@@ -615,20 +615,20 @@ public class AppendTracks : MonoBehaviour
 
     public void InitOrginNode()
     {
-        RoadSection orginBuff = new RoadSection();
-        GameObject newBuff = new GameObject();
-        newBuff.transform.SetParent(transform);
-        newBuff.name = "orginRela";
-        newBuff.SetActive(false);
-        orginBuff.relaGo = newBuff;
-        orginBuff.length = 0;
-        orginBuff.scope = 0;
-        orginBuff.pos = Vector3.zero;
-        orginBuff.endPos = Vector3.zero;
-        orginBuff.type = RoadSectionType.Straight;
-        orginBuff.friction = new float[3];
-        orginBuff.roadSurface = new GroundSelType[3];
-        roadSectionList.Add(orginBuff);
+        RoadSection orginSection = new RoadSection();
+        GameObject orginGo = new GameObject();
+        orginGo.transform.SetParent(transform);
+        orginGo.name = "orginRela";
+        orginGo.SetActive(false);
+        orginSection.relaGo = orginGo;
+        orginSection.length = 0;
+        orginSection.scope = 0;
+        orginSection.pos = Vector3.zero;
+        orginSection.endPos = Vector3.zero;
+        orginSection.type = RoadSectionType.Straight;
+        orginSection.friction = new float[3];
+        orginSection.roadSurface = new GroundSelType[3];
+        roadSectionList.Add(orginSection);
     }
 
     [ContextMenu("InitRoad")]
@@ -837,23 +837,23 @@ public class AppendTracks : MonoBehaviour
     private float GetSectionDis(int index)
     {
         float dis = 0;
-        RoadSection fic = roadSectionList[index];
-        if (fic.type == RoadSectionType.Straight)
+        RoadSection section = roadSectionList[index];
+        if (section.type == RoadSectionType.Straight)
         {
-            dis = fic.length;
+            dis = section.length;
         }
         else
         {
-            dis = fic.curveDeg * Mathf.Deg2Rad * fic.curveRadius;
+            dis = section.curveDeg * Mathf.Deg2Rad * section.curveRadius;
         }
         return dis;
     }
 
     void Start()
     {
-        bb.normal.background = null;    //这是设置背景填充的
-        bb.normal.textColor = new Color(0, 0, 0); //设置字体颜色的
-        bb.fontSize = 30;       //字体大小
+        labelStyle.normal.background = null;    //这是设置背景填充的
+        labelStyle.normal.textColor = new Color(0, 0, 0); //设置字体颜色的
+        labelStyle.fontSize = 30;       //字体大小
         carOrginPos = moveObj.transform.position;
     }
 
@@ -867,7 +867,7 @@ public class AppendTracks : MonoBehaviour
         InitRoad();
         if (Play2SelectNode._txtName == "1")
         {
-            if (!(ModuleLocalData.Instance.GetPlayData[2].ContainsKey("1")) || ModuleLocalData.Instance.GetPlayData[2]["1"].IsFinishTutorial == 0)
+            if (!(ModuleLocalData.Instance.GetPlayData[Play2Index].ContainsKey("1")) || ModuleLocalData.Instance.GetPlayData[Play2Index]["1"].IsFinishTutorial == 0)
             {
                 isTutorialStep = true;
                 StartCoroutine(DelaySetGuidParam());
@@ -928,7 +928,7 @@ public class AppendTracks : MonoBehaviour
     /// 延迟第一次教学
     /// </summary>
     /// <returns></returns>
-    IEnumerator DelayFirstTempStep()
+    IEnumerator DelayFirstTutorialStep()
     {
         yield return new WaitForSeconds(0.1f);
         _tutorialStep = 1;
@@ -937,7 +937,7 @@ public class AppendTracks : MonoBehaviour
     /// 延迟一些教学步数
     /// </summary>
     /// <returns></returns>
-    IEnumerator DelayTempStep()
+    IEnumerator DelayTutorialStep()
     {
         yield return new WaitForSeconds(1.4f);
         _tutorialStep = 8;
@@ -976,7 +976,7 @@ public class AppendTracks : MonoBehaviour
                 else if (_tutorialStep == 0)
                 {
                     _tutorialStep = 10;
-                    StartCoroutine(DelayFirstTempStep());
+                    StartCoroutine(DelayFirstTutorialStep());
                 }
             }
             if (GetShowDistance() >= 16.5f && GetShowDistance() <= 17f && _tutorialStep == 2)
@@ -1034,7 +1034,7 @@ public class AppendTracks : MonoBehaviour
                     SpecialLeft();
                     _tutorialStep = 10;
                     //1.4秒之后
-                    StartCoroutine(DelayTempStep());
+                    StartCoroutine(DelayTutorialStep());
                 }
                 else
                 {
@@ -1101,8 +1101,8 @@ public class AppendTracks : MonoBehaviour
             {
                 PointerEventData pData = new PointerEventData(UnityEngine.EventSystems.EventSystem.current);
                 pData.position = InputUtils.GetTouchPosition(0);
-                var gr = Miroza.UI.PageManager.Instance.GetComponent<Canvas>();
-                var raycaster = gr.gameObject.GetComponent<GraphicRaycaster>();
+                var canvas = Miroza.UI.PageManager.Instance.GetComponent<Canvas>();
+                var raycaster = canvas.gameObject.GetComponent<GraphicRaycaster>();
                 List<RaycastResult> result = new List<RaycastResult>();
                 raycaster.Raycast(pData, result);
                 isClkUI = (result.Count > 0);
@@ -1142,7 +1142,7 @@ public class AppendTracks : MonoBehaviour
         AudioManager.Instance.PlaySfx("Voice_Forward",false,true);
         beginRun = false;
         canOp = false;
-        beginBegin = true;
+        movingToStart = true;
         beginTime = 0f;
 
         allDistance = 0;
@@ -1173,7 +1173,7 @@ public class AppendTracks : MonoBehaviour
         FollowMoveObj.instance.SetMoveStdInfo(eulerObj.transform);
         beginRun = true;
         curSpeed = initSpeed;
-        beginBegin = false;
+        movingToStart = false;
     }
     public void Restart()
     {
@@ -1188,78 +1188,78 @@ public class AppendTracks : MonoBehaviour
     /// </summary>
     /// <returns>The current distance by position.</returns>
     /// <param name="position">Position.</param>
-    float GetCurDisByPos(Vector3 position, int slibIndex)
+    float GetCurDisByPos(Vector3 position, int sectionIndex)
     {
         //需要封装路面以统一支持3个维度
         float real = 0;
         Vector3 relaPos = Vector3.zero;
-        string roadType = roadSectionList[slibIndex].type.ToString();
+        string roadType = roadSectionList[sectionIndex].type.ToString();
         if (roadType.Contains("Convex"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             relaPos.z = 0;
-            relaPos = relaPos - new Vector3(roadSectionList[slibIndex].conCenter.x, roadSectionList[slibIndex].conCenter.y, 0);
+            relaPos = relaPos - new Vector3(roadSectionList[sectionIndex].conCenter.x, roadSectionList[sectionIndex].conCenter.y, 0);
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("Concave"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             relaPos.z = 0;
-            relaPos -= roadSectionList[slibIndex].conCenter;
+            relaPos -= roadSectionList[sectionIndex].conCenter;
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("CurveLeft"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            relaPos -= roadSectionList[slibIndex].conCenter;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos -= roadSectionList[sectionIndex].conCenter;
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("CurveRight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            relaPos -= roadSectionList[slibIndex].conCenter;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos -= roadSectionList[sectionIndex].conCenter;
             Vector3 dec = relaPos.normalized;
-            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[slibIndex].conCenter.normalized)) * roadSectionList[slibIndex].curveRadius;
+            real = Mathf.Acos(Vector3.Dot(dec, -roadSectionList[sectionIndex].conCenter.normalized)) * roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("Straight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = relaPos.x;
         }
         return real;
     }
-    float GetHorizontalDisByPos(Vector3 position, int slibIndex)
+    float GetHorizontalDisByPos(Vector3 position, int sectionIndex)
     {
         //需要封装路面以统一支持3个维度
         float real = 0;
         Vector3 relaPos = Vector3.zero;
-        string roadType = roadSectionList[slibIndex].type.ToString();
+        string roadType = roadSectionList[sectionIndex].type.ToString();
         if (roadType.Contains("Convex"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = -relaPos.z;
         }
         else if (roadType.Contains("Concave"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = -relaPos.z;
         }
         else if (roadType.Contains("CurveLeft"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            real = (relaPos - roadSectionList[slibIndex].conCenter).magnitude - roadSectionList[slibIndex].curveRadius;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            real = (relaPos - roadSectionList[sectionIndex].conCenter).magnitude - roadSectionList[sectionIndex].curveRadius;
         }
         else if (roadType.Contains("CurveRight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
-            real = roadSectionList[slibIndex].curveRadius - (relaPos - roadSectionList[slibIndex].conCenter).magnitude;
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
+            real = roadSectionList[sectionIndex].curveRadius - (relaPos - roadSectionList[sectionIndex].conCenter).magnitude;
         }
         else if (roadType.Contains("Straight"))
         {
-            relaPos = roadSectionList[slibIndex].relaGo.transform.InverseTransformPoint(position);
+            relaPos = roadSectionList[sectionIndex].relaGo.transform.InverseTransformPoint(position);
             real = -relaPos.z;
         }
         return real;
@@ -1316,33 +1316,33 @@ public class AppendTracks : MonoBehaviour
         return inf;
     }
 
-    PosAndRot GetPosAndRotBySectionDis(float dis, int slibIndex)
+    PosAndRot GetPosAndRotBySectionDis(float dis, int sectionIndex)
     {
-        RoadSection temp = roadSectionList[slibIndex];
-        string roadType = temp.type.ToString();
+        RoadSection section = roadSectionList[sectionIndex];
+        string roadType = section.type.ToString();
         float radVal = 0;
         if (roadType.Contains("Convex"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("Concave"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("CurveLeft"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("CurveRight"))
         {
-            radVal = dis * temp.radPerDis;
+            radVal = dis * section.radPerDis;
         }
         else if (roadType.Contains("Straight"))
         {
             radVal = dis;
         }
 
-        return GetPosAndRotBySectionRad(radVal, temp);
+        return GetPosAndRotBySectionRad(radVal, section);
     }
 
     /// <summary>
@@ -1367,10 +1367,8 @@ public class AppendTracks : MonoBehaviour
     /// <param name="t">T.</param>
     Vector3 CalculateFreeRun(Vector3 pos, Vector3 direct, float speed, float t)
     {
-        Vector3 result = Vector3.zero;
         float concreteG = isDead ? gravity * 0.3f : hoverGravity;
-        result = pos + direct.normalized * speed * t + 0.5f * Vector3.down * concreteG * Mathf.Pow(t, 2);
-        return result;
+        return pos + direct.normalized * speed * t + 0.5f * Vector3.down * concreteG * Mathf.Pow(t, 2);
     }
     /// <summary>
     /// 获得特定距离（dis）的所用时间
@@ -1381,9 +1379,7 @@ public class AppendTracks : MonoBehaviour
     /// <param name="useDis">Use dis.</param>
     float GetUseTime(float speed, float a, float useDis)
     {
-        float result = 0f;
-        result = (a == 0) ? (useDis / speed) : (Mathf.Sqrt(2 * a * useDis + speed * speed) - speed) / a;
-        return result;
+        return (a == 0) ? (useDis / speed) : (Mathf.Sqrt(2 * a * useDis + speed * speed) - speed) / a;
     }
     /// <summary>
     /// orginDir,targetDir之间夹角的余弦值
@@ -1544,13 +1540,13 @@ public class AppendTracks : MonoBehaviour
     }
     void FixedUpdate()
     {
-        if (beginBegin)
+        if (movingToStart)
         {
             beginTime += runTime;
             moveObj.transform.position = Vector3.Slerp(carOrginPos, roadSectionList[1].relaGo.transform.position, beginTime / delaySec);
             if (beginTime > delaySec)
             {
-                beginBegin = false;
+                movingToStart = false;
             }
         }
         else if (isDead)
@@ -1599,7 +1595,7 @@ public class AppendTracks : MonoBehaviour
         Done(true);
         if (_tutorialStep == 9)
         {
-            ModuleLocalData.Instance.UpdatePlayData(2, "1", 0, ParseTimeToStr(new Float(goTime)) + "||" + GetShowDistance().ToString("F0"), true, 1);
+            ModuleLocalData.Instance.UpdatePlayData(Play2Index, "1", 0, ParseTimeToStr(new Float(goTime)) + "||" + GetShowDistance().ToString("F0"), true, 1);
         }
         FollowMoveObj.instance.SetEndObj(moveObj.transform);
     }
@@ -1645,10 +1641,10 @@ public class AppendTracks : MonoBehaviour
     string GetOrginRecord()
     {
         string orginRecord = string.Empty;
-        if (ModuleLocalData.Instance.GetPlayData[2].ContainsKey(Play2SelectNode._txtName.ToString()))
+        if (ModuleLocalData.Instance.GetPlayData[Play2Index].ContainsKey(Play2SelectNode._txtName))
         {
-            string[] td = ModuleLocalData.Instance.GetPlayData[2][Play2SelectNode._txtName.ToString()].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
-            orginRecord = td[0];
+            string[] recordParts = ModuleLocalData.Instance.GetPlayData[Play2Index][Play2SelectNode._txtName].RecordData.Split(new string[] { "||" }, System.StringSplitOptions.None);
+            orginRecord = recordParts[0];
         }
         return orginRecord;
     }
@@ -1671,8 +1667,7 @@ public class AppendTracks : MonoBehaviour
     public string ReadRoadInTxt(string path)
     {
         TextAsset data = ResourceLoadUtils.Load<TextAsset>(path, false);
-        string readData = data.text;
-        return readData;
+        return data.text;
     }
     /// <summary>
     /// 各级失败提示
